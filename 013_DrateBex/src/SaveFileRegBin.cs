@@ -1,0 +1,33 @@
+using Common;
+using EvveVex;
+using System.Text;
+
+namespace DrateBex
+{
+       public class SaveFileRegBin: SaveFile
+ {
+  public SaveFileRegBin(string filename):base(filename)
+  {
+
+
+  }
+
+  protected override void LoadOverride()
+  {
+   Carry=LoadItem(this.FileName,"SaveData");
+  }
+  protected override void SaveOverride()
+  {
+   SaveItem(Carry,this.FileName,"SaveData");
+  }
+
+  public static ItemCarry LoadItem(string keypath,string valuename)
+  {
+   return ItemToXml.Parse(DumbCrypt.Decrypt(GalsaToService.GetBytes(keypath,valuename)));
+  }
+  public static void SaveItem(IItem item,string keypath,string valuename)
+  {
+   GalsaToService.SetBytes(keypath,valuename,DumbCrypt.Encrypt(ItemToXml.ToXmlString(item)));
+  }
+ }
+}

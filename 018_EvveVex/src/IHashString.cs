@@ -1,0 +1,14 @@
+using System;
+
+namespace EvveVex
+{
+    public interface IHashString
+    {
+        /// <summary>
+        /// A hash value exposed alongside the string it belongs to.
+        /// </summary>
+        Int32 HashCode { get; }
+
+        String Str { get; set; }
+    }
+}
