@@ -1,0 +1,81 @@
+using System;
+using System.Text;
+
+namespace Common
+{
+    /// <summary>
+    /// String maker: a mutable string builder; Add and Sep change this instance and return it,
+    /// so calls can be chained.
+    /// </summary>
+    public class SM
+    {
+        private readonly StringBuilder _sb = new StringBuilder();
+
+        public static SM New
+        {
+            get { return new SM(); }
+        }
+
+        public SM Add(char value)
+        {
+            _sb.Append(value);
+            return this;
+        }
+
+        public SM Add(long value)
+        {
+            _sb.Append(value);
+            return this;
+        }
+
+        public SM Add(string value)
+        {
+            _sb.Append(value);
+            return this;
+        }
+
+        public SM AddLine()
+        {
+            _sb.Append(Environment.NewLine);
+            return this;
+        }
+
+        public SM AddQuoted(string value)
+        {
+            return Add('"').Add(value).Add('"');
+        }
+
+        // Separator only between parts: nothing is added while the string is empty
+        public SM Sep(string separator)
+        {
+            if (_sb.Length > 0)
+                _sb.Append(separator);
+            return this;
+        }
+
+        public SM SepLine()
+        {
+            return Sep(Environment.NewLine);
+        }
+
+        public static SM operator +(SM sm, string value)
+        {
+            return sm.Add(value);
+        }
+
+        public static implicit operator SM(string value)
+        {
+            return new SM().Add(value);
+        }
+
+        public static implicit operator string(SM sm)
+        {
+            return sm == null ? null : sm._sb.ToString();
+        }
+
+        public override string ToString()
+        {
+            return _sb.ToString();
+        }
+    }
+}
