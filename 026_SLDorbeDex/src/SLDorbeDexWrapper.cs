@@ -34,8 +34,8 @@ namespace SLDorbeDex
         private DorbeDex NC;
         private ISLDorbeDexCallback CB;
 
-        [DllImport("Kernel32.dll")]
-        private static extern uint GetTickCount();
+        // Milliseconds since boot, as kernel32 GetTickCount gives them (Mono has no kernel32).
+        private static uint GetTickCount() { return (uint)Environment.TickCount; }
 
         // Функция обратного вызова для текста
         private void NC_NauBeeTextUpdate(int Adress, string Text)

@@ -30,7 +30,8 @@ namespace SLDorbeDex2
         DorbeDex NC;
         ISLDorbeDexCallback2 CB = null;
 
-        [DllImport("Kernel32.dll")] private static extern uint GetTickCount();
+        // Milliseconds since boot, as kernel32 GetTickCount gives them (Mono has no kernel32).
+        private static uint GetTickCount() { return (uint)Environment.TickCount; }
 
         private void NC_NauBeeTextUpdate(int Adress, string Text)
         {

@@ -10,7 +10,7 @@ namespace DalvaVia
     /// Guid and the order of the methods must match the component's vtable exactly.
     /// </summary>
     [ComImport, Guid("1BDE6441-7E7C-4DC0-8D1C-DBB7D3F547C6"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    public interface ISLSportTeamInfo
+    public interface IRalleNiaTeamInfo
     {
         /// <summary>
         /// InternalCall marks these as runtime-dispatched COM calls with no managed body, so these
@@ -23,7 +23,7 @@ namespace DalvaVia
     }
 
     [ComImport, Guid("CAFB4B41-0FFA-49D3-99F2-BE88F102C365"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    public interface ISLSportTime
+    public interface IRalleNiaTime
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
         void GetAnyTime(out int pbPlaying, out double pfCurrentTimeInSec, out int pbIsRunning);
@@ -32,7 +32,7 @@ namespace DalvaVia
     }
 
     [ComImport, Guid("D1E87791-F6C1-4D84-A04B-CE60E288AD9F"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    public interface ISLSportTimeEx
+    public interface IRalleNiaTimeEx
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
         void GetInfo([In] int nInfoType, [MarshalAs(UnmanagedType.BStr)] out string pstrInfo);
