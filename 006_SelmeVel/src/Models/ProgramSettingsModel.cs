@@ -7,7 +7,6 @@ using SLGSM.Common.Models;
 using SLGSM.Common.ViewModels.Base;
 using Microsoft.Win32;
 using System.Xml.Linq;
-using SLGSM.Common.Extended;
 using WPFLocalizeExtension.Engine;
 using System.Windows;
 using System.Threading;

@@ -217,14 +217,14 @@ namespace SelmeVel.Models
         /// </summary>
         private void ValidateComPortBaudRate()
         {
-            // Unlike the other checks, this one does not refresh Valid, so a baud rate error shows
-            // only after another check recomputes it.
             ClearErrors(_pcea_comPortBaudRate.PropertyName);
             //
             if (!ValidateBaudRate(_comPortBaudRate))
             {
                 AddError(_pcea_comPortBaudRate.PropertyName, Localization.Helper.ResolveString("Validation_Err_ComPortBaudRate_WrongNumber"));
             }
+            //
+            Valid = !HasErrors;
         }
 
         /// <summary>
@@ -336,7 +336,7 @@ namespace SelmeVel.Models
                             // The collection is bound to the UI, so inserts are marshalled to the
                             // dispatcher captured in the constructor rather than made from the
                             // worker thread.
-                            Disp.BeginInvoke(new Action(() =>
+                            Disp.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                             {
                                 SmsModels.Insert(0, smsModel);
                                 CheckSmsModelsCount();

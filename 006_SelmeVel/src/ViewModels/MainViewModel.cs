@@ -1,4 +1,3 @@
-using DRUtilitiesNet.GSMCommunicationDLL;
 using System;
 using SLGSM.Common.Commands;
 using SLGSM.Common.Log;
