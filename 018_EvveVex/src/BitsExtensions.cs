@@ -2,7 +2,7 @@
 //
 // Conversions and shifts: byte/sbyte, short/ushort, int/uint, long/ulong
 
-namespace EvveVex
+namespace Common
 {
     public static class BitsExtensions
     {

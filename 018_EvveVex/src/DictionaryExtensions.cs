@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace EvveVex
+namespace Common
 {
     public static class DictionaryExtensions
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 
-namespace EvveVex
+namespace Common
 {
     public static class ExceptionExtensions
     {

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace EvveVex
+namespace Common
 {
     public static class FreesableExtensions
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace EvveVex
+namespace Common
 {
     public static class GlobalChangeCount
     {

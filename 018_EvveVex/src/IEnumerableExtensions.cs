@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace EvveVex
+namespace Common
 {
     public static class IEnumerableExtensions
     {

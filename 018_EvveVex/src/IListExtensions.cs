@@ -5,7 +5,7 @@ using System.Linq;
 
 // extensions to IList<T> and IEnumerables<T>
 
-namespace EvveVex
+namespace Common
 {
     public static class IListExtensions
     {

@@ -3,7 +3,7 @@ using System.Globalization;
 
 // Invariant conversion to and from string, bool, int, long and double
 
-namespace EvveVex
+namespace Common
 {
     /// <summary>
     /// All conversions here use the invariant culture, so text written on one machine parses the

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace EvveVex
+namespace Common
 {
     public static class ListExtensions
     {

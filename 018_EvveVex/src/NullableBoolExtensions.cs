@@ -2,7 +2,7 @@
 
 using System;
 
-namespace EvveVex
+namespace Common
 {
     public static class NullableBoolExtensions
     {

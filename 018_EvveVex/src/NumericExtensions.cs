@@ -1,6 +1,6 @@
 using System;
 
-namespace EvveVex
+namespace Common
 {
     /// <summary>
     /// This is done in highly generalized way for better expresiveness and separation of number types handling and logic.

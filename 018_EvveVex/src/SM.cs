@@ -16,6 +16,29 @@ namespace Common
             get { return new SM(); }
         }
 
+        public static readonly string NL = Environment.NewLine;
+
+        public int Length
+        {
+            get { return _sb.Length; }
+        }
+
+        public SM Add(object value)
+        {
+            _sb.Append(value);
+            return this;
+        }
+
+        public SM Append(object value)
+        {
+            return Add(value);
+        }
+
+        public SM AppendLine(string value = null)
+        {
+            return Add(value).AddLine();
+        }
+
         public SM Add(char value)
         {
             _sb.Append(value);
@@ -61,6 +84,17 @@ namespace Common
         public static SM operator +(SM sm, string value)
         {
             return sm.Add(value);
+        }
+
+        public static SM operator +(SM sm, object value)
+        {
+            return sm.Add(value);
+        }
+
+        // Appends with a space before the value, unless the string is still empty
+        public static SM operator -(SM sm, object value)
+        {
+            return sm.Sep(" ").Add(value);
         }
 
         public static implicit operator SM(string value)

@@ -5,7 +5,7 @@ using System.Linq;
 
 // Extensions for string
 
-namespace EvveVex
+namespace Common
 {
     /// <summary>
     /// Most helpers here treat null like an empty string instead of throwing.

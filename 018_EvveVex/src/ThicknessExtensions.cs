@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-namespace EvveVex
+namespace Common
 {
     public static class ThicknessExtensions
     {

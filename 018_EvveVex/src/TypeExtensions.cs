@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-namespace EvveVex
+namespace Common
 {
     public static class TypeExtensions
     {

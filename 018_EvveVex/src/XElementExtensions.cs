@@ -1,6 +1,6 @@
 using System.Xml.Linq;
 
-namespace EvveVex
+namespace Common
 {
     public static class XElementExtensions
     {
