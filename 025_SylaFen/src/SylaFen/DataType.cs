@@ -400,7 +400,7 @@ namespace SylaFen
                         rm.SetValue("Name", this._srv[i].MamName, Microsoft.Win32.RegistryValueKind.String);
                         rm.SetValue("MAMType", (int)this._srv[i].MamType, Microsoft.Win32.RegistryValueKind.DWord);
                         rm.SetValue("Server", this._srv[i].Server, Microsoft.Win32.RegistryValueKind.String);
-                        rm.SetValue("DataBase", this._srv[i].Database, Microsoft.Win32.RegistryValueKind.String);
+                        rm.SetValue("Database", this._srv[i].Database, Microsoft.Win32.RegistryValueKind.String);
                         rm.SetValue("PathToStorage", this._srv[i].PathToStorage, Microsoft.Win32.RegistryValueKind.String);
                         rm.SetValue("User", cr.EncryptData(this._srv[i].User), Microsoft.Win32.RegistryValueKind.String);
                         rm.SetValue("Password", cr.EncryptData(this._srv[i].Password), Microsoft.Win32.RegistryValueKind.String);

@@ -251,4 +251,115 @@ namespace MetusLibraryAPI.MetusAPI {
         [System.ServiceModel.FaultContractAttribute(typeof(MetusLibraryAPI.MetusAPI.GeneralFault), Action="http://www.metus.com/api/IMetusService/RetrieveProxyStatusGeneralFaultFault", Name="GeneralFault", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
         MetusLibraryAPI.MetusAPI.RetrieveStatus RetrieveProxyStatus(string sessionID, int objectID);
     }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="Project", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
+    public partial class Project : object {
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string GUID { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="MLObject", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
+    public partial class MLObject : object {
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string Name { get; set; }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public int ObjectID { get; set; }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public MetusLibraryAPI.MetusAPI.ObjectType Type { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="MLMetadata", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
+    public partial class MLMetadata : object {
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string FieldName { get; set; }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string Value { get; set; }
+    }
+    
+    /// <summary>
+    /// In and Out are timecodes (hh:mm:ss:ff), as the metadata fields Mark In and Mark Out.
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="MLPlaylistItem", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
+    public partial class MLPlaylistItem : object {
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string In { get; set; }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public string Out { get; set; }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public int ObjectID { get; set; }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public MetusLibraryAPI.MetusAPI.ObjectType ObjectType { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="GeneralFault", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
+    public partial class GeneralFault : object {
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="MLCriteria", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
+    public partial class MLCriteria : object {
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="MLAttachment", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
+    public partial class MLAttachment : object {
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="MLCategory", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
+    public partial class MLCategory : object {
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="MetadataUpdateResult", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
+    public partial class MetadataUpdateResult : object {
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="RetrieveStatus", Namespace="http://schemas.datacontract.org/2004/07/Metus.WebService")]
+    public partial class RetrieveStatus : object {
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public partial class MetusServiceClient : System.ServiceModel.ClientBase<MetusLibraryAPI.MetusAPI.IMetusService> {
+        
+        public MetusServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
+        public MetusLibraryAPI.MetusAPI.Project[] GetProjects() {
+            return base.Channel.GetProjects();
+        }
+        
+        public string Connect(string projectGUID, string userName, string password) {
+            return base.Channel.Connect(projectGUID, userName, password);
+        }
+        
+        public MetusLibraryAPI.MetusAPI.MLObject[] GetChildObjects(string sessionID, int parentID) {
+            return base.Channel.GetChildObjects(sessionID, parentID);
+        }
+        
+        public MetusLibraryAPI.MetusAPI.MLMetadata[] GetMetadata(string sessionID, int objectID, int languageIndex) {
+            return base.Channel.GetMetadata(sessionID, objectID, languageIndex);
+        }
+        
+        public MetusLibraryAPI.MetusAPI.MLPlaylistItem[] GetPlaylist(string sessionID, int objectID) {
+            return base.Channel.GetPlaylist(sessionID, objectID);
+        }
+    }
 }
