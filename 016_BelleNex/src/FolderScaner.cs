@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
-using static BelleNex.Audio;
+using BelleNex.Audio;
 
 namespace BelleNex
 {
@@ -58,7 +58,11 @@ namespace BelleNex
         /// True inside the WPF designer, where the constructor adds a sample folder.
         /// </summary>
         public static bool IsDesignMode { get; } =
+#if BELLENEX_ENGINE_ONLY
+            false; // engine built without WPF (the tests under Mono)
+#else
             (bool)DependencyPropertyDescriptor.FromProperty(DesignerProperties.IsInDesignModeProperty, typeof(FrameworkElement)).Metadata.DefaultValue;
+#endif
 
         /// <summary>
         /// Maps message keys to display text. A key without an entry is logged as the key itself.
@@ -431,7 +435,7 @@ namespace BelleNex
             lock (_foldersList)
             {
                 _foldersList.Add(pf);
-                pf.RestartProcessing(ForceProcessing.Default);
+                pf.RestartProcessing(ForceProcessing.eFP_None);
                 _sortedFolders.Add(pf);
                 _sortedFolders.Sort((pf1, pf2) => pf2.Settings.Priority.GetValueOrDefault().CompareTo(pf1.Settings.Priority.GetValueOrDefault()));
                 pf.Settings.PropertyChanged += Settings_PropertyChanged;
@@ -446,7 +450,7 @@ namespace BelleNex
         /// </summary>
         private void ProcessingFolder_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (string.Compare(e.PropertyName, nameof(ProcessingFolder.FileSystemWatcher), StringComparison.Ordinal) == 0)
+            if (string.Compare(e.PropertyName, "FileSystemWatcher", StringComparison.Ordinal) == 0)
             {
                 _stateChangedEvent.Set();
             }
@@ -501,7 +505,7 @@ namespace BelleNex
                 {
                     if (pf.Exists && !pf.Disabled)
                     {
-                        pf.RestartProcessing(ForceProcessing.Default);
+                        pf.RestartProcessing(ForceProcessing.eFP_None);
                     }
                 }
             }
@@ -585,7 +589,7 @@ namespace BelleNex
                 index = _sortedFolders.FindLastIndex(index, pf => pf.Settings.Priority.GetValueOrDefault() > priority);
                 for (; index >= 0; --index)
                 {
-                    _sortedFolders[index].RestartProcessing(ForceProcessing.Default);
+                    _sortedFolders[index].RestartProcessing(ForceProcessing.eFP_None);
                 }
             }
         }
@@ -690,7 +694,7 @@ namespace BelleNex
                             try
                             {
                                 CurrentFolderName = task.folder.FullName;
-                                folder.ExecuteScanTask(task, _stopEvent);
+                                folder.ExecuteScanTask(task, _stopEvent, 0);
                                 // Short pause after each scan. break leaves the loop at once on
                                 // stop, and finally still completes the task.
                                 if (_stopEvent.WaitOne(100)) break;
@@ -724,7 +728,7 @@ namespace BelleNex
                                         folder.pushFileBack2Queue(file);
                                         break;
                                     case WaitHandle.WaitTimeout:
-                                        folder.ProcessFile(file, fileInfo, _stopEvent);
+                                        folder.ProcessFile(file, fileInfo, _stopEvent, 100);
                                         break;
                                 }
                             }

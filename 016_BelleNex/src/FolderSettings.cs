@@ -92,7 +92,7 @@ namespace BelleNex
         /// lowest priority.
         /// </summary>
         public FolderSettings()
-            : this(null, null, true, false, 100000, SoundNormalizationMode.PeakValue, 0, 0, -23, MinPriority,false)
+            : this(null, null, true, false, 100000, SoundNormalizationMode.Max, 0, 0, -23, MinPriority,false)
         {
         }
 
@@ -286,9 +286,9 @@ namespace BelleNex
 			{
 				switch (_soundNormalizationMode)
 				{
-					case SoundNormalizationMode.PeakValue: return SoundLevel;
-					case SoundNormalizationMode.AverageRMS: return SoundLevelRms;
-					case SoundNormalizationMode.BS1770_2009: return SoundLevelBS1770;
+					case SoundNormalizationMode.Max: return SoundLevel;
+					case SoundNormalizationMode.Rms: return SoundLevelRms;
+					case SoundNormalizationMode.BS1770_23: return SoundLevelBS1770;
 					default: return SoundLevel;
 				}
 			}

@@ -43,12 +43,12 @@ namespace BelleNex
                 oldWriter = new LogWriter();
                 oldWriter.sourceFileName = e.OldFullPath;
 
-                var oldExtension = Path.GetExtension(e.OldFullPath).ToLower();
+                var oldExtension = System.IO.Path.GetExtension(e.OldFullPath).ToLower();
 
                 newWriter = new LogWriter();
                 newWriter.sourceFileName = e.FullPath;
 
-                var newExtention = Path.GetExtension(e.FullPath).ToLower();
+                var newExtention = System.IO.Path.GetExtension(e.FullPath).ToLower();
 
                 var taskMode = ((_settings.ScanDeep) ? FSTaskMode.Deep : FSTaskMode.Flat);
 
@@ -68,7 +68,7 @@ namespace BelleNex
                 else if (oldExtension == _sliniExt)
                 {
                     bool newEntry;
-                    var folder = appendSubfolder(Path.GetDirectoryName(e.OldFullPath), out newEntry);
+                    var folder = appendSubfolder(System.IO.Path.GetDirectoryName(e.OldFullPath), out newEntry);
                     if (folder != null)
                     {
                         changed |= EnqueueScanTask(new FSTask(folder, taskMode));
@@ -77,7 +77,7 @@ namespace BelleNex
                 else if (newExtention == _slmExt)
                 {
                     bool newEntry;
-                    var folder = appendSubfolder(Path.GetDirectoryName(e.FullPath), out newEntry);
+                    var folder = appendSubfolder(System.IO.Path.GetDirectoryName(e.FullPath), out newEntry);
                     if (folder != null)
                     {
                         changed |= EnqueueScanTask(new FSTask(folder, taskMode));
@@ -92,14 +92,14 @@ namespace BelleNex
                     {
                         changed |= removeEntry(e.OldFullPath);
                         bool newEntry;
-                        oldFolder = appendSubfolder(Path.GetDirectoryName(e.OldFullPath), out newEntry);
+                        oldFolder = appendSubfolder(System.IO.Path.GetDirectoryName(e.OldFullPath), out newEntry);
                     }
 
                     FSFolder newFolder = null;
                     if (_fileContentProcessor.IsFileSuitable(newWriter, e.FullPath, newExtention, logger, e.FullPath, true, true))
                     {
                         bool newEntry;
-                        newFolder = appendSubfolder(Path.GetDirectoryName(e.FullPath), out newEntry);
+                        newFolder = appendSubfolder(System.IO.Path.GetDirectoryName(e.FullPath), out newEntry);
                     }
 
                     if (oldFolder != null)
@@ -134,7 +134,7 @@ namespace BelleNex
         internal void _fileSystemWatcher_Error(object sender, ErrorEventArgs e)
         {
             // A watcher error may mean events were lost, so the whole folder is reparsed.
-            this.RestartProcessing(ForceProcessing.REPARSE);
+            this.RestartProcessing(ForceProcessing.eFR_NoneRestart);
             OnPropertyChanged(_pcea_FileSystemWatcher);
         }
 
@@ -161,7 +161,7 @@ namespace BelleNex
                 {
                     var logger = FolderScaner.Logger;
 
-                    var extension = Path.GetExtension(e.FullPath).ToLower();
+                    var extension = System.IO.Path.GetExtension(e.FullPath).ToLower();
 
                     bool fileSuitable = _fileContentProcessor.IsFileSuitable(wr, e.FullPath, extension, logger, e.FullPath, true, true);
 
@@ -192,7 +192,7 @@ namespace BelleNex
                     if (enqueueScanTask)
                     {
                         bool newEntry;
-                        var folder = appendSubfolder(Path.GetDirectoryName(e.FullPath), out newEntry);
+                        var folder = appendSubfolder(System.IO.Path.GetDirectoryName(e.FullPath), out newEntry);
                         // This path is used when the parent folder is null or lies outside this
                         // root. In that case CheckFileQueueAndEnqueueScanTask returns false and
                         // the branch below runs.
@@ -269,7 +269,7 @@ namespace BelleNex
             this.updateCountsAndState();
         }
 
-        internal void RestartProcessing(ForceProcessing forceFileProcessing = ForceProcessing.NONE)
+        internal void RestartProcessing(ForceProcessing forceFileProcessing = ForceProcessing.eFP_None)
         {
             lock (synchronizationLock)
             {
@@ -280,16 +280,16 @@ namespace BelleNex
 
                 // REPARSE, or a disabled folder, drops every entry under this root and sets the
                 // stop flag, so that a running scan or file task exits at its next wait.
-                if (forceFileProcessing == ForceProcessing.REPARSE || this.Disabled)
+                if (forceFileProcessing == ForceProcessing.eFR_NoneRestart || this.Disabled)
                 {
                     removeEntry(this.FullName);
                     _stopProcessing = true;
                 }
-                else if (forceFileProcessing != ForceProcessing.NONE)
+                else if (forceFileProcessing != ForceProcessing.eFP_None)
                 {
                     // INDEX_ON_ERROR selects forced processing only for files that had errors. Any
                     // other non-NONE value forces every file.
-                    var forceTaskMode = (forceFileProcessing == ForceProcessing.INDEX_ON_ERROR) ? FSTaskMode.ForceFileProcessingOnError : FSTaskMode.ForceFileProcessing;
+                    var forceTaskMode = (forceFileProcessing == ForceProcessing.eFR_ForceError) ? FSTaskMode.ForceFileProcessingOnError : FSTaskMode.ForceFileProcessing;
 
                     var task = new FSTask(this, taskMode | forceTaskMode);
                     _scanQueue.Enqueue(task);
@@ -386,7 +386,7 @@ namespace BelleNex
 
             if (forceScan)
             {
-                FolderScaner.Instance.StartProcessing(this, ForceProcessing.REPARSE);
+                FolderScaner.Instance.StartProcessing(this, ForceProcessing.eFR_NoneRestart);
             }
         }
 
@@ -568,9 +568,9 @@ namespace BelleNex
 
                 // The error flag is recomputed on every check, so a file that later passes or
                 // fails loses an earlier error.
-                file.Error = (checkResult == NormalizationCheckResult.ERROR);
+                file.Error = (checkResult == NormalizationCheckResult.eNCR_NoNeedOnError);
 
-                if (checkResult == NormalizationCheckResult.PASS)
+                if (checkResult == NormalizationCheckResult.eNCR_Need)
                 {
                     if (!_fileQueue.Contains(file))
                     {
@@ -834,11 +834,11 @@ namespace BelleNex
                                 }
                                 else
                                 {
-                                    var forceProcessing = ForceProcessing.NONE;
+                                    var forceProcessing = ForceProcessing.eFP_None;
                                     // ForceFileProcessing takes precedence if both force flags are
                                     // present.
-                                    if ((task.mode & FSTaskMode.ForceFileProcessing) != 0) forceProcessing = ForceProcessing.ALWAYS;
-                                    else if ((task.mode & FSTaskMode.ForceFileProcessingOnError) != 0) forceProcessing = ForceProcessing.INDEX_ON_ERROR;
+                                    if ((task.mode & FSTaskMode.ForceFileProcessing) != 0) forceProcessing = ForceProcessing.eFP_Force;
+                                    else if ((task.mode & FSTaskMode.ForceFileProcessingOnError) != 0) forceProcessing = ForceProcessing.eFR_ForceError;
 
                                     var checkResult = _fileContentProcessor.CheckFileForProcessing(logWriter, fsEntry.FullName, logger, logWriter.sourceFileName,
                                         FolderScaner.Instance.CheckMediaFileSizeAndTime, forceProcessing, Settings.SoundNormalizationMode, Settings.CurrentLevel);
@@ -850,7 +850,7 @@ namespace BelleNex
                         }
                         catch (Exception ex)
                         {
-                            FolderScaner.Logger.WriteEntry(LogEventType.ERROR, "Error processing file:" + fsEntry.FullName, ex);
+                            FolderScaner.Logger.WriteEntry(LogEventType.Error, "Error processing file:" + fsEntry.FullName, ex);
                         }
                     }
                 }
@@ -859,7 +859,7 @@ namespace BelleNex
             }
             catch (Exception ex)
             {
-                FolderScaner.Logger.WriteEntry(LogEventType.ERROR, null, ex);
+                FolderScaner.Logger.WriteEntry(LogEventType.Error, null, ex);
             }
             finally
             {
@@ -946,7 +946,7 @@ namespace BelleNex
                             builder.AppendLine(f);
                         }
 
-                        FolderScaner.Logger.WriteEntry(LogEventType.ERROR, builder.ToString(), null);
+                        FolderScaner.Logger.WriteEntry(LogEventType.Error, builder.ToString(), null);
                         df.LastReportTime = now;
                     }
                 }
@@ -1041,7 +1041,7 @@ namespace BelleNex
             var logger = FolderScaner.Logger;
             LogWriter logWriter = null;
 
-            WriteLogMode logResult = WriteLogMode.NEVER;
+            WriteLogMode logResult = WriteLogMode.None;
 
             var timeStamp = DateTime.Now;
 
@@ -1069,13 +1069,13 @@ namespace BelleNex
                 // The file is checked again right before processing, with no forcing, because its
                 // state or the folder settings may have changed while it waited in the queue.
                 var prevCheckResult = _fileContentProcessor.CheckFileForProcessing(logWriter, file.FullName, logger, logWriter.sourceFileName,
-                                        FolderScaner.Instance.CheckMediaFileSizeAndTime, ForceProcessing.NONE, Settings.SoundNormalizationMode, Settings.CurrentLevel);
+                                        FolderScaner.Instance.CheckMediaFileSizeAndTime, ForceProcessing.eFP_None, Settings.SoundNormalizationMode, Settings.CurrentLevel);
 
                 // Only a PASS result goes on to processing. A FAIL result clears the error flag,
                 // and an ERROR result sets it. Both cases return without writing a log.
-                if (prevCheckResult != NormalizationCheckResult.PASS)
+                if (prevCheckResult != NormalizationCheckResult.eNCR_Need)
                 {
-                    file.Error = (prevCheckResult == NormalizationCheckResult.ERROR);
+                    file.Error = (prevCheckResult == NormalizationCheckResult.eNCR_NoNeedOnError);
                     logWriter.Discard();
                     return true;
                 }
@@ -1149,9 +1149,9 @@ namespace BelleNex
                     if (((i + 1) % 50) == 0)
                     {
                         var curCheckResult = _fileContentProcessor.CheckFileForProcessing(logWriter, file.FullName, logger, logWriter.sourceFileName,
-                                                FolderScaner.Instance.CheckMediaFileSizeAndTime, ForceProcessing.NONE, Settings.SoundNormalizationMode, Settings.CurrentLevel);
+                                                FolderScaner.Instance.CheckMediaFileSizeAndTime, ForceProcessing.eFP_None, Settings.SoundNormalizationMode, Settings.CurrentLevel);
 
-                        if (curCheckResult == NormalizationCheckResult.FAIL)
+                        if (curCheckResult == NormalizationCheckResult.eNCR_NoNeed)
                         {
                             break;
                         }
@@ -1160,7 +1160,7 @@ namespace BelleNex
 
                 _fileContentProcessor.Stop(logWriter, processInfo, logger, logWriter.sourceFileName);
 
-                logWriter.LogEventType = LogEventType.SUCCESS;
+                logWriter.LogEventType = LogEventType.Information;
                 logWriter.WriteLine("Correct '.slini' detected.");
 
                 return true;
@@ -1188,7 +1188,7 @@ namespace BelleNex
                         }
                     }
 
-                    logWriter.LogEventType = LogEventType.ERROR;
+                    logWriter.LogEventType = LogEventType.Error;
                     logWriter.Exception = ex.InnerException;
                     logWriter.WriteLine(FolderScaner.Substitute(ex.Message));
                 }
@@ -1202,7 +1202,7 @@ namespace BelleNex
                 if (logWriter != null)
                 {
                     file.Error = true;
-                    logWriter.LogEventType = LogEventType.CRITICAL;
+                    logWriter.LogEventType = LogEventType.Error;
                     logWriter.Exception = ex;
                     // With no message, the exception's HRESULT is logged as eight lowercase hex
                     // digits.

@@ -17,7 +17,7 @@ namespace SLAbout
             try
             {
                 // If the class is not registered, _aboutObj stays null and Show returns false.
-                _aboutObj = Activator.CreateInstance(Type.GetTypeFromCLSID(CLSID));
+                _aboutObj = AboutBox.NativeAvailable ? Activator.CreateInstance(Type.GetTypeFromCLSID(CLSID)) : new AboutBox();
             }
             catch(Exception)
             {
@@ -70,11 +70,11 @@ namespace SLAbout
                 var asm = new StackFrame(1).GetMethod().DeclaringType;
 
                 // ローカライズ用のリソースを読み込む
-                hLocModule = Win32.LoadLibrary(Application.ExecutablePath);
+                hLocModule = AboutBox.NativeAvailable ? Win32.LoadLibrary(Application.ExecutablePath) : IntPtr.Zero;
 
                 // The owner is climbed to its top-level window first so the dialog is modal to the
                 // whole frame, not a child control.
-                aboutDlg.ShowAboutDlg2(GetTopLevelWindow(owner).ToInt64(), hLocModule.ToInt64(), (short)EDlgTemplate.eDlgTemplate_Default, showUserLicense ? (byte)EShowAboutDlgMode.eShowAboutDlgMode_ShowLicense : (byte)EShowAboutDlgMode.eShowAboutDlgMode_ShowLicense_NoUserLic, Thread.CurrentThread.CurrentUICulture.LCID);
+                aboutDlg.ShowAboutDlg2((AboutBox.NativeAvailable ? GetTopLevelWindow(owner) : owner).ToInt64(), hLocModule.ToInt64(), (short)EDlgTemplate.eDlgTemplate_Default, showUserLicense ? (byte)EShowAboutDlgMode.eShowAboutDlgMode_ShowLicense : (byte)EShowAboutDlgMode.eShowAboutDlgMode_ShowLicense_NoUserLic, Thread.CurrentThread.CurrentUICulture.LCID);
             }
             catch(Exception)
             {
@@ -134,7 +134,7 @@ namespace SLAbout
 
             if (_aboutObj != null)
             {
-                Marshal.ReleaseComObject(_aboutObj);
+                if (Marshal.IsComObject(_aboutObj)) Marshal.ReleaseComObject(_aboutObj);
                 _aboutObj = null;
             }
 

@@ -393,7 +393,7 @@ namespace SLIniEditorUI_NET
 			{
 				if ( _movieCreator == null )
 				{
-					_movieCreator = (MovieListLibraryLib.SLTMMovieCreator)(Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("5448F0AF-348B-445B-A57F-C6C5C9840525"))));
+					_movieCreator = new MovieListLibraryLib.SLTMMovieCreator();
 					_movieCreator.Init(25.0, 10, 0, 0, (ushort)System.Windows.Forms.Application.CurrentCulture.LCID);
 				}
 				return _movieCreator;
@@ -483,7 +483,7 @@ namespace SLIniEditorUI_NET
 						info = MovieInfoUtils.GetInfo(movie);
 						var movieTypes = movieCreator as MovieListLibraryLib.ISLTMMovieTypes;
 						if (movieTypes != null)
-							movieTypeStr = movieTypes.GetTypeDescr(info._type)._typeDescr;
+							movieTypeStr = movieTypes.GetTypeDescr((MovieListLibraryLib.SLTMMovieType)info._type)._typeDescr;
 					}
 					finally
 					{

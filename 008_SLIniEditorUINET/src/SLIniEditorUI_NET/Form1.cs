@@ -554,10 +554,9 @@ namespace SLIniEditorUI_NET
                         {
                             var fullFile = file.Trim();
                             MediaInfoEx mediaInfo = MediaInfoEx.CreateInfo(fullFile);
-                            // The settings editor is a COM class created by CLSID. One instance is
-                            // created per listed file and is owned by that file's MediaFile.
-                            var clsidType = Marshal.GetTypeFromCLSID(new Guid("E166FAC3-C9A0-447C-9E04-2F41677C1A10"));
-                            SLIniEditorLib.SLIniFileEdit slIniFileEdit = (SLIniEditorLib.SLIniFileEdit)Activator.CreateInstance(clsidType);
+                            // The settings editor: one instance is created per listed file and is
+                            // owned by that file's MediaFile.
+                            SLIniEditorLib.SLIniFileEdit slIniFileEdit = new SLIniEditorLib.SLIniFileEdit();
                             // The settings file name depends on the media type, so the media info
                             // has to be read first.
                             slIniFileEdit.Init(MakeSlIniName(fullFile, mediaInfo._type), (uint)Program.currentLanguage);
@@ -1068,8 +1067,7 @@ namespace SLIniEditorUI_NET
             var oldCursor = this.Cursor;
 
             this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
-            var clsidType = Marshal.GetTypeFromCLSID(new Guid("18F4E8A7-9230-4F9A-ADC0-D4B05A46325E"));
-            object sltrimEditor = (SLTrimEditorLib.SLTrimEditorAdapter)Activator.CreateInstance(clsidType);
+            object sltrimEditor = new SLTrimEditorLib.SLTrimEditorAdapter();
             try
             {
                 // Each setting call is tried on its own, so a failure in one, or a null adapter,
@@ -1129,7 +1127,7 @@ namespace SLIniEditorUI_NET
             {
                 // The COM object is released at once instead of waiting for the garbage collector,
                 // so the editor's resources are freed after every use.
-                if (sltrimEditor != null) Marshal.ReleaseComObject(sltrimEditor);
+                if (sltrimEditor != null && Marshal.IsComObject(sltrimEditor)) Marshal.ReleaseComObject(sltrimEditor);
                 this.Cursor = oldCursor;
             }
         }
@@ -1162,8 +1160,7 @@ namespace SLIniEditorUI_NET
 
             // update info
             MediaInfoEx mediaInfo = MediaInfoEx.CreateInfo(mediaFile.Info.File);
-            var clsidType = Marshal.GetTypeFromCLSID(new Guid("E166FAC3-C9A0-447C-9E04-2F41677C1A10"));
-            SLIniEditorLib.SLIniFileEdit slIniFileEdit = (SLIniEditorLib.SLIniFileEdit)Activator.CreateInstance(clsidType);
+            SLIniEditorLib.SLIniFileEdit slIniFileEdit = new SLIniEditorLib.SLIniFileEdit();
             slIniFileEdit.Init(MakeSlIniName(mediaInfo.File, mediaInfo._type), (uint)Program.currentLanguage);
             var newMediaFile = new MediaFile(mediaInfo, slIniFileEdit);
             mediaFile.Dispose();

@@ -83,7 +83,8 @@ namespace SLIniEditorUI_NET
         /// </summary>
         private string GetSettingsDir()
         {
-            var str3 = SLIniEditorUI_NET.RegistryWow64.ReadRegKey(SLIniEditorUI_NET.RegistryWow64.HKEY_LOCAL_MACHINE, slCommonRegKeyStr, settingsDirStr);
+            // advapi32 is there only on Windows
+            var str3 = Environment.OSVersion.Platform == PlatformID.Win32NT ? RegistryWow64.ReadRegKey(RegistryWow64.HKEY_LOCAL_MACHINE, slCommonRegKeyStr, settingsDirStr) : null;
             if (string.IsNullOrEmpty(str3))
                 str3 = this.GetUserSettingsDir();
             else

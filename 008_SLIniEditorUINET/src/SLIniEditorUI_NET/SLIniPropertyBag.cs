@@ -493,7 +493,7 @@ namespace SLIniEditorUI_NET
                 set
                 {
                     PropertySpecEventArgs e = new PropertySpecEventArgs(_parent, value);
-                    ((PropertyBag)_parent.Bag).OnSetValue(e);
+                    _parent.Bag.OnSetValue(e);
                 }
             }
 

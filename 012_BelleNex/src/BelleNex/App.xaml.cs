@@ -1,4 +1,4 @@
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using BelleNex.Audio;
 using System;
 using System.ComponentModel;

@@ -787,7 +787,7 @@ namespace BelleNex
 			set { this[scanStepTimeout] = value; }
 		}
 
-		[ConfigurationProperty(fileSelectionMode, DefaultValue = FileSelectionMode.Builtin)]
+		[ConfigurationProperty(fileSelectionMode, DefaultValue = FileSelectionMode.Folders)]
 		public FileSelectionMode FileSelectionMode
 		{
 			get { return (FileSelectionMode)this[fileSelectionMode]; }

@@ -14,7 +14,7 @@ namespace BelleNex
 	/// list is rewritten to the file after each change. _eventList is the lock for the list and its
 	/// settings, _fileLock for the path.
 	/// </summary>
-	internal sealed class CustomEventLog : WelveVex.ILogger
+	internal sealed class CustomEventLog : ILogger
 	{
 		#region Поля
 		private static readonly CustomEventLog _instance;
@@ -566,17 +566,17 @@ namespace BelleNex
 		#endregion
 		#region ILogger Members
 
-		void WelveVex.ILogger.LogOperation(string text)
+		void ILogger.LogOperation(string text)
 		{
 			_logger.WriteOperationInfo(null, text); 
 		}
 
-		void WelveVex.ILogger.LogWriteError(string sourceFileName, string text)
+		void ILogger.LogWriteError(string sourceFileName, string text)
 		{
 			_logger.WriteError(null, string.Format("{0} ({1})", text, sourceFileName));
 		}
 
-		void WelveVex.ILogger.LogWriteTrace(string sourceFileName, string text)
+		void ILogger.LogWriteTrace(string sourceFileName, string text)
 		{
 			_logger.WriteTrace(null, string.Format("{0} ({1})", text, sourceFileName));
 		}

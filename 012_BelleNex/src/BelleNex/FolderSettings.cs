@@ -17,9 +17,9 @@ namespace BelleNex
     [ValueConversion(typeof(bool?), typeof(SoundNormalizationMode))]
     public sealed class SoundNormalizationModeConverter : IValueConverter
     {
-        SoundNormalizationMode _value = SoundNormalizationMode.Peak;
+        SoundNormalizationMode _value = SoundNormalizationMode.Max;
 
-        public SoundNormalizationModeConverter() { Value = SoundNormalizationMode.Peak; }
+        public SoundNormalizationModeConverter() { Value = SoundNormalizationMode.Max; }
 
         public SoundNormalizationMode Value
         {
@@ -30,9 +30,9 @@ namespace BelleNex
                 // outside the enum, throws instead of leaving the converter matching nothing.
                 switch (value)
                 {
-                    case SoundNormalizationMode.Peak: _value = SoundNormalizationMode.Peak; break;
-                    case SoundNormalizationMode.RMS: _value = SoundNormalizationMode.RMS; break;
-                    case SoundNormalizationMode.BS1770: _value = SoundNormalizationMode.BS1770; break;
+                    case SoundNormalizationMode.Max: _value = SoundNormalizationMode.Max; break;
+                    case SoundNormalizationMode.Rms: _value = SoundNormalizationMode.Rms; break;
+                    case SoundNormalizationMode.BS1770_23: _value = SoundNormalizationMode.BS1770_23; break;
                     default: throw new ArgumentOutOfRangeException();
                 }
             }
@@ -61,9 +61,9 @@ namespace BelleNex
     [ValueConversion(typeof(bool?), typeof(FileSelectionModeConverter))]
     public sealed class FileSelectionModeConverter : IValueConverter
     {
-        FileSelectionMode _value = FileSelectionMode.Single;
+        FileSelectionMode _value = FileSelectionMode.Folders;
 
-        public FileSelectionModeConverter() { Value = FileSelectionMode.Single; }
+        public FileSelectionModeConverter() { Value = FileSelectionMode.Folders; }
 
         public FileSelectionMode Value
         {
@@ -72,8 +72,8 @@ namespace BelleNex
             {
                 switch (value)
                 {
-                    case FileSelectionMode.Single: _value = FileSelectionMode.Single; break;
-                    case FileSelectionMode.All: _value = FileSelectionMode.All; break;
+                    case FileSelectionMode.Folders: _value = FileSelectionMode.Folders; break;
+                    case FileSelectionMode.Files: _value = FileSelectionMode.Files; break;
                     default: throw new ArgumentOutOfRangeException();
                 }
             }
@@ -221,16 +221,16 @@ namespace BelleNex
                     // the result for the same path.
                     switch (FolderScaner.Instance.CheckAdd(p, fpMode, out conflictFolder))
                     {
-                        case AddFolderResult.ChildFolderExist:
+                        case AddFolderResult.ChildExist:
                             return FormatFolderError("MessageFormat_ChildFolderExist", p, conflictFolder.Path);
-                        case AddFolderResult.ParentFolderExist:
+                        case AddFolderResult.ParentExist:
                             return FormatFolderError("MessageFormat_ParentFolderExist", p, conflictFolder.Path);
-                        case AddFolderResult.ThisFolderExist:
+                        case AddFolderResult.AlreadyExist:
                             // In the properties dialog the folder finds itself in the list, which
                             // is expected and not an error.
                             if (FolderSettings.Owner != null) { break; } //in case of properties dialog
                             return FormatFolderError("MessageFormat_ThisFolderExist", p, conflictFolder.Path);
-                        case AddFolderResult.Added:
+                        case AddFolderResult.NewFolder:
                             break;
                     }
                 }
@@ -275,13 +275,13 @@ namespace BelleNex
             ProcessingFolder conflictFolder;
             switch (FolderScaner.Instance.CheckAdd(p, fpMode, out conflictFolder))
             {
-                case AddFolderResult.ChildFolderExist:
+                case AddFolderResult.ChildExist:
                     ShowMessageBox("MessageFormat_ChildFolderExist", p, conflictFolder.Path);
                     break;
-                case AddFolderResult.ParentFolderExist:
+                case AddFolderResult.ParentExist:
                     ShowMessageBox("MessageFormat_ParentFolderExist", p, conflictFolder.Path);
                     break;
-                case AddFolderResult.ThisFolderExist:
+                case AddFolderResult.AlreadyExist:
                     if (FolderSettings.Owner == null)
                     {
                         ShowMessageBox("MessageFormat_ThisFolderExist", p, conflictFolder.Path);
@@ -291,7 +291,7 @@ namespace BelleNex
                     DialogResult = true;
                     Close();
                     break;
-                case AddFolderResult.Added: 
+                case AddFolderResult.NewFolder: 
                 // Any result not listed above is treated as success and closes the dialog.
                 default:
                     DialogResult = true;
@@ -309,7 +309,7 @@ namespace BelleNex
         private void CommandBinding_Executed_NormalizationMode(object sender, ExecutedRoutedEventArgs e)
         {
             // The command parameter must be the exact text of an enum member; in the XAML these
-            // are Peak, RMS and BS1770, and any other text makes Enum.Parse throw.
+            // are Max, Rms and BS1770_23, and any other text makes Enum.Parse throw.
             SoundNormalizationMode mode =
                 (SoundNormalizationMode)Enum.Parse(
                     typeof(SoundNormalizationMode), (string)e.Parameter);

@@ -169,7 +169,7 @@ namespace BelleNex
 		private void CommandBinding_Executed_ProcessFolderAgain(object sender, ExecutedRoutedEventArgs e)
 		{
 			ProcessingFolder pfolder = this._listViewFolders.SelectedItem as ProcessingFolder;
-			FolderScaner.Instance.StartProcessing(pfolder, ForceProcessing.ForceAll);
+			FolderScaner.Instance.StartProcessing(pfolder, ForceProcessing.eFP_Force);
 		}
 
 		private void CommandBinding_CanExecute_ProcessErrorAgain(object sender, CanExecuteRoutedEventArgs e)
@@ -182,7 +182,7 @@ namespace BelleNex
 		private void CommandBinding_Executed_ProcessErrorAgain(object sender, ExecutedRoutedEventArgs e)
 		{
 			ProcessingFolder pfolder = this._listViewFolders.SelectedItem as ProcessingFolder;
-			FolderScaner.Instance.StartProcessing(pfolder, ForceProcessing.OnlyErrors);
+			FolderScaner.Instance.StartProcessing(pfolder, ForceProcessing.eFR_ForceError);
 		}
 
 		private void CommandBinding_CanExecute_ViewErrorFiles(object sender, CanExecuteRoutedEventArgs e)
@@ -243,7 +243,7 @@ namespace BelleNex
 			{
 				// Any state other than Stopped, not just Started, counts as running and asks the
 				// user before exiting.
-				if (FolderScaner.Instance.ScanProcessState != ProcessingState.Stopped)
+				if (FolderScaner.Instance.ScanProcessState != ProcessingState.Inactive)
 				{
 					string msg = (string)App.Current.Resources["question_ExitAppButMonitorIsRunning"];
 					MessageBoxResult rslt = App.ShowMessageBox(msg, MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -300,7 +300,7 @@ namespace BelleNex
 		internal void StartProcessing()
 		{
 			// A no-op unless fully Stopped, the same test CanExecute_StartProcessing uses.
-			if (FolderScaner.Instance.ScanProcessState != ProcessingState.Stopped)
+			if (FolderScaner.Instance.ScanProcessState != ProcessingState.Inactive)
 			{
 				return;
 			}
@@ -318,7 +318,7 @@ namespace BelleNex
 		internal void StopProcessing()
 		{
 			// Only a Started scan can be stopped; states in between are ignored.
-			if (FolderScaner.Instance.ScanProcessState != ProcessingState.Started)
+			if (FolderScaner.Instance.ScanProcessState != ProcessingState.Active)
 			{
 				return;
 			}
@@ -336,7 +336,7 @@ namespace BelleNex
 
 		private void CommandBinding_CanExecute_StartProcessing(object sender, CanExecuteRoutedEventArgs e)
 		{
-			e.CanExecute = FolderScaner.Instance.ScanProcessState == ProcessingState.Stopped;
+			e.CanExecute = FolderScaner.Instance.ScanProcessState == ProcessingState.Inactive;
 		}
 		private void CommandBinding_Executed_StartProcessing(object sender, ExecutedRoutedEventArgs e)
 		{
@@ -353,7 +353,7 @@ namespace BelleNex
 
 		private void CommandBinding_CanExecute_StopProcessing(object sender, CanExecuteRoutedEventArgs e)
 		{
-			e.CanExecute = FolderScaner.Instance.ScanProcessState == ProcessingState.Started;
+			e.CanExecute = FolderScaner.Instance.ScanProcessState == ProcessingState.Active;
 		}
 		private void CommandBinding_Executed_StopProcessing(object sender, ExecutedRoutedEventArgs e)
 		{

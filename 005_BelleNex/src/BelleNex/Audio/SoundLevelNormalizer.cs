@@ -6,7 +6,6 @@ using System.IO;
 
 using System.Runtime.InteropServices;
 using BelleNex;
-using Win32;
 
 using SLAudioScannerLib;
 
@@ -228,8 +227,8 @@ namespace BelleNex.Audio
         {
             // Two separate instances are created so that checking files does not disturb the state
             // of the file being normalized.
-            _componentForNormalize = (SLAudioScannerLib.IFenteNiaMS)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("6E310CA1-4AE9-40D6-97E5-56348DE7DD15")));
-            _componentForCheck = (SLAudioScannerLib.IFenteNiaMS)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("6E310CA1-4AE9-40D6-97E5-56348DE7DD15")));
+            _componentForNormalize = new SLAudioScannerLib.FenteNiaMS();
+            _componentForCheck = new SLAudioScannerLib.FenteNiaMS();
 
             // The supported lists come from the native component as lowercase, semicolon-separated
             // patterns. Callers compare against lowercased extensions, so the lowercasing on both
@@ -283,13 +282,13 @@ namespace BelleNex.Audio
                 // COM references are released explicitly instead of waiting for the runtime
                 // wrapper to be collected, and the fields are nulled so that a second Dispose does
                 // nothing.
-                if (_componentForNormalize != null)
+                if (_componentForNormalize != null && Marshal.IsComObject(_componentForNormalize))
                 {
                     Marshal.ReleaseComObject(_componentForNormalize);
                 }
                 _componentForNormalize = null;
 
-                if (_componentForCheck != null)
+                if (_componentForCheck != null && Marshal.IsComObject(_componentForCheck))
                 {
                     Marshal.ReleaseComObject(_componentForCheck);
                 }
@@ -383,14 +382,14 @@ namespace BelleNex.Audio
             {
                 case ForceProcessing.eFP_Force:
                     return SLAudioScannerLib.ForceProcessing.eFP_Force;
-                case ForceProcessing.eFP_ForceError:
+                case ForceProcessing.eFR_ForceError:
                     return SLAudioScannerLib.ForceProcessing.eFR_ForceError;
                 default:
                     return SLAudioScannerLib.ForceProcessing.eFP_None;
             }
         }
 
-        BelleNex.NormalizationCheckResult IFileContentProcessorAudio.CheckFileForProcessing(TextWriter logWriter, string fullPath, ILogger logger, string sourceFilePath, bool bCheckMediaFileSizeAndTime, ForceProcessing forceFileProcessing, SoundNormalizationMode mode, double level)
+        NormalizationCheckResult IFileContentProcessorAudio.CheckFileForProcessing(TextWriter logWriter, string fullPath, ILogger logger, string sourceFilePath, bool bCheckMediaFileSizeAndTime, ForceProcessing forceFileProcessing, SoundNormalizationMode mode, double level)
         {
             // All native calls are serialized on _lock1 because both COM components are shared by
             // the single instance.
@@ -402,10 +401,10 @@ namespace BelleNex.Audio
                     fullPath,
                     bCheckMediaFileSizeAndTime ? 1 : 0,
                     this.Translate(forceFileProcessing),
-                    mode,
+                    (NormalizeMode)mode,
                     level);
 
-                return result;
+                return (NormalizationCheckResult)result;
             }
         }
 
@@ -419,7 +418,7 @@ namespace BelleNex.Audio
 
                 log.Write("Mode: ");
 
-                if (_mode == SoundNormalizationMode.eSNM_BS1770)
+                if (_mode == SoundNormalizationMode.BS1770_23)
                     log.WriteLine(String.Format("BS1770 ({0})", level));
                 else
                     log.WriteLine(String.Format("{0} ({1})", _mode.ToString(), level));
@@ -435,7 +434,7 @@ namespace BelleNex.Audio
                 {
                     // SetFile fills nStreams and determineResult; the catch below relies on
                     // determineResult even when the call fails.
-                    comp.SetFile(fullPath, mode, level, maxKBytePerSec, out nStreams, out determineResult);
+                    comp.SetFile(fullPath, (NormalizeMode)mode, level, maxKBytePerSec, out nStreams, out determineResult);
                     _nStreams = nStreams;
                 }
                 catch (Exception exce)
@@ -457,7 +456,7 @@ namespace BelleNex.Audio
                     else if (hr == unchecked((int)0x80070005)) extendedErrorCode = "NODECODER";
                     else if (hr == hrNotFound) extendedErrorCode = "NOSOUND";
 
-                    else if (Win32.ERROR.FAILED(hr))
+                    else if (hr < 0)
                     {
                         // Any other failing HRESULT counts as a missing index when the native side
                         // had already set a determination result; otherwise it stays unclassified
@@ -560,7 +559,7 @@ namespace BelleNex.Audio
 
                 var comp = _componentForNormalize;
                 
-                if (logMode != WriteLogMode.eWLM_None)
+                if (logMode != WriteLogMode.None)
                 {
                     // _nStreams holds the stream count from the last successful SetFile; Close
                     // resets it to zero, so a later Close without a new Start logs no streams.
@@ -583,7 +582,7 @@ namespace BelleNex.Audio
 
                         // Duration, channel count and level statistics are written only in
                         // normalize log mode; other non-none modes log just the result level.
-                        if (logMode == WriteLogMode.eWLM_Normalize)
+                        if (logMode == WriteLogMode.LogExtras)
                         {
                             int channels = 0;
                             double duration = 0, maxLevel = 0;
@@ -608,9 +607,9 @@ namespace BelleNex.Audio
 
                                 // The same statistic value is labelled according to the mode saved
                                 // by Start, so Close must follow the matching Start.
-                                if(_mode == SoundNormalizationMode.eSNM_Max)
+                                if(_mode == SoundNormalizationMode.Max)
                                     logWriter.WriteLine(@"Max: {0:F1} dB", maxLevel);
-                                else if(_mode == SoundNormalizationMode.eSNM_Rms)
+                                else if(_mode == SoundNormalizationMode.Rms)
                                     logWriter.WriteLine(@"Rms: {0:F1} dB", maxLevel);
                                 else
                                     logWriter.WriteLine(@"Integrated loudness: {0:F1} dB", maxLevel);
