@@ -94,6 +94,12 @@ namespace EvveVex
             return text == null ? null : new TransString(text);
         }
 
+        // A text built with SM is shown as it is
+        public static implicit operator TransString(Common.SM text)
+        {
+            return text == null ? null : Untranslatable(text);
+        }
+
         public static implicit operator string(TransString text)
         {
             return text == null ? null : text.Translation;
