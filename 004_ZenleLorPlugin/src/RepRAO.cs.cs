@@ -22,8 +22,8 @@ namespace ZenleLor.Plugin
         /// </summary>
         public string Name { get { return System.Globalization.CultureInfo.CurrentCulture.LCID != 1049 ? NameEn : NameRu; } }
         public string Description { get { return System.Globalization.CultureInfo.CurrentCulture.LCID != 1049 ? DescriptionEn : DescriptionRu; } }
-        public FDPrg Product { get { return FDPrg.FDMediaTest; } }
-        public FDPrgCategory Category { get { return FDPrgCategory.Reports; } }
+        public FDPrg Product { get { return FDPrg.ZenleLor; } }
+        public FDPrgCategory Category { get { return FDPrgCategory.Report; } }
 
         public int Execute(System.Windows.Forms.IWin32Window win, string ConnectionString)
         {
@@ -536,7 +536,6 @@ namespace ZenleLor.Plugins
             this.toolStripDateTimePicker1.Format = System.Windows.Forms.DateTimePickerFormat.Long;
             this.toolStripDateTimePicker1.Name = "toolStripDateTimePicker1";
             this.toolStripDateTimePicker1.Size = new System.Drawing.Size(120, 23);
-            this.toolStripDateTimePicker1.Text = "1 сентября 2024 г.";
             this.toolStripDateTimePicker1.Value = new System.DateTime(2024, 9, 1, 0, 0, 0, 0);
             // 
             // toolStripSeparator3

@@ -47,6 +47,8 @@ namespace ZenleLorSaveInfo
             Instance = tmp;
 
             string Out="<H2>Information about OS</H2>\r\n<TABLE>\r\n";
+            try
+            {
             ManagementObjectSearcher osSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_OperatingSystem");
             foreach (ManagementObject mo in osSearcher.Get())
             {
@@ -113,6 +115,12 @@ namespace ZenleLorSaveInfo
                 }
                 catch { };
             };
+            }
+            catch
+            {
+                // WMI is missing (e.g. under Mono): the OS table stays empty.
+                Out = Out + "\t<TR><TD>Can't collected information about OS.</TR>\r\n";
+            }
             Out = Out + "</TABLE>\r\n";
 
             Out = Out + "\r\n<H2>Information about .NET Frameworks:</H2>\r\n";
@@ -233,6 +241,8 @@ namespace ZenleLorSaveInfo
                                         // UNC paths have no logical disk entry, so the provider
                                         // lookup is skipped for them.
                                         if (!data.StartsWith(@"\\"))
+                                        try
+                                        {
                                         using (ManagementObjectSearcher oSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT Providername FROM Win32_LogicalDisk WHERE Name = '" + root.Replace("\\", "\\\\").Replace("'", "\\'") + "'"))
                                         {
                                             ManagementObjectCollection oResults = oSearcher.Get();
@@ -255,6 +265,11 @@ namespace ZenleLorSaveInfo
                                                     }
                                                 }
                                             }
+                                        }
+                                        }
+                                        catch
+                                        {
+                                            // No WMI here: the provider is not shown.
                                         }
 
                                         ulong FreeBytesAvailable, TotalBytes, TotalFreeBytes;
@@ -579,7 +594,7 @@ namespace ZenleLorSaveInfo
             {
                 get
                 {
-                    return "YOUR_HASP_VENDOR_CODE";
+                    return "HASP_VENDOR_CODE_PLACEHOLDER";
                 }
             }
         }

@@ -279,7 +279,7 @@ namespace ZenleLor.Common
         {
             get
             {
-                return service.ms2smpte(lmarkIN, (float) mFPS);
+                return Service.Ms2Smpte(lmarkIN, (float) mFPS);
             }
         }
 
@@ -315,7 +315,7 @@ namespace ZenleLor.Common
         {
             get
             {
-                return service.ms2smpte(lmarkOUT, (float) mFPS);
+                return Service.Ms2Smpte(lmarkOUT, (float) mFPS);
             }
         }
 
@@ -379,7 +379,7 @@ namespace ZenleLor.Common
             get
             {
                 // Integer division drops the sub-millisecond part before formatting.
-                return service.ms2smpte(DurAsMks / 1000, (float) mFPS);
+                return Service.Ms2Smpte(DurAsMks / 1000, (float) mFPS);
             }
         }
 
@@ -581,8 +581,8 @@ namespace ZenleLor.Common
         {
             get
             {
-                // Calls service.GetFiles on every read; nothing is cached.
-                return service.GetFiles(m_fn);
+                // Calls Service.GetFiles on every read; nothing is cached.
+                return Service.GetFiles(m_fn);
             }
         }
 
@@ -754,12 +754,12 @@ namespace ZenleLor.Common
                         // precision and rounded up. If the int at 24 is zero, the quotient is
                         // infinite or NaN. The Decimal conversion then throws OverflowException,
                         // and the catch below sets Error to -1.
-                        m_au.LengthAsMks = (Int64)Decimal.Ceiling((Decimal)(((Single)Marshal.ReadInt32(buf, 32) * (Single)Marshal.ReadInt32(buf, 20) * 1000000f) / (Single)(Marshal.ReadInt32(buf, 24)))); // in Mks
-                        Marshal.ReadInt32(buf, 28); // in samples
+                        m_au.LengthAsMks = (Int64)Decimal.Ceiling((Decimal)(((Single)BitConverter.ToInt32(buf, 32) * (Single)BitConverter.ToInt32(buf, 20) * 1000000f) / (Single)(BitConverter.ToInt32(buf, 24)))); // in Mks
+                        BitConverter.ToInt32(buf, 28); // in samples
                         for (int i = 0; i < buf.Length; i++) buf[i] = 0;
                         AVI.GetAudioFormatInfo(0, out buf[0], buf.Length, out i2);
                         // The first 16-bit word of the format data is the WAVE format tag.
-                        m_au.codec = GetWaveCodec(Marshal.ReadInt16(buf, 0));
+                        m_au.codec = GetWaveCodec(BitConverter.ToInt16(buf, 0));
 
                     }
                     catch
@@ -768,7 +768,8 @@ namespace ZenleLor.Common
                         // The component is still released below.
                         m_au.Error = -1;
                     }
-                    Marshal.ReleaseComObject(AVI);
+                    // The stand-in reader of this machine is no COM object.
+                    if (Marshal.IsComObject(AVI)) Marshal.ReleaseComObject(AVI);
                 }
             }
             catch (Exception ex)
@@ -797,19 +798,19 @@ namespace ZenleLor.Common
                     AUD.GetAudioChunkNumber(0, out i3);
 
                     // в микросекундах
-                    m_au.LengthAsMks = (Int64)Math.Ceiling(((double)Marshal.ReadInt32(abuf, 32) * (double)Marshal.ReadInt32(abuf, 20)) / (double)(Marshal.ReadInt32(abuf, 24)) * 1000000.0);
+                    m_au.LengthAsMks = (Int64)Math.Ceiling(((double)BitConverter.ToInt32(abuf, 32) * (double)BitConverter.ToInt32(abuf, 20)) / (double)(BitConverter.ToInt32(abuf, 24)) * 1000000.0);
 
-                    Marshal.ReadInt32(abuf, 28); //in samples
+                    BitConverter.ToInt32(abuf, 28); //in samples
 
                     uint size;
                     for (int i = 0; i < abuf.Length; i++) abuf[i] = 0;
                     AUD.GetAudioFormatInfo(0, out abuf[0], abuf.Length, out i2);
-                    m_au.codec = GetWaveCodec(Marshal.ReadInt16(abuf, 0));
+                    m_au.codec = GetWaveCodec(BitConverter.ToInt16(abuf, 0));
                     // These replace the channel count and sample rate from the movie library, and
                     // the fixed 16 bits.
-                    m_au.Channels = Marshal.ReadInt16(abuf, 2);
-                    m_au.BitPerSample = Marshal.ReadInt16(abuf, 14);
-                    m_au.Frequency = Marshal.ReadInt32(abuf, 4);
+                    m_au.Channels = BitConverter.ToInt16(abuf, 2);
+                    m_au.BitPerSample = BitConverter.ToInt16(abuf, 14);
+                    m_au.Frequency = BitConverter.ToInt32(abuf, 4);
 
                 // количество байт
                 size = 0;
@@ -839,7 +840,7 @@ namespace ZenleLor.Common
                     m_au.Present = false;
                 }
 
-                Marshal.ReadInt16(abuf, 14);
+                BitConverter.ToInt16(abuf, 14);
 
                 // обработка случаев неправильно определенных файлов I42
                 if (AudioFile.Length == 2) m_au.Channels = 2;

@@ -46,7 +46,7 @@ namespace ZenleLor.Common
         {
             var b = false;
             long _last;
-            var _id = service.Fname2Id(PathInPL);
+            var _id = Service.Fname2Id(PathInPL);
             // A path is taken only when nothing is bound yet or its id matches the bound one, so
             // one instance never mixes files of two clips.
             if (m_id == -1L || m_id == _id)
@@ -57,7 +57,7 @@ namespace ZenleLor.Common
                 m_id = _id;
                 m_nameinpl = Path.GetFileName(PathInPL);
                 m_pathinpl = Path.GetDirectoryName(PathInPL).TrimEnd('\\',' ');
-                var _fileArr = service.GetFiles(PathInPL);
+                var _fileArr = Service.GetFiles(PathInPL);
                 m_filespl = new finfo[_fileArr.Length];
                 b = true;
                 for (int i = 0; i < _fileArr.Length; i++)
@@ -66,7 +66,7 @@ namespace ZenleLor.Common
                     // Only the file with the clip's own extension sets the recorded size and
                     // creation time. The other related files are kept for the per-file comparison
                     // in mode.
-                    if (m_filespl[i].FileExtension == service.GetExtension(PathInPL))
+                    if (m_filespl[i].FileExtension == Service.GetExtension(PathInPL))
                     {
                         m_sizeinpl = m_filespl[i].FileSize;
                         m_tcinpl = m_filespl[i].FileCreationTime;
@@ -87,7 +87,7 @@ namespace ZenleLor.Common
             }
             // This runs even when the path was rejected, so ToString always reflects the id
             // currently bound.
-            m_ids = service.Id2Fname(m_id).ToUpper();
+            m_ids = Service.Id2Fname(m_id).ToUpper();
             return b;
         }
 
@@ -109,19 +109,19 @@ namespace ZenleLor.Common
                 _last = m_id;
                 m_id = id;
                 //编号
-                m_nameinarc = service.Id2Fname(id) + ext;
+                m_nameinarc = Service.Id2Fname(id) + ext;
                 //资源池路径
                 m_pathinarc = _setting.arcdir.TrimEnd('\\', ' ') + 
-                    (service.IsVideo(m_nameinarc + ext) ? "\\video\\" : "\\audio\\") + 
+                    (Service.IsVideo(m_nameinarc + ext) ? "\\video\\" : "\\audio\\") + 
                     (m_nameinarc.Substring(0, 1)) + "\\" + m_nameinarc.Substring(1, 1);
                 m_dst = dst;
-                var _fileArr = service.GetFiles(m_pathinarc + "\\" + m_nameinarc);
+                var _fileArr = Service.GetFiles(m_pathinarc + "\\" + m_nameinarc);
                 m_filesarc = new finfo[_fileArr.Length];
                 b = true;
                 for (int i = 0; i < _fileArr.Length; i++)
                 {
                     m_filesarc[i] = new finfo(_fileArr[i]);
-                    if (m_filesarc[i].FileExtension == service.GetExtension(m_nameinarc))
+                    if (m_filesarc[i].FileExtension == Service.GetExtension(m_nameinarc))
                     {
                         m_sizeinarc = m_filesarc[i].FileSize;
                         m_tcinarc = m_filesarc[i].FileCreationTime;
@@ -138,7 +138,7 @@ namespace ZenleLor.Common
                     }
                 }
             }
-            m_ids = service.Id2Fname(m_id).ToUpper();
+            m_ids = Service.Id2Fname(m_id).ToUpper();
             return b;
         }
 
@@ -154,7 +154,7 @@ namespace ZenleLor.Common
             // the file name and m_pathinarc the directory.
             var _nameinarc = Path.GetDirectoryName(fn);
             var _pathinarc = Path.GetFileName(fn);
-            var _id = service.Fname2Id(fn);
+            var _id = Service.Fname2Id(fn);
             if (m_id == -1L || m_id == _id)
             {
                 b = true;
@@ -163,13 +163,13 @@ namespace ZenleLor.Common
                 m_nameinarc = _pathinarc;
                 m_pathinarc = _nameinarc;
                 m_dst = dst;
-                var _fileArr = service.GetFiles(m_pathinarc + "\\" + m_nameinarc);
+                var _fileArr = Service.GetFiles(m_pathinarc + "\\" + m_nameinarc);
                 m_filesarc = new finfo[_fileArr.Length];
                 b = true;
                 for (int i = 0; i < _fileArr.Length; i++)
                 {
                     m_filesarc[i] = new finfo(_fileArr[i]);
-                    if (m_filesarc[i].FileExtension == service.GetExtension(m_nameinarc))
+                    if (m_filesarc[i].FileExtension == Service.GetExtension(m_nameinarc))
                     {
                         m_sizeinarc = m_filesarc[i].FileSize;
                         m_tcinarc = m_filesarc[i].FileCreationTime;
@@ -186,7 +186,7 @@ namespace ZenleLor.Common
                     }
                 }
             }
-            m_ids = service.Id2Fname(m_id).ToUpper();
+            m_ids = Service.Id2Fname(m_id).ToUpper();
             return b;
         }
 

@@ -68,7 +68,7 @@ namespace ZenleLor.Common
 
             // Only these three flags may be passed. Any other bit throws before anything is
             // copied, because the value goes to CopyFileEx unchanged as its flags.
-            if ((options & ~(CopyFileOptions.FailIfExists | CopyFileOptions.Restartable | CopyFileOptions.AllowDecryptedDestination)) != 0)
+            if ((options & ~(CopyFileOptions.FailIfDestinationExists | CopyFileOptions.Restartable | CopyFileOptions.AllowDecryptedDestination)) != 0)
             {
                 throw new ArgumentOutOfRangeException("options");
             }
@@ -116,7 +116,7 @@ namespace ZenleLor.Common
                 throw new ArgumentNullException("destination");
             }
 
-            if ((options & ~(CopyFileOptions.FailIfExists | CopyFileOptions.Restartable | CopyFileOptions.AllowDecryptedDestination)) != 0)
+            if ((options & ~(CopyFileOptions.FailIfDestinationExists | CopyFileOptions.Restartable | CopyFileOptions.AllowDecryptedDestination)) != 0)
             {
                 throw new ArgumentOutOfRangeException("options");
             }

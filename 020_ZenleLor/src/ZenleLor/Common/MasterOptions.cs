@@ -37,7 +37,7 @@ namespace ZenleLor.Common
             get
             {
                 // Disabled items always use the system gray text colour, whatever the background.
-                if (Enabled) return service.Contrast(BackColor);
+                if (Enabled) return Service.Contrast(BackColor);
                 return SystemColors.GrayText;
             }
         }
@@ -92,7 +92,7 @@ namespace ZenleLor.Common
             set
             {
                 m_name = value;
-                m_ext = service.GetExtension(m_name).ToLower();
+                m_ext = Service.GetExtension(m_name).ToLower();
                 // Size and creation time are read once here. FileInfo.Length throws
                 // FileNotFoundException for a missing file, so the -1 size never outlives the
                 // constructor.

@@ -252,7 +252,7 @@ namespace ZenleLor.Common
             this.prf.DescrParam = this.slini_descr.Text;
             this.prf.SaveToConfig();
             // The archive folder is created after the save, using the video and audio choices.
-            service.CreateArchiveDirectory(this.ArPt.Text, this.ArV.Checked, this.ArA.Checked);
+            Service.CreateArchiveDirectory(this.ArPt.Text, this.ArV.Checked, this.ArA.Checked);
         }
 
         /// <summary>
@@ -297,7 +297,7 @@ namespace ZenleLor.Common
         {
             using (OpenFileDialog openFileDialog = new OpenFileDialog())
             {
-                openFileDialog.Filter = string.Format("{0} (*.exe)|*.exe", (object)Resources.ExeFiles);
+                openFileDialog.Filter = Resources.ExeFiles;
                 openFileDialog.Multiselect = false;
                 openFileDialog.CheckFileExists = true;
                 openFileDialog.CheckPathExists = true;
@@ -357,14 +357,14 @@ namespace ZenleLor.Common
             if (sender.Equals((object)this.tmplOfRclm))
             {
                 if (this.prf.culture.Substring(0, 2).Equals("ru", StringComparison.CurrentCultureIgnoreCase))
-                    this.label13.Text = service.CreateNameByTemplate(this.tmplOfRclm.Text, "Передача", 3, 12, DateTime.Now, "РКЛМ");
+                    this.label13.Text = Service.CreateNameByTemplate(this.tmplOfRclm.Text, "Передача", 3, 12, DateTime.Now, "РКЛМ");
                 else
-                    this.label13.Text = service.CreateNameByTemplate(this.tmplOfRclm.Text, "Program", 3, 12, DateTime.Now, "ADVR");
+                    this.label13.Text = Service.CreateNameByTemplate(this.tmplOfRclm.Text, "Program", 3, 12, DateTime.Now, "ADVR");
             }
             else if (this.prf.culture.Substring(0, 2).Equals("ru", StringComparison.CurrentCultureIgnoreCase))
-                this.label16.Text = service.CreateNameByTemplate(this.tmplOfAnounce.Text, "Передача", 3, 12, DateTime.Now, "АНС");
+                this.label16.Text = Service.CreateNameByTemplate(this.tmplOfAnounce.Text, "Передача", 3, 12, DateTime.Now, "АНС");
             else
-                this.label16.Text = service.CreateNameByTemplate(this.tmplOfAnounce.Text, "Program", 3, 12, DateTime.Now, "ANN");
+                this.label16.Text = Service.CreateNameByTemplate(this.tmplOfAnounce.Text, "Program", 3, 12, DateTime.Now, "ANN");
         }
 
         /// <summary>

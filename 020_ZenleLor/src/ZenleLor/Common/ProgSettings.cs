@@ -1300,8 +1300,9 @@ namespace ZenleLor.Common
             }
             set
             {
-                // Passing true means user overrides from the Windows regional settings apply.
-                Application.CurrentCulture = new CultureInfo(value, true);
+                // Passing true means user overrides from the Windows regional settings apply. The
+                // thread is set directly, as Application.CurrentCulture does (Mono's does not).
+                Thread.CurrentThread.CurrentCulture = new CultureInfo(value, true);
                 Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
             }
         }
@@ -1373,7 +1374,7 @@ namespace ZenleLor.Common
 			RegistryKey pkey = Registry.CurrentUser.CreateSubKey(String.Format("Software\\PrivaDor-Nsk\\ZenleLor{0}", numberOfOffice == 1 ? "" : "\\" + numberOfOffice.ToString()));
             if (pkey != null)
             {
-                if (pkey.GetValue("Connection String") != null)
+                if (pkey.GetValue("Connection string") != null)
                 {
                     string s = pkey.GetValue("Connection string").ToString();
                     // A stored value that already contains "Data Source" is taken as plain text.
@@ -1411,7 +1412,9 @@ namespace ZenleLor.Common
                     this.arcdir = pkey.GetValue("Path to archive").ToString();
                 else
                 {
-                    pkey.SetValue("Path to archive", this.arcdir);
+                    // m_dir, not the arcdir getter: the getter opens and closes this same key,
+                    // which leaves pkey unusable under Mono's registry.
+                    pkey.SetValue("Path to archive", m_dir);
                 }
 
                 // Goes through the culture setter, so the stored language changes the application
