@@ -23,7 +23,7 @@ namespace QuaraFen {
 			InitializeComponent();
 			button5.Visible = false;
 			this.tmpPath = TmpPath;
-			RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\PrivaDor-NSK\QuaraFen\Settings");
+			RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\BelnoTia\QuaraFen\Settings");
 			this.astroburnPath = key.GetValue("astroburnPath", @"C:\Program Files\Astroburn Lite\AstroburnLite.exe").ToString();
 			key.Close();
 			// Burning is offered only when the tool exists; otherwise folder output becomes the
@@ -269,7 +269,7 @@ namespace QuaraFen {
 					if(File.Exists(this.astroburnPath)) {
 						DVDBurn.Enabled = true;
 						DVDBurn.Checked = true;
-						using(RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\PrivaDor-NSK\QuaraFen\Settings")) {
+						using(RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\BelnoTia\QuaraFen\Settings")) {
 							key.SetValue("astroburnPath", astroburnPath, RegistryValueKind.String);
 						}
 					}
