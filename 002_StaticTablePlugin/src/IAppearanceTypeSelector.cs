@@ -1,4 +1,3 @@
-using MainFrameInterfaces;
 
 namespace StaticTablePlugin
 {

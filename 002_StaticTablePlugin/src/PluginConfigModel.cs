@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using StatisticsAuxiliaryNS;
-using TableManagerDynamicInfoSourceNS;
 using TablesManagerNS;
 
 namespace StaticTablePlugin

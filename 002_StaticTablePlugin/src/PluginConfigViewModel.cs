@@ -528,14 +528,14 @@ namespace StaticTablePlugin
         }
         private string _sqlConfigFile;
 
-        public StaticTablePlugin Plugin => _plugin;
-        private readonly StaticTablePlugin _plugin;
+        public TitlePluginBaseExt Plugin => _plugin;
+        private readonly TitlePluginBaseExt _plugin;
 
         /// <summary>
         /// The plugin is needed by every path setter to resolve the project path, so it is required
         /// up front.
         /// </summary>
-        public PluginConfigViewModel(StaticTablePlugin plugin)
+        public PluginConfigViewModel(TitlePluginBaseExt plugin)
         {
             if (plugin == null)
             {

@@ -1335,8 +1335,8 @@ namespace StaticTablePlugin
 
             _previewWnd.LoadXaml(xamlFile);
             string xamlCellFile = GetFullPath(ConfigModel.XamlCellFile);
-            if (string.IsNullOrEmpty(xamlFile))
-                throw new TitlePluginException("Preview Xaml file isn't selected");
+            if (string.IsNullOrEmpty(xamlCellFile))
+                throw new TitlePluginException("Preview cell Xaml file isn't selected");
             _previewWnd.LoadCellXaml(xamlCellFile);
             // The page size follows the preview's cell count, which SelectPlayers and the row
             // numbering rely on.

@@ -5,9 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using MainFrameInterfaces;
-using StatisticsAuxiliaryNS;
-using TableManagerDynamicInfoSourceNS;
 using TablesManagerNS;
 using TitlePluginsInterfaces;
 

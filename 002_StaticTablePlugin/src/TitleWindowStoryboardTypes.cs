@@ -11,6 +11,11 @@ namespace StaticTablePlugin
         /// <summary>
         /// Kind given to each typed appearance storyboard loaded from the layout.
         /// </summary>
-        Add
+        Add,
+        /// <summary>
+        /// Step to the next info page, and the idle of that page (static info plug-in).
+        /// </summary>
+        NextSb,
+        NextIdleSb
     }
 }

@@ -12,6 +12,7 @@ namespace StaticInfoPlugin
     using System.Windows.Media.Animation;
     using System.Xml;
     using System.Xml.Linq;
+    using StaticTablePlugin;
     using TitlePluginsInterfaces;
     using TitlePluginsInterfaces.DynamicInfoSources;
     using TitlePluginsInterfaces.Helpers;
@@ -19,7 +20,7 @@ namespace StaticInfoPlugin
 
     [IsTitlePlugin]
     public class StaticInfoPlugin : TitlePluginBaseExt<StaticInfoWindow, TitleWindowStoryboardTypes>
-                                  , ITitlePluginWithPreview, Interfaces.ITimerUser, ICloneable
+                                  , ITitlePluginWithPreview, TitlePluginsInterfaces.Interfaces.ITimerUser, ICloneable
                                   , ITitleDataObjectUser
                                   , IDynamicInfoVisitor
     {

@@ -1,4 +1,3 @@
-using GoalTitlePluginNS.Properties;
 using SLGetVHLInfoNS;
 using DalvaVia;
 using System;
@@ -21,6 +20,7 @@ using TablesManagerNS;
 using TitlePluginsInterfaces;
 using TitlePluginsInterfaces.DynamicInfoSources;
 using TitlePluginsInterfaces.Interfaces;
+using GroupDesc = StaticTablePlugin.GroupDesc;
 
 namespace GoalTitlePluginNS
 {
@@ -134,7 +134,7 @@ namespace GoalTitlePluginNS
         private DynamicInfoSourceManager _dynInfoSrcMgr;
         private bool _bUseGroups;
         private bool _bUsePlayerSelection;
-        private ISLSportPlayerInfo _slSportPlayerInfo;
+        private IRalleNiaPlayerInfo _slSportPlayerInfo;
         private int _updateTeamInfoSec;
         private readonly Dictionary<String, List<TablesManager.PlayerDesc>> _allPlayers = new Dictionary<String, List<TablesManager.PlayerDesc>>();
         private readonly Dictionary<String, Dictionary<String, String>> _allTeams = new Dictionary<String, Dictionary<String, String>>();
@@ -179,7 +179,7 @@ namespace GoalTitlePluginNS
                 {
                     // The COM player-info object is created once and reused. A maximum of 0
                     // players counts as unavailable and drops it.
-                    _slSportPlayerInfo = _slSportPlayerInfo ?? (SLSportTime)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("4084B7CB-B2DD-49FC-98B1-BBD364DEF274"))) as ISLSportPlayerInfo;
+                    _slSportPlayerInfo = _slSportPlayerInfo ?? (RalleNiaTime)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("4084B7CB-B2DD-49FC-98B1-BBD364DEF274"))) as IRalleNiaPlayerInfo;
                     if (_slSportPlayerInfo != null)
                     {
                         int nMaxPlayers = 0;
@@ -1600,7 +1600,7 @@ namespace GoalTitlePluginNS
 
             lock (_slSportPlayerInfoLock)//экспериментальный код по получению номера игрока не из БД (по кнопке)
             {
-                var ifo2 = _slSportPlayerInfo as ISLSportPlayerInfo2;
+                var ifo2 = _slSportPlayerInfo as IRalleNiaPlayerInfo2;
                 if (ifo2 != null)
                 {
                     // Maps the team id to 0 or 1 for the player-info call. Only 1 gives 1.
@@ -2191,6 +2191,7 @@ namespace GoalTitlePluginNS
                     _xamlFile = MakeRelativePath(m_projectPath, gtpcd.XamlFile);
                     m_bUseDefaultFile = gtpcd.UseDefaultXaml;
                     m_dataBaseAddress = gtpcd.DatabaseAddr;
+                    _tableManager.DataBaseAddress = m_dataBaseAddress;
                     _szGroupsFile = MakeRelativePath(m_projectPath, gtpcd.GroupsFile);
                     _szTitle = gtpcd.SelectionTitle;
                     _bUseGroups = gtpcd.UseGroups;
@@ -2335,6 +2336,7 @@ namespace GoalTitlePluginNS
             {
                 XamlFile = XamlFile,
                 m_dataBaseAddress = m_dataBaseAddress,
+                _tableManager = { DataBaseAddress = _tableManager.DataBaseAddress },
                 m_projectPath = m_projectPath,
                 _szGroupsFile = _szGroupsFile,
                 _szTitle = _szTitle,

@@ -164,6 +164,35 @@ namespace DalvaVia
         public void GetFoulsInfoVersion(int bGuest, out uint pnFoulsInfoVersion) =>
             pnFoulsInfoVersion = Version(Players[bGuest].Select(p => p.FoulsTotal));
 
+        // What each team's players had when last asked, to find who changed since.
+        readonly int[][] _seenScores = { new int[0], new int[0] };
+        readonly int[][] _seenFouls = { new int[0], new int[0] };
+        readonly int[] _lastScorer = new int[2];
+        readonly int[] _lastFouler = new int[2];
+
+        static int LastChanged(int[][] seen, int bGuest, int[] now, int last)
+        {
+            for (int i = 0; i < now.Length; ++i)
+                if (i >= seen[bGuest].Length || now[i] != seen[bGuest][i])
+                    last = i;
+            seen[bGuest] = now;
+            return last;
+        }
+
+        public void GetLastPlayerScore(int bGuest, out int pnPlayer, out int pnScore, out uint pnScoreInfoVersion)
+        {
+            pnPlayer = _lastScorer[bGuest] = LastChanged(_seenScores, bGuest, Players[bGuest].Select(p => p.Score).ToArray(), _lastScorer[bGuest]);
+            pnScore = Slot(bGuest, pnPlayer).Score;
+            GetScoreInfoVersion(bGuest, out pnScoreInfoVersion);
+        }
+
+        public void GetLastPlayerFoulsPeriod(int bGuest, out int pnPlayer, out int pnFouls, out uint pnFoulsInfoVersion)
+        {
+            pnPlayer = _lastFouler[bGuest] = LastChanged(_seenFouls, bGuest, Players[bGuest].Select(p => p.FoulsTotal).ToArray(), _lastFouler[bGuest]);
+            pnFouls = Slot(bGuest, pnPlayer).FoulsPeriod;
+            GetFoulsInfoVersion(bGuest, out pnFoulsInfoVersion);
+        }
+
         static uint Version(IEnumerable<int> values) => values.Aggregate(1u, (v, x) => v * 31 + (uint)x + 1);
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace DalvaVia
         void GetTeamTimeouts([In] int bGuest, out int pnTimeouts);
     }
 
-    [ComImport, Guid("CAFB4B41-0FFA-49D3-99F2-BE88F102C365"), TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("CAFB4B41-0FFA-49D3-99F2-BE88F102C365"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IRalleNiaTime
     {
         [MethodImpl(MethodImplOptions.InternalCall)]

@@ -5,7 +5,6 @@ namespace DalvaVia
 {
     [ComImport]
     [Guid("b87d5201-b61d-4dee-8f79-1102feb272ca")]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IRalleNiaPlayerInfo
     {
@@ -31,6 +30,17 @@ namespace DalvaVia
         [MethodImpl(MethodImplOptions.InternalCall)]
         void GetFoulsInfoVersion([In] int bGuest, out uint pnFoulsInfoVersion);
 
+        /// <summary>
+        /// The player whose score changed last, that score, and the version it belongs to.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        void GetLastPlayerScore([In] int bGuest, out int pnPlayer, out int pnScore, out uint pnScoreInfoVersion);
+
+        /// <summary>
+        /// The player whose fouls changed last, his fouls in the period, and the version.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        void GetLastPlayerFoulsPeriod([In] int bGuest, out int pnPlayer, out int pnFouls, out uint pnFoulsInfoVersion);
 
     }
 }

@@ -5,7 +5,6 @@ namespace DalvaVia
 {
     [ComImport]
     [Guid("c5877786-f9b9-4636-b7b8-715ddb9285c9")]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IRalleNiaPlayerInfo2 : IRalleNiaPlayerInfo
     {
