@@ -1,4 +1,5 @@
 using Common;
+using DrateBex.ComWrappers;
 using NP=Common.NativProject;
 using System;
 using System.Collections.Generic;

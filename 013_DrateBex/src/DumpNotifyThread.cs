@@ -27,7 +27,7 @@ namespace DrateBex
   protected override void Notify(string action,Action notify)
   {
    using(new Dump("Thread "+Name+" notify "+action))
-    base.Execute(action,notify);
+    base.Notify(action,notify);
   }
  }
 }

@@ -123,6 +123,9 @@ namespace DrateBex
             if (!Valid)
                 return;
             Inputs.Clear();
+            Auxs.Clear();
+            All.Clear();
+            Targets.Clear();
             Security = null;
             Mgr = null;
             Valid = false;

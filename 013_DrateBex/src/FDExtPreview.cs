@@ -761,7 +761,7 @@ namespace DrateBex
 
             return true;
         }
-        public bool CheckInputOpened(string name, out TransString videoinfo, out TransString audioinfo)
+        public bool CheckInputOpened(string name, ref TransString videoinfo, ref TransString audioinfo)
         {
             audioinfo = null;
             if (!FindInputUniqueName(name, out EntryInput input, out videoinfo))
@@ -783,7 +783,7 @@ namespace DrateBex
             return true;
         }
 
-        public bool CheckInputValid(string name, out TransString videoinfo, out TransString audioinfo)
+        public bool CheckInputValid(string name, ref TransString videoinfo, ref TransString audioinfo)
         {
             audioinfo = null;
             if (!FindInputUniqueName(name, out EntryInput input, out videoinfo))

@@ -28,7 +28,13 @@ namespace DrateBex
       OutputCommand = 10,
       InputCommand = 11,
       AutoDetect = 12,
-      TotalTypes = 13
+      TotalTypes = 13,
+      // Older names: command signals and contacts (a relay is a contact output)
+      Input = InputCommand,
+      Output = OutputCommand,
+      ContactIn = InputBool,
+      ContactOut = OutputBool,
+      Relay = OutputBool
     }
 
     public class GPIInfo
@@ -441,7 +447,7 @@ namespace DrateBex
     private static List<SLGPIFace.GPIInfo> Used=new List<SLGPIFace.GPIInfo>();
     public static bool IsUsed(SLGPIFace.GPIInfo gpi) { return Used.Contains(gpi); }
 
-    public virtual void SetName(string name,bool checkuse)
+    public virtual void SetName(string name,bool checkuse=false)
     {
       Close();
       Name=name;
@@ -514,7 +520,7 @@ namespace DrateBex
   {
     private SLGPIFace.GPIInputBool Input;
     private SLGPIFace.StateInfo State;
-    public override void SetName(string name,bool checkuse)
+    public override void SetName(string name,bool checkuse=false)
     {
       base.SetName(name,checkuse);
       // Stays null when the bound signal is not an input, so all the methods below return the
@@ -561,7 +567,7 @@ namespace DrateBex
   public class GPIBoolBindName:GPIInputBoolBindName
   {
     private SLGPIFace.GPIOutputBool Output;
-    public override void SetName(string name,bool checkuse)
+    public override void SetName(string name,bool checkuse=false)
     {
       base.SetName(name,checkuse);
       Output=Gpi as SLGPIFace.GPIOutputBool;
@@ -589,7 +595,7 @@ namespace DrateBex
     /// change.
     /// </summary>
     private SLGPIFace.HandleInfo Info;
-    public override void SetName(string name,bool checkuse)
+    public override void SetName(string name,bool checkuse=false)
     {
       base.SetName(name,checkuse);
       Input=Gpi as SLGPIFace.GPIInputHandle;

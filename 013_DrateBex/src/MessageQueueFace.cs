@@ -230,7 +230,7 @@ namespace DrateBex
         }
         // The time arrives as a low part and a high part of a Windows file time, which are
         // combined here.
-        msg.Sent=DateTime.FromFileTime(time+dt.ToHi());
+        msg.Sent=DateTime.FromFileTime((uint)time+dt.ToHi());
         switch(t)
         {
           default:

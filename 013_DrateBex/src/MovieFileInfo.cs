@@ -4,6 +4,7 @@ using System;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Common;
+using MovieListLibraryLib;
 
 namespace DrateBex
 {

@@ -1,6 +1,7 @@
 using EvveVex;
 using DrateBex.ComWrappers;
 using Common;
+using MovieListLibraryLib;
 
 namespace DrateBex
 {

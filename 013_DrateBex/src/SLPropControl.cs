@@ -177,6 +177,9 @@ namespace DrateBex
 			SaveFileFolder,
 			OpenFile,
 			SaveFile,
+			// Names of the folder choices by their dialogs
+			BrowseForFolder=Folder,
+			OpenFileDialog=OpenFileFolder,
 		}
 		//-
 		public DialogEnum	Dialog						{ get { return (DialogEnum)GetValue(DialogProperty);					} set { SetValue(DialogProperty, value);				} }

@@ -86,6 +86,13 @@ namespace Common
             return sm.Add(value);
         }
 
+        public static SM operator +(SM sm, System.Collections.Generic.IEnumerable<char> chars)
+        {
+            foreach (char c in chars)
+                sm.Add(c);
+            return sm;
+        }
+
         public static SM operator +(SM sm, object value)
         {
             return sm.Add(value);

@@ -473,7 +473,7 @@ namespace GalbeTo
 			{
 				// The licence class is picked from the highest matching format: 8K, then 4K, then
 				// HD, else 3G.
-				var lic = RunInfo.Format.Is8K ? LicenseEnum.C8K : (RunInfo.Format.Is4K ? LicenseEnum.C4K : (RunInfo.Format.IsHD ? LicenseEnum.CHD : LicenseEnum.C3G));
+				var lic = RunInfo.Format.Is8K ? LicenseEnum.K8 : (RunInfo.Format.Is4K ? LicenseEnum.K4 : (RunInfo.Format.IsHD ? LicenseEnum.HD : LicenseEnum.SD));
 				if (!licenses.Add(lic))
 				{
 					previewImage.ShowText(NoLicense, Brushes.Yellow);

@@ -23,7 +23,7 @@ namespace GalbeTo
         {
             // The mask is cast to long only to format it as hex for the trace. The value sent to
             // the component is the unsigned mask.
-            Do(() => Com.SetCPUAffinity64(dwCPUmask), tag: nameof(SetCPUAffinity64), trace: ((long)dwCPUmask).ToHexString());
+            Do(() => Com.SetCPUAffinity64(dwCPUmask), nameof(SetCPUAffinity64), ((long)dwCPUmask).ToHexString());
         }
         public void GetCPUAffinity64(out UInt64 pdwCPUmask)
         {

@@ -26,7 +26,7 @@ namespace GalbeTo
             // The request is logged before the COM call, so it appears in the log even when the
             // call fails.
             Do(() => { DrateBex.DorleBex.Instance.Log("Program", "Log", (string)(SM.New + "ISLFDVideoCaptureSplit.SplitAtTime nTime=" + nTime - "nOutFileIndex=" + nOutFileIndex - "strNextFile=" + strNextFile)); 
-                Com.SplitAtTime(nTime, nOutFileIndex, strNextFile);} , tag: nameof(SplitAtTime), trace: strNextFile );
+                Com.SplitAtTime(nTime, nOutFileIndex, strNextFile);} , nameof(SplitAtTime), strNextFile );
         }
         #endregion
     }

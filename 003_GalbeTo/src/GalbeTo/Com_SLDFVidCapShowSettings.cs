@@ -17,8 +17,7 @@ namespace GalbeTo
         {
             ECreate(() =>
             {
-                var typ = Type.GetTypeFromCLSID(new Guid("74cdf218-4b6f-4f89-888d-fe1b7d0c36d6"));
-                Com = (SLFDVideoCaptureSettingsLib.SLDFVidCapShowSettings)Activator.CreateInstance(typ);
+                Com = new SLFDVideoCaptureSettingsLib.SLDFVidCapShowSettings();
             });
         }
         public override object ComObject { get { return Com; } }

@@ -19,13 +19,12 @@ namespace GalbeTo
         }
         public bool CreateInstance()
         {
-            // The COM class is created by its CLSID at run time, so the component must be
-            // registered on the machine. The result of ECreate is returned so the caller can tell
+            // The coclass (CLSID b8c33aad-aa2a-47ed-a19c-7c1385eae50e) is created through its
+            // interop type. The result of ECreate is returned so the caller can tell
             // whether creation succeeded.
             return ECreate(() =>
             {
-                var typ = Type.GetTypeFromCLSID(new Guid("b8c33aad-aa2a-47ed-a19c-7c1385eae50e"));
-                Com = (SLFDVideoCaptureLib.SLFDVideoCapture)Activator.CreateInstance(typ);
+                Com = new SLFDVideoCaptureLib.SLFDVideoCapture();
             });
         }
         /// <summary>
@@ -356,7 +355,7 @@ namespace GalbeTo
         public void SetOutputFile(int nOutFileIndex, string strFileOrMask)
         {
             TraceCall = true; 
-            Do(() => Com.SetOutputFile(nOutFileIndex, strFileOrMask), tag: "SetOutputFile", trace: strFileOrMask);
+            Do(() => Com.SetOutputFile(nOutFileIndex, strFileOrMask), "SetOutputFile", strFileOrMask);
             TraceCall = false;
         }
         public void SetPriority(int nPriority)

@@ -7,7 +7,7 @@ using DrateBex;
 using ComSubstitute;
 using EvveVex;
 using DrateBex.ComWrappers;
-using DrateBex.FDExtFace;
+using static DrateBex.FDExtFace;
 namespace GalbeTo
 {
 	/// <summary>

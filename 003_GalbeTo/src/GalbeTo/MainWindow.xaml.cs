@@ -153,6 +153,7 @@ namespace GalbeTo
             {
                 MessageBox.Show(FDExtFace.Instance.Mgr.ErrorReport(false), AppInfo.DefaultTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
                 Close();
+                yield break;
             }
 
             LogView.Log(Check);
@@ -163,6 +164,7 @@ namespace GalbeTo
             {
                 MessageBox.Show((string)NoInputs, AppInfo.DefaultTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
                 Close();
+                yield break;
             }
 
             LogView.Log(Restore);
@@ -294,11 +296,11 @@ namespace GalbeTo
             InputGpiInfo FinishInput = Gen.FinishGpi;
             InputGpiInfo SplitInput = Gen.SplitGpi;
 
-            int count;
+            int count = 0;
 
             // Split is checked first and does not return, so a split and a start or stop can both
             // act in one tick.
-            if (SplitGpi.CheckChange(SplitInput.ActiveState.Val, out count))
+            if (SplitGpi.CheckChange(SplitInput.ActiveState.Val, ref count))
             {
                 buttonSplitCapture_Click(null, null);
             }
@@ -307,7 +309,7 @@ namespace GalbeTo
             {
                 if (GpiActiveSame)
                 {
-                    if (StartGpi.CheckChange(StartInput.ActiveState.Val, out count))
+                    if (StartGpi.CheckChange(StartInput.ActiveState.Val, ref count))
                     {
                         if (InCapture)
                             StopCapture();
@@ -319,10 +321,10 @@ namespace GalbeTo
                 }
                 else
                 {
-                    bool wasOn;
-                    bool wasOff;
+                    bool wasOn = false;
+                    bool wasOff = false;
 
-                    if (StartGpi.CheckChange(StartInput.ActiveState.Val, out wasOn, out wasOff))
+                    if (StartGpi.CheckChange(StartInput.ActiveState.Val, ref wasOn, ref wasOff))
                     {
                         if (wasOn)
                             StartCapture(null);
@@ -336,13 +338,13 @@ namespace GalbeTo
             }
             else
             {
-                if (StartGpi.CheckChange(StartInput.ActiveState.Val, out count))
+                if (StartGpi.CheckChange(StartInput.ActiveState.Val, ref count))
                 {
                     StartCapture(null);
                     return true;
                 }
 
-                if (FinishGpi.CheckChange(FinishInput.ActiveState.Val, out count))
+                if (FinishGpi.CheckChange(FinishInput.ActiveState.Val, ref count))
                 {
                     StopCapture();
                     return true;

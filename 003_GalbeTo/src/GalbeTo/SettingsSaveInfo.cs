@@ -1,5 +1,5 @@
 using Common;
-using FDExtCaptureFace;
+using static GalbeTo.FDExtCaptureFace;
 using EvveVex;
 using DrateBex;
 using System;

@@ -12,7 +12,7 @@ namespace GalbeTo
 		public static TransString TypeTitle = "#Settings content";
 		public static ViewSaveInfo<SettingsTreeView> Info = new ViewSaveInfo<SettingsTreeView>(null, SettingsWindow.Info) { PositionPane = "Left" };
 		
-		bool CanInput;
+		bool CanInput = true;
 
 		public SettingsTreeView()
 		{

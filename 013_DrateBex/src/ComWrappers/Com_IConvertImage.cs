@@ -16,7 +16,7 @@ namespace DrateBex.ComWrappers
 
         public Com_ConvertImage() : base("ConvertImage")
         {
-            ECreate(() => { Com = (ICONVERTIMAGELib.ConvertImage)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("2ACC22E9-B881-4873-BC39-DE01DD49185E"))); });
+            ECreate(() => { Com = new ICONVERTIMAGELib.ConvertImage(); });
         }
 
         public override object ComObject { get { return Com; } }
@@ -52,7 +52,7 @@ namespace DrateBex.ComWrappers
 
         public Com_StretchImage() : base("StretchImage")
         {
-            ECreate(() => { Com = (ICONVERTIMAGELib.StretchImage)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("31E38A3B-4457-4227-95B0-AC737DAC583E"))); });
+            ECreate(() => { Com = new ICONVERTIMAGELib.StretchImage(); });
         }
 
         public override object ComObject { get { return Com; } }

@@ -1,10 +1,8 @@
 using EvveVex;
-using EvveVex.Aps;
 using System;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Windows;
-using static Lib.Wrapper.LibDispDebug;
 using FDExtSrvdLib;
 using ComSubstitute;
 

@@ -1,9 +1,7 @@
 using EvveVex;
-using EvveVex.Aps;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Windows;
-using static Lib.Wrapper.LibDispDebug;
 using FDExtSrvdLib;
 
 namespace DrateBex.ComWrappers

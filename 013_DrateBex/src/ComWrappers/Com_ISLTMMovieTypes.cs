@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using MovieListLibraryLib;
 
 namespace DrateBex.ComWrappers
 {

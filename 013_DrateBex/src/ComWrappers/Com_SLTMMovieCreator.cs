@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using MovieListLibraryLib;
 
 namespace DrateBex.ComWrappers
 {

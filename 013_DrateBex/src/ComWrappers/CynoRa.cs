@@ -112,6 +112,18 @@ namespace DrateBex.ComWrappers
             pnBytes = xpnBytes;
         }
 
+        public void QueryBinaryValue(string valueName, out byte[] pValue)
+        {
+            byte[] xpValue = null;
+            Do(() => Com.QueryBinaryValue(valueName, out xpValue), "QueryBinaryValue", valueName);
+            pValue = xpValue;
+        }
+
+        public void SetBinaryValue(string valueName, byte[] value)
+        {
+            Do(() => Com.SetBinaryValue(valueName, value), "SetBinaryValue", valueName);
+        }
+
         public void QueryDoubleValue(string valueName, out double pValue)
         {
             double xpValue = 0.0;

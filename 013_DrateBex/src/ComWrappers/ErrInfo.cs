@@ -99,8 +99,8 @@ namespace DrateBex.ComWrappers {
             _Valid = false;
         }
 
-        public bool Do(Action action, string actiontext = null, string paramstext = null) {
-            if (!CanDo(actiontext, paramstext)) {
+        public bool Do(Action action, string tag = null, string paramstext = null) {
+            if (!CanDo(tag, paramstext)) {
                 return false;
             }
             return Try(action);
@@ -118,7 +118,7 @@ namespace DrateBex.ComWrappers {
         /// Resets LastError and Result before each call, so they always describe the latest
         /// attempt.
         /// </summary>
-        protected void ESetText(string actiontext, string paramstext) {
+        protected void ESetText(string actiontext, string paramstext = null) {
             _LastError = false;
             ActionText = actiontext;
             ParamsText = paramstext;
@@ -204,7 +204,9 @@ namespace DrateBex.ComWrappers {
             var et = ErrorText;
             var re = Result;
             EClose(() => {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(ComObject);
+                // A stand-in object of this machine is no COM object: it is released by Dispose
+                if (System.Runtime.InteropServices.Marshal.IsComObject(ComObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(ComObject);
+                else (ComObject as IDisposable)?.Dispose();
             });
             ActionText = at;
             ParamsText = pt;

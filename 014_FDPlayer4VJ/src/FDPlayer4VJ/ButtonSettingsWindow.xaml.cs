@@ -18,7 +18,7 @@ namespace FDPlayer4VJ
     using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
     using System.Globalization;
     using MivaRia;
-    using MivaRia.SLGPILibrary;
+    using static MivaRia.SLGPILibrary;
 
     public partial class ButtonSettingsWindow : Window
     {
@@ -760,7 +760,8 @@ namespace FDPlayer4VJ
                     adapter.SetLanguage(CultureInfo.CurrentCulture.LCID);
 
                 IsRun = true;
-                adapter.ShowTrimEditor(SLTrimEditorLib.SLTEFileType.SLTEFileMXF, MainWindow.w_Main.windowHwnd.Handle.ToInt32(), sbutton.FileName, ref sbutton.Marks.In, ref sbutton.Marks.Out);
+                // SLTEFileMXF: the interop copy of SLTEFileType (008) lacks that member.
+                adapter.ShowTrimEditor((SLTrimEditorLib.SLTEFileType)4, MainWindow.w_Main.windowHwnd.Handle.ToInt32(), sbutton.FileName, ref sbutton.Marks.In, ref sbutton.Marks.Out);
                 tbl_Timespan.Text = string.Format("{0}...{1}", CommonMethods.DurationToString(sbutton.Marks.In, sbutton.FrameRate), CommonMethods.DurationToString(sbutton.Marks.Out, sbutton.FrameRate));
             }
             catch (Exception ex)

@@ -421,23 +421,20 @@ namespace FDPlayer4VJ
 							MovieListLibraryLib.SLTMMovieType Type = (movie as MovieListLibraryLib.SLTMMovieCreatorClass).GetFileType(files[0] == null ? "" : files[0]);
 							switch (Type)
 							{
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_BMP:
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_JPG:
+								case MovieListLibraryLib.SLTMMovieType.eMovieType_Image:
 									b.DraggingFileType = SmartContentType.Image;
 									break;
 
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_TARGA:
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_GIF:
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_YUV_QT:
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_RAW_4_2_2_10:
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_RAW_4_2_2_8:
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_YUV_422_010_B:
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_YUV_422_08_B:
+								case MovieListLibraryLib.SLTMMovieType.eMovieType_Avi:
+								case MovieListLibraryLib.SLTMMovieType.eMovieType_Mpeg2:
+								case MovieListLibraryLib.SLTMMovieType.eMovieType_ASF:
+								case MovieListLibraryLib.SLTMMovieType.eMovieType_QT:
+								case MovieListLibraryLib.SLTMMovieType.eMovieType_Mxf:
+								case MovieListLibraryLib.SLTMMovieType.eMovieType_FFMpeg:
 									b.DraggingFileType = SmartContentType.Shot;
 									break;
 
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_WAV:
-								case MovieListLibraryLib.SLTMMovieType.MLL_MOVIE_MP3:
+								case MovieListLibraryLib.SLTMMovieType.eMovieType_Wav:
 								default:
 									ok = false;
 									break;
@@ -880,7 +877,7 @@ namespace FDPlayer4VJ
 
 			// Images run by wall-clock time against their set show duration; videos use the
 			// board's own end time and duration.
-			if (ifprog.b.FileType == ButtonFileType.Image)
+			if (ifprog.b.FileType == eFileType.Picture)
 			{
 				pb_Status.Maximum = ifprog.b.ImageShowDuration;
 				pb_Status.Value = CommonMethods.TimeSpanToDuration(dtNowTime - dtStartTime);
@@ -969,8 +966,6 @@ namespace FDPlayer4VJ
                 tmp = "InitializeComponent";
                 InitializeComponent();
 
-                MyApp.ShowDebug(MyApp.DbgType.AppOperation, "Started");
-
                 // Creates the MIDI class early, so any delay or failure in the MIDI library shows
                 // up at startup instead of on first use.
                 clMidiControl t = new clMidiControl();          // что бы библия создала класс сразу и не пришлось пока ждёшь создания то понимаешь что случилось
@@ -984,6 +979,9 @@ namespace FDPlayer4VJ
                     Application.Current.Shutdown();
                     return;
                 }
+
+                // Logged once the session number is known: the log's first use fixes the instance name.
+                MyApp.ShowDebug(MyApp.DbgType.AppOperation, "Started");
 
                 Application.Current.MainWindow = this;
                 Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
@@ -1405,6 +1403,8 @@ namespace FDPlayer4VJ
 				}
 			}, null);
 
+			if (clMidi.OutDevices.Count == 0)
+				clMidi.FindDevices();
 			if (clMidi.IsMidiPresent)
 				clMidi.OnMessageReceived = MidiMessageReceived;
 
@@ -1952,7 +1952,7 @@ namespace FDPlayer4VJ
 			WaitingForStart = interf;
 
 
-			if (interf.b.FileType == ButtonFileType.Image)
+			if (interf.b.FileType == eFileType.Picture)
 			{
 				// Images loop on the board and are stopped by a timer after their show duration;
 				// videos play once.

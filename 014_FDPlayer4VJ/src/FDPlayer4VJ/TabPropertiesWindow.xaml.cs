@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using MivaRia.SLGPILibrary;
+using static MivaRia.SLGPILibrary;
 
 namespace FDPlayer4VJ {
 

@@ -168,7 +168,7 @@ namespace FDPlayer4VJ
 							new XElement("PositionX", b.Position.X.ToString(System.Globalization.CultureInfo.InvariantCulture)),
 							new XElement("PositionY", b.Position.Y.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                             new XElement("ContentType", b.ContentType),
-                            new XElement("State", b.State == ButtonState.FileVisibility ? ButtonState.FileVisibility : ButtonState.Image),
+                            new XElement("State", b.State == ButtonState.Inactive ? ButtonState.Inactive : ButtonState.Active),
                             new XElement("ShotNum", b.ShotNum),
                             new XElement("ShowImage", b.ShowImage),
                             new XElement("ShowText", b.ShowText),
@@ -837,7 +837,7 @@ namespace FDPlayer4VJ
 		}
 
         /// <summary>
-        /// True if any button at this position, on any tab, has a state other than FileVisibility.
+        /// True if any button at this position, on any tab, has a state other than Inactive.
         /// </summary>
         internal bool GetActiveButtonPresent(Point pos)
         {
@@ -845,7 +845,7 @@ namespace FDPlayer4VJ
             {
                 if (b.Position.X == pos.X && b.Position.Y == pos.Y)
                 {
-                    if (b.State != ButtonState.FileVisibility)
+                    if (b.State != ButtonState.Inactive)
                     {
                         return true;
                     }

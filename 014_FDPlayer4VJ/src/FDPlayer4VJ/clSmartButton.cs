@@ -37,7 +37,7 @@ namespace FDPlayer4VJ
 
         public bool IsShotUpdated = true;
         public bool WorkInSameThread = false;
-        private AllowToReleaseMovie AllowToRelease = AllowToReleaseMovie.None;
+        private AllowToReleaseMovie AllowToRelease = AllowToReleaseMovie.Allowed;
         internal object thisLock = new object();
 
 
@@ -277,7 +277,7 @@ namespace FDPlayer4VJ
         {
             // Pictures and empty file names need no movie object, so any open movie is released
             // instead.
-            if (ContentType == SmartContentType.Picture || FileName == "")
+            if (ContentType == SmartContentType.Image || FileName == "")
             {
                 TryToReleaseMovie();
                 return;
@@ -424,7 +424,7 @@ namespace FDPlayer4VJ
             set
             {
                 _ImageFile = value;
-                if (value != "" && ContentType == SmartContentType.Picture && ShowImage) DrawImage();
+                if (value != "" && ContentType == SmartContentType.Image && ShowImage) DrawImage();
             }
         }
 
@@ -494,10 +494,9 @@ namespace FDPlayer4VJ
                 }
             }
 
-            // Pictures and videos without audio are both shown as a still image loaded from the
-            // file itself, not as an extracted frame.
-            if (MovieInfo._type == SLTMMovieType.eMovieType_Picture ||
-                MovieInfo._type == SLTMMovieType.eMovieType_Video_NoAudio)
+            // Pictures are shown as a still image loaded from the file itself, not as an
+            // extracted frame.
+            if (MovieInfo._type == SLTMMovieType.eMovieType_Image)
             {
                 if (ImageFile == "") ImageFile = FileName;
                 FileType = eFileType.Picture;
@@ -638,13 +637,13 @@ namespace FDPlayer4VJ
                     // files reuse it.
                     MCreator = new SLTMMovieCreatorClass();
 
-                    MyApp.ShowDebug(MyApp.DbgType.MovieListLib, "SLTMMovieCreator.Init({0}, {1}, 0, 0)", FrameRate,
+                    MyApp.ShowDebug(MyApp.DbgType.MovieListLib, "SLTMMovieCreator.Init({0}, {1}, 0, 0)", 1, FrameRate,
                                     Convert.ToInt32(FrameRate));
                     MCreator.Init(FrameRate, Convert.ToInt32(FrameRate), 0, 0, 0);
                 }
                 //Создание и получение инфы о кадре
                 MyApp.ShowDebug(MyApp.DbgType.MovieListLib, "SLTMMovieCreator.CreateMovie(eMovieType_All, {0}, 0, 0, 0)",
-                                FileName);
+                                1, FileName);
                 local_movie =
                     (ISLTMMovie7)
                     MCreator.CreateMovie(SLTMMovieType.eMovieType_All, FileName, 0, 0, 0);
@@ -652,7 +651,7 @@ namespace FDPlayer4VJ
                 MovieInfo._cb = Marshal.SizeOf(MovieInfo);
 
                 MyApp.ShowDebug(MyApp.DbgType.MovieListLib, "ISLTMMovie7.GetInfoEx3(...)");
-                local_movie.GetInfoEx3(ref MovieInfo, ref pProxyFile);
+                local_movie.GetInfoEx3(ref MovieInfo, out pProxyFile);
 
                 // This reads the Marks property, not a parameter. An unset Out (below 0.01)
                 // becomes the full duration, so later checks see a real out point.

@@ -57,14 +57,14 @@ namespace MivaRia
             {
                 if (Images)
                 {
-                    sFilters = mc.GetFilters(SLTMMovieType.SLTMImage) as string;
+                    sFilters = mc.GetFilters(SLTMMovieType.eMovieType_Image) as string;
                     filter = new string[] { sFilters };
                 }
                 else
                 {
                     // Any result other than a string[] leaves filter null, and null is then
                     // returned.
-                    filter = mc.GetFilters(SLTMMovieType.SLTMAny) as string[];
+                    filter = mc.GetFilters(SLTMMovieType.eMovieType_Film) as string[];
                 }
             }
             catch

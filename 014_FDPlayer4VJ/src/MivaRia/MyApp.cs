@@ -298,7 +298,7 @@ namespace MivaRia
             return true;
         }
 
-        public static void RunInSameThread(Delegate Act)
+        public static void RunInSameThread(Action Act)
         {
             // BeginInvoke queues the delegate and returns at once, without waiting for it to run.
             Application.Current.Dispatcher.BeginInvoke(Act);
@@ -318,7 +318,7 @@ namespace MivaRia
         //run an action in thread pool for time consuming or freeze causing tasks
         //whenever done, if ActAfter is not null it will be called in the SAME thread ('RunInSameThread')
         //so that it could access the UI
-        public static void RunInBackground(Delegate ActNow, Delegate ActAfter = null)
+        public static void RunInBackground(Action ActNow, Action ActAfter = null)
         {
             stDelegates st = new stDelegates()
             {

@@ -102,7 +102,7 @@ namespace MivaRia
 
             try
             {
-                GPIMgr.GetCountOfGPIs(ref iTotalGPIs);
+                GPIMgr.GetCountOfGPIs(out iTotalGPIs);
                 nLastIndex = 0;
 
                 while (true)
@@ -110,16 +110,16 @@ namespace MivaRia
                     nCurrentId = nLastIndex;
                     clGPIObject gpiObject = new clGPIObject();
                     
-                    GPIMgr.GetCountOfGPIs(ref nGPIDevs);
+                    GPIMgr.GetCountOfGPIs(out nGPIDevs);
 
-                    GPIMgr.GetNextValidGPIInfo(ref nLastIndex, ref gpiObject.Name, ref gpiObject.Type);
+                    GPIMgr.GetNextValidGPIInfo(ref nLastIndex, out gpiObject.Name, out gpiObject.Type);
 
                     // The manager signals the end of enumeration by leaving the index unchanged;
                     // without this check the loop never ends.
                     if (nLastIndex == nCurrentId) 
                         break;
 
-                    if (gpiObject.Type == CGPITypes.cgpiInput)
+                    if (gpiObject.Type == CGPITypes.GPIT_InputBool)
                     {
                         // GetNextValidGPIInfo advances the index past the returned entry, so the
                         // entry's own index is one less.
@@ -168,7 +168,7 @@ namespace MivaRia
             public int Index;
             private bool _IsEnabled;
             public string Name;
-            public CGPITypes Type = CGPITypes.cgpiNone;
+            public CGPITypes Type = CGPITypes.GPIT_TotalTypes;
             public SLGPI GPI;
             public int CountUp;
             public int CountDown;

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using DrateBex;
+using Xunit;
+
+namespace DrateBex.Tests
+{
+    /// <summary>Boards, seats and GPI through the stand-in drivers (one board of two inputs here).</summary>
+    public class BoardTests
+    {
+        static BoardTests()
+        {
+            FDExtSrvdLib.FDExtMgr.AddBoard("FD422", 2);
+        }
+
+        [Fact]
+        public void BoardInputsAreListedOnceAcrossCloseAndCreate()
+        {
+            var face = new FDExtFace();
+            Assert.True(face.Create());
+            Assert.Equal(2, face.Inputs.Count);
+            Assert.Equal(2, face.Targets.Count);
+            var input = face.Inputs[0];
+            Assert.Equal(input.Board + "/" + input.RegName, input.UniqueName);
+            Assert.Equal(input.Board, face.BoardFromTarget(face.Targets[1].FullName));
+            Assert.Null(face.BoardFromTarget("none"));
+
+            face.Close();
+            Assert.True(face.Create());
+            Assert.Equal(2, face.Inputs.Count);
+            Assert.Equal(2, face.Targets.Count);
+            Assert.Equal(5, face.All.Count);
+        }
+
+        [Fact]
+        public void NoSeatIsGranted()
+        {
+            Assert.True(FDExtFace.Instance.Create());
+            var seats = new FDResourceCounter(12565);
+            Assert.False(seats.Add());
+            Assert.NotNull(seats.ErrorText);
+            Assert.Equal(0, seats.GetAll());
+            Assert.True(seats.Remove());
+        }
+
+        [Fact]
+        public void WithoutGpiHardwareANamedSignalIsNotFound()
+        {
+            SLGPIFace.Instance.Init();
+            Assert.True(SLGPIFace.Instance.Mgr.Valid);
+            Assert.Empty(SLGPIFace.Instance.All);
+            var start = new GPIInputBoolBindName();
+            start.SetName("Start");
+            Assert.False(start.Check());
+            Assert.Equal("Signal Start not found", (string)start.ErrorText);
+            Assert.Null(start.GetState());
+        }
+    }
+
+    public class LogTests
+    {
+        // DorleBex.Init reports errors in a WPF window, which Mono lacks: its sender and loggings are used here as it uses them
+        [Fact]
+        public void LinesGoToTheOwnersLogWithTheirSourceAndType()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "DrateBexTests-log-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("SLLS_LOG_DIR", folder);
+            var sender = new DrateBex.ComWrappers.Com_SLLSLogSender();
+            sender.SetOwner("GalbeTo #1");
+            sender.Log("Channel 1", "Error", "No signal");
+            var logging = new DrateBex.ComWrappers.Com_SLLSLogging();
+            logging.SetParent(sender.ComObject);
+            logging.SetSource("Capture");
+            logging.Log("Info", "Started");
+            Assert.False(sender.WasError || logging.WasError);
+
+            string[] lines = File.ReadAllLines(Path.Combine(folder, "GalbeTo #1.log"));
+            Assert.EndsWith("\tChannel 1\tError\tNo signal", lines[0]);
+            Assert.EndsWith("\tCapture\tInfo\tStarted", lines[1]);
+            Assert.Equal("Error\0Info\0", sender.GetTypesList());
+            Assert.Equal(1, sender.GetTypeStatus("Error"));
+
+            // A type switched off is not written
+            File.WriteAllText(Path.Combine(folder, "GalbeTo #1.types"), "Error=0\nInfo=1\n");
+            sender.Log("Channel 1", "Error", "Hidden");
+            Assert.Equal(0, sender.GetTypeStatus("Error"));
+            Assert.Equal(2, File.ReadAllLines(Path.Combine(folder, "GalbeTo #1.log")).Length);
+        }
+    }
+}
