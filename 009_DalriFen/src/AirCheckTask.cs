@@ -1,7 +1,6 @@
 using Common;
 using EvveVex;
 using DrateBex;
-using SLMediaInfoI;
 using System;
 using System.IO;
 using System.Windows.Controls;

@@ -92,7 +92,7 @@ namespace DalriFen
     /// With CmdEnum.None the command fields are left unset, so Erase or FromString is expected to
     /// fill the item in later.
     /// </summary>
-    public AirItem( CmdEnum cmd, int num)
+    public AirItem( CmdEnum cmd, int num = 0)
     {
       if (cmd != CmdEnum.None)
         SetCmd(cmd, num);
@@ -1534,9 +1534,9 @@ namespace DalriFen
 
     /// <summary>
     /// Writes the one-line text form that FromString reads back. When relative is given, file paths
-    /// are reduced against it. With up set, paths may climb with "..".
+    /// are reduced against it. With shorten set, paths may climb with "..".
     /// </summary>
-    public string ItemString(string relative, bool up = false)
+    public string ItemString(string relative = null, bool shorten = false)
     {
       SM sb = (SM)"";
       if (IsShout())
@@ -1544,7 +1544,7 @@ namespace DalriFen
         switch (Cmd)
         {
           case CmdEnum.MessageShout:
-            sb += "messageshout" - Title.Quoted() - Machine + '/' + Queue - Subject - Text;
+            sb += SM.New + "messageshout" - Title.Quoted() - Machine + '/' + Queue - Subject - Text;
             break;
           case CmdEnum.Shout:
             sb += SM.New + "shout" - Text;
@@ -1596,14 +1596,14 @@ namespace DalriFen
           case CmdEnum.WaitTime:
             // The clock time takes the duration slot, and Preload takes the fade slot. FromString
             // maps them back the same way.
-            sb += "wait time" - Timecode.MakeTime(StartTime.TimeOfDay, 100) + " [" + Timecode.MakeFade(Preload, 100) + ']' + (WaitActive ? " active" : "") - Title;
+            sb += SM.New + "wait time" - Timecode.MakeTime(StartTime.TimeOfDay, 100) + " [" + Timecode.MakeFade(Preload, 100) + ']' + (WaitActive ? " active" : "") - Title;
             break;
         }
       }
       else
       {
         if (Cmd == CmdEnum.PauseAllFinish)
-          sb+= "pauseAllFinish" - (WaitAllDecrease.Ticks > 0L ? Timecode.MakeTime(WaitAllDecrease, 100) : "");
+          sb+= SM.New + "pauseAllFinish" - (WaitAllDecrease.Ticks > 0L ? Timecode.MakeTime(WaitAllDecrease, 100) : "");
         else if (Cmd == CmdEnum.TObjWait)
           sb+=( "titleObjWait {" + Target + "} " + (WaitAllDecrease.Ticks > 0L ? Timecode.MakeTime(WaitAllDecrease, 100) : ""));
         else
@@ -1704,13 +1704,13 @@ namespace DalriFen
         // RPM fragments end with the full name followed by the braced id. FromString splits them
         // at the last '{'.
         if (Rpm != null)
-          sb-= Rpm.FullName - Rpm.IdStr;
+          sb-= SM.New + Rpm.FullName - Rpm.IdStr;
         else if (File != null)
         {
           if (ex)
           sb -= Title.Quoted();
           if (relative != null)
-            sb -= PathReduce(relative, File.File, up);
+            sb -= PathReduce(relative, File.File, shorten);
           else
           sb -= File.File;
         }
@@ -1748,7 +1748,7 @@ namespace DalriFen
     /// malformed brace or bracket, and the item may then be only partly filled. Keywords are
     /// case-insensitive.
     /// </summary>
-    public bool FromString(string s, string relative)
+    public bool FromString(string s, string relative = null)
     {
       Erase();
       if (s.IsEmpty())
@@ -2316,7 +2316,7 @@ namespace DalriFen
       return AirItemXml.Instance.ItemToXml(this, relative, up, prefix);
     }
 
-    public string ItemXMLString(string relative, bool up = false, string prefix = null)
+    public string ItemXMLString(string relative = null, bool up = false, string prefix = null)
     {
       XElement el = ToXml(relative, up, prefix);
       return el == null ? null : el.ToString();

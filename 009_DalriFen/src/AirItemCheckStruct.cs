@@ -28,7 +28,7 @@ namespace DalriFen
             // as unchanged.
             return Title != Item.Title || State != Item.CheckState || Duration != Item.Duration || WavMode != Item.WavMode();
         }
-        public string ChangeString(bool rpm, string ch)
+        public string ChangeString(bool rpm, string ch = null)
         {
             SM sb = SM.New;
             if(State != Item.CheckState)sb = sb - "State (" + State + "->"+Item.CheckState+")";

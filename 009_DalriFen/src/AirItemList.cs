@@ -11,7 +11,7 @@ namespace DalriFen
     using Common;
     using EvveVex;
     using DrateBex;
-    using MainPartFiles;
+    using static DalriFen.MainPartFiles;
 
     /// <summary>
     /// Список блоков
@@ -2551,7 +2551,7 @@ namespace DalriFen
             Player.KickTheDog(1000);
             Prep.Release();
             foreach (AirItem item in this)
-                if (item.File != null && (item.File.WavMode != WavDetailsModeEnum.NotPresent || item.File.Langs.Count > 0))
+                if (item.File != null && (item.File.WavMode != WavModeEnum.No || item.File.Langs.Count > 0))
                 {
                     item.File.Invalidate();
                     // Clearing IsChecked sends these rows back through CheckUnchecked.
@@ -3422,7 +3422,7 @@ namespace DalriFen
                 }
                 else
                 {
-                    string xml = item.ItemXMLString(relative, updir, show: null);
+                    string xml = item.ItemXMLString(relative, updir, prefix: null);
 
                     if (!xml.IsEmpty())
                         sb.AppendLine(xml);
@@ -3733,7 +3733,7 @@ namespace DalriFen
                     {
                         progress.Current++;
 
-                        var msg = mSimulated.Format(progress.Current, hours.ToFixed());
+                        var msg = mSimulated.Format(progress.Current, hours.ToFixed(1));
                         Log.Mess(msg.Default);
 
                         progress.Message = msg;
@@ -4142,7 +4142,7 @@ namespace DalriFen
         /// <summary>
         /// Удалить события с файлом
         /// </summary>
-        public void DeleteFile(string oldname, string target)
+        public void DeleteFile(string oldname, string target = null)
         {
             if (ActiveRun)
             {

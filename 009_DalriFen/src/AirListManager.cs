@@ -1,6 +1,4 @@
-using AirCommon;
 using Common;
-using FastDrawInterfaces;
 using EvveVex;
 using DrateBex;
 using System;

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using DrateBex;
-using SLMediaInfoI;
 using EvveVex;
 using Common;
 namespace DalriFen

@@ -8,6 +8,7 @@ using Common;
 
 using EvveVex;
 using DrateBex;
+using DrateBex.ComWrappers;
 
 namespace DalriFen {
 	public class AirPlayer : SLTMPlayback {
@@ -924,7 +925,7 @@ EvveVex.NotifyWindow.Warning( s );
 			ChangeCount++;
 		}
 
-		public void Force( AirItem item ) {
+		public void Force( AirItem item = null ) {
 			Video.WaitDuration = false;
 			Sound.WaitDuration = false;
 			Title.WaitDuration = false;
@@ -1967,7 +1968,7 @@ using( Dump.Of( new Action( Tick ) ) ) {
 		public void SetFirstFrame( AirItem item ) {
 			if( item == null ) FirstFrameLabel = "";
 			else {
-				FirstFrameLabel = ( "<font size=\"+1\" color=\"#ffff00\">FirstFrame   " + item.Duration.SsString() + "</font>" - EnX( item.Name1() ) );
+				FirstFrameLabel = ( SM.New + "<font size=\"+1\" color=\"#ffff00\">FirstFrame   " + item.Duration.SsString() + "</font>" - EnX( item.Name1() ) );
 			}
 			TeleChanged = true;
 		}

@@ -8,7 +8,6 @@ using Common;
 using DrateBex;
 using DrateBex.ComWrappers;
 using EvveVex;
-using SLMediaInfoI;
 using SLOnAirIcons;
 
 namespace DalriFen {
@@ -566,7 +565,7 @@ namespace DalriFen {
       return _RestoreString;
     }
 
-    public void MirrSaveIdle(bool erase) {
+    public void MirrSaveIdle(bool erase = true) {
       AirListManager.Instance.List1.EraseList(true);
       AirListManager.Instance.List2.EraseList(true);
       Player.VideoStop();

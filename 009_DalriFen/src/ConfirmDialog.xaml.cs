@@ -47,7 +47,7 @@ namespace DalriFen {
     /// 確認ダイアログを呼ぶ
     /// </summary>
     /// <returns>true でOK、キャンセルの場合はfalse</returns>
-    public static bool Confirm(string question, Item<bool> confirm) {
+    public static bool Confirm(string question, Item<bool> confirm = null) {
       // A non-null flag set to false means the user chose not to be asked again, so the action
       // counts as confirmed and no dialog is shown.
       if (confirm != null && confirm.Val == false)

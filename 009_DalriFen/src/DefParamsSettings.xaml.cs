@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Common;
 using EvveVex;
 using SLOnAirIcons;
 

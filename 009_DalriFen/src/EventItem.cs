@@ -1,4 +1,4 @@
-using GpiManager;
+using static DalriFen.GpiManager;
 using EvveVex;
 using DrateBex;
 using System;

@@ -7,6 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Markup;
 
+using Common;
 using EvveVex;
 
 namespace DalriFen

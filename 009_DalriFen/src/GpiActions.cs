@@ -28,13 +28,13 @@ namespace DalriFen
 
         static public GpiActions Instance = new GpiActions();
 
-        public List<SetsGpiAction> Actions;
+        public ItemList<SetsGpiAction> Actions;
         public SetsGpiAction  WaitAction;
         public SetsGpiAction  IdleAction;
 
         public GpiActions()
         {
-            Actions = new List<SetsGpiAction>();
+            Actions = new ItemList<SetsGpiAction>();
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace DalriFen
         {
             SetsGpiAction a = new SetsGpiAction
             {
-                Str  = Actions.FreeName("Action1")
+                Str  = Actions.FreeName("Action1", Incrementor.None)
             };
             a.Title.Str   = mTitle;
             a.Command.Str = mCommand;

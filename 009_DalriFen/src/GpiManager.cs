@@ -2,6 +2,7 @@ using System;
 using EvveVex;
 using DrateBex;
 using Common;
+using DrateBex.ComWrappers;
 using System.Collections.Generic;
 
 namespace DalriFen {

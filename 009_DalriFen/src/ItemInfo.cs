@@ -279,7 +279,7 @@ public class SliniInfo : List<NameValue>
       foreach(string s in ss)
         {
         string name = null;
-        if(s.NameValueSplit(ref name,ref value))
+        if(s.NameValueSplit(out name,out value))
           {
           if(name.EqualsNoCase("ProgramName")) Program = value;
           else if(name.EqualsNoCase("Age")) Category = value;

@@ -4,6 +4,7 @@ using System.Windows.Shapes;
 using Common;
 using EvveVex;
 using DrateBex;
+using SoundIndicator = DrateBex.SoundIndicator;
 
 namespace DalriFen
 {

@@ -232,7 +232,7 @@ namespace DalriFen
       if (MamFolder == null || !MamFolder.ErrText.IsEmpty())
       {
         String s = Sets.MamName.Str;
-        MamFolder = new Folder(Sets.MamId.Str.ToIInt(0), ref s);
+        MamFolder = new SylaFen.Folder(Sets.MamId.Str.ToIInt(0), ref s);
         Sets.MamName.Str = s;
         MamFolder.Filter = Sets.MamFilter.Str;
         GetMam();

@@ -14,7 +14,6 @@ using EvveVex;
 using DrateBex;
 using DalriFen.ComWrappers;
 using SLMiniDumpLib;
-using AirFace;
 
 using SLTitleRunTimeInterfaces;
 

@@ -447,7 +447,7 @@ namespace DalriFen
             return null;
         }
 
-        public object FileIcon(bool allowalpha)
+        public object FileIcon(bool allowalpha = false)
         {
             // Alpha is shown only when the caller allows it.
             bool alpha = HasAlpha & allowalpha;

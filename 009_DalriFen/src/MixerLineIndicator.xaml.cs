@@ -3,9 +3,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Common;
-using SLMediaInfo;
 using EvveVex;
 using DrateBex;
+using SoundIndicator = DrateBex.SoundIndicator;
 
 namespace DalriFen
 {

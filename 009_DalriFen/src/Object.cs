@@ -8,6 +8,7 @@ using System.Xml.Linq;
 using NV = System.Collections.Generic.List<DalriFen.NameValueParam>;
 using DrateBex.ComWrappers;
 using SLTMTitleRunTime;
+using EMediaPresent = SLTitleRunTimeInterfaces.EMediaPresent;
 using DalriFen.ComWrappers;
 using SLOnAirIcons;
 

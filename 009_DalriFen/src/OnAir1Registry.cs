@@ -1,8 +1,9 @@
 using Common;
 using Microsoft.Win32;
-using ProgramGuide;
+using static DalriFen.ProgramGuide;
 using EvveVex;
 using DrateBex;
+using SoundIndicator = DrateBex.SoundIndicator;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,12 +27,11 @@ namespace DalriFen
 
 		public OnAir1Registry()
 		{
-			// OpenSubKey returns null when the key does not exist, and the Node constructor
-			// dereferences its argument, so a machine without the older application will throw
-			// here.
+			// OpenSubKey returns null when the key does not exist: a machine without the older
+			// application then has no variants to import.
 			using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\PrivaDor-NSK\\OnAir"))
 			{
-				this.Variants = new OnAir1Registry.Node(registryKey);
+				this.Variants = registryKey == null ? new OnAir1Registry.Node() : new OnAir1Registry.Node(registryKey);
 			}
 		}
 
@@ -513,7 +513,7 @@ namespace DalriFen
 		{
 			OnAir1Registry.Node key = var.GetKey("Settings");
 			// 0 limits the guide by days. Any other value limits it by programs.
-			sets.LimitBy.Val = ((key.GetInt("GuideLimitBy") == 0) ? LimitEnum.Days : LimitEnum.Programs);
+			sets.LimitBy.Val = ((key.GetInt("GuideLimitBy") == 0) ? LimitEnum.ByTime : LimitEnum.ByPrograms);
 			sets.TimeBefore.Val = TimeSpan.FromMinutes((double)key.GetInt("GuideTimeBefore"));
 			sets.TimeAfter.Val = TimeSpan.FromMinutes((double)key.GetInt("GuideTimeAfter"));
 			sets.TimeZone.Val = TimeSpan.FromMinutes((double)key.GetInt("GuideXmlTimeZone"));

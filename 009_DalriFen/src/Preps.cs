@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using DrateBex;
 using System.Windows.Media.Effects;
 using DalriFen.ComWrappers;
-using SLMediaInfo;
 using System.Windows.Threading;
 
 namespace DalriFen

@@ -50,7 +50,7 @@ namespace DalriFen {
       WasPlayed = other.WasPlayed;
       Valid = other.Valid;
     }
-    public void From(ComWrappers.ErrInfo err) {
+    public void From(DrateBex.ComWrappers.ErrInfo err) {
       Valid = false;
       ErrorText = err.ErrorReport();
       State = RpmState.Error;
@@ -89,7 +89,7 @@ namespace DalriFen {
       StringParser p = new StringParser(name);
       // A leading \\ means the first segment is the server name.
       if (p.ScanString(@"\\")) {
-        p.SplitChar('\\', out Server);
+        p.SplitChar('\\', ref Server);
       }
       Path = null;
       Name = p.GetTail();

@@ -6,7 +6,6 @@ using Common;
 using CommonWPF;
 using EvveVex;
 using DrateBex;
-using SLMEDIAINFOLib;
 using SLOnAirIcons;
 
 namespace DalriFen

@@ -4,6 +4,7 @@ using System;
 using System.Threading;
 using System.Windows;
 using DalriFen.ComWrappers;
+using SLTitleRunTimeInterfaces;
 using Common;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using Common;
 using EvveVex;
 using DrateBex;
-using SLMediaInfoI;
 using System;
 using System.Windows.Controls.Primitives;
 using static System.UI;
@@ -42,7 +41,7 @@ namespace DalriFen {
 		public static SelectionInfo Create(MediaFileInfo file, string target, string title) {
 			// Returns null when there is no file, or when there is no target and the file has a
 			// type. A typeless file may have no target.
-			if (file == null || target == null && file.Type != EntityType.None)
+			if (file == null || target == null && file.Type != FileTypeEnum.Other)
 				return null;
 			return new SelectionInfo() { Target = target, File = file.File, Title = title, Duration = file.Duration };
 		}

@@ -1,3 +1,4 @@
+using Common;
 using EvveVex;
 using DrateBex;
 using System;

@@ -5,7 +5,6 @@ using System.Windows.Input;
 
 using Common;
 using EvveVex;
-using SLMediaInfo;
 
 namespace DalriFen
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using EvveVex;
 using EvveVex.Classes.Essential;
-using SLMediaInfoI;
 
 namespace DalriFen {
   public static class TrimEditorHelper {

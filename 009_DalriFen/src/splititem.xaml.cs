@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using EvveVex;
-using SLMediaInfo;
 using Common;
 
 namespace DalriFen

@@ -12,7 +12,7 @@ namespace DalriFen.ComWrappers
     public class Com_SLLSConfigure : ErrInfo
     {
         SLLSConfigure Com;
-        public Com_SLLSConfigure() : base("SLLSConfigure") { ECreate(() => Com = (SLLSConfigure)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("DECEFE26-5C38-495E-A35F-3C09C31FCDCC")))); }
+        public Com_SLLSConfigure() : base("SLLSConfigure") { ECreate(() => Com = new SLLSConfigure()); }
         public override object ComObject { get { return Com; } }
 
         public void DeleteType(string Type)

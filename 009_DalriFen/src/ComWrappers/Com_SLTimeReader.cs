@@ -10,7 +10,7 @@ namespace DalriFen.ComWrappers
     public class Com_SLTimeReader : ErrInfo
     {
         SLTimeReader Com;
-        public Com_SLTimeReader() : base("SLTimeReader") { ECreate(() => Com = (SLTimeReader)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("F7D1D628-4845-48B0-927F-17757AC806D6")))); }
+        public Com_SLTimeReader() : base("SLTimeReader") { ECreate(() => Com = new SLTimeReader()); }
         public override object ComObject { get { return Com; } }
 
         /// <summary>

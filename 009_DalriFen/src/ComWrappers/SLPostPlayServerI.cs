@@ -8,7 +8,7 @@ namespace DalriFen.ComWrappers
     public class Com_PostPlayServer : ErrInfo
     {
         PostPlayServer Com;
-        public Com_PostPlayServer() : base("Com_PostPlayServer") { ECreate(() => Com = (PostPlayServer)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("511FD70F-6034-4CE6-ABD7-052281B5F004")))); }
+        public Com_PostPlayServer() : base("Com_PostPlayServer") { ECreate(() => Com = new PostPlayServer()); }
         public override object ComObject { get { return Com; } }
 
         public void ConnectLocalServer()

@@ -10,7 +10,7 @@ namespace DalriFen.ComWrappers
     public class Com_Shell32 : ErrInfo
     {
         Shell Com;
-        public Com_Shell32() : base("Shell32") { ECreate(() => Com = (Shell)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("13709620-C279-11CE-A49E-444553540000")))); }
+        public Com_Shell32() : base("Shell32") { ECreate(() => Com = new Shell()); }
         public override object ComObject { get { return Com; } }
 
         public Folder BrowseForFolder(int Hwnd, string Title, int Options, object RootFolder)

@@ -13,7 +13,7 @@ namespace DalriFen.ComWrappers
         public Com_IHookException2 Hook2;
         public Com_SlMiniDump() : base("SlMiniDump")
         {
-            ECreate(() => Com = (HookException)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("EE000CEE-DF59-44D5-9050-D9878FDCC7E6"))));
+            ECreate(() => Com = new HookException());
             // Built right after creation, so if creation failed Hook2 wraps a null object and its
             // calls fail through Do.
             Hook2 = new Com_IHookException2(Com);
@@ -66,7 +66,7 @@ namespace DalriFen.ComWrappers
 
         public void UnHook()
         {
-            Do(() => Com.UnHook(), "UnHook");
+            Do(() => ((IHookException)Com).UnHook(), "UnHook");
         }
     }
 }

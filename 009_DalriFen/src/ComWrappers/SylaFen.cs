@@ -9,8 +9,8 @@ namespace DalriFen.ComWrappers
     /// </summary>
     class Com_SylaFen : ErrInfo
     {
-        SylaFen.SylaFen Com;
-        public Com_SylaFen() : base("SylaFen") { ECreate(() => Com = new SylaFen.SylaFen()); }
+        global::SylaFen.SylaFen Com;
+        public Com_SylaFen() : base("SylaFen") { ECreate(() => Com = new global::SylaFen.SylaFen()); }
         public override object ComObject { get { return Com; } }
  
         public ISylaFenFolder CreateFolder(MamInfo mi)
