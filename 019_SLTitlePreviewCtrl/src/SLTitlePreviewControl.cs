@@ -165,7 +165,7 @@ namespace SLTitlePreviewCtrl
 
             #region StreachImage CLSID
             private static readonly Guid CLSID_StreachImage = new Guid("31E38A3B-4457-4227-95B0-AC737DAC583E");
-            private static IStretchImage streatchImage = Activator.CreateInstance(Type.GetTypeFromCLSID(CLSID_StreachImage, true)) as IStretchImage;
+            private static SLTitleServerLib.StretchImageClass streatchImage = new SLTitleServerLib.StretchImageClass();
             private enum ImageFormats : int
             {
                 /* Forward */
@@ -1528,7 +1528,7 @@ namespace SLTitlePreviewCtrl
                     //
                     // Create SLTitleServerTargetBase
                     //
-                    _iTitleServerTarget = (SLTitleServerLib.SLTitleServerTarget)Activator.CreateInstance(Marshal.GetTypeFromCLSID(CLSID_SLTitleServerTargetBase));
+                    _iTitleServerTarget = new SLTitleServerLib.SLTitleServerTarget();
 
                     try
                     {
@@ -1596,7 +1596,7 @@ namespace SLTitlePreviewCtrl
                     }
                     if (_iTitleServerTarget != null)
                     {
-                        Marshal.ReleaseComObject(_iTitleServerTarget);
+                        if (Marshal.IsComObject(_iTitleServerTarget)) Marshal.ReleaseComObject(_iTitleServerTarget);
                         _iTitleServerTarget = null;
                     }
                 }

@@ -76,4 +76,135 @@ namespace SLTitlePreviewCtrl.Multimedia
         public TimerStartException(string message) : base(message) { }
     }
     #endregion
+
+    #region Timer Class
+    /// <summary>
+    /// Periodic timer with the multimedia timer's members. It ticks on its own background thread;
+    /// ticks never overlap, and a late tick is not followed by a burst of catch-up ticks.
+    /// </summary>
+    public sealed class Timer : IDisposable
+    {
+        private Thread thread;
+        private readonly AutoResetEvent wake = new AutoResetEvent(false);
+        private volatile bool running;
+        private bool disposed;
+        private int period = 10;
+        private int resolution = 1;
+
+        /// <summary>
+        /// Multimedia timer limits: 1 ms to 1000000 ms.
+        /// </summary>
+        public static TimerCaps Capabilities { get; } = new TimerCaps { periodMin = 1, periodMax = 1000000 };
+
+        public event EventHandler Started;
+        public event EventHandler Stopped;
+        public event EventHandler Tick;
+
+        public TimerMode Mode { get; set; } = TimerMode.Periodic;
+
+        public bool IsRunning => running;
+
+        /// <summary>
+        /// When set, Tick is raised on that object's thread through BeginInvoke.
+        /// </summary>
+        public System.ComponentModel.ISynchronizeInvoke SynchronizingObject { get; set; }
+
+        public int Period
+        {
+            get { return period; }
+            set
+            {
+                if (value < Capabilities.periodMin || value > Capabilities.periodMax)
+                {
+                    throw new ArgumentOutOfRangeException("Period", value, "Multimedia Timer period out of range.");
+                }
+                period = value;
+            }
+        }
+
+        public int Resolution
+        {
+            get { return resolution; }
+            set
+            {
+                if (value < 0)
+                {
+                    throw new ArgumentOutOfRangeException("Resolution", value, "Multimedia timer resolution out of range.");
+                }
+                resolution = value;
+            }
+        }
+
+        public void Start()
+        {
+            if (disposed)
+            {
+                throw new ObjectDisposedException("Timer");
+            }
+            if (running)
+            {
+                return;
+            }
+            running = true;
+            thread = new Thread(Run) { IsBackground = true, Name = "Multimedia.Timer", Priority = ThreadPriority.AboveNormal };
+            thread.Start();
+            Started?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Stop()
+        {
+            if (!running)
+            {
+                return;
+            }
+            running = false;
+            wake.Set();
+            Stopped?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void Run()
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            long next = period;
+            // A thread left from an earlier Start ends once a newer one has replaced it.
+            while (running && thread == Thread.CurrentThread)
+            {
+                long wait = next - clock.ElapsedMilliseconds;
+                if (wait > 0)
+                {
+                    wake.WaitOne((int)wait);
+                    continue;
+                }
+                if (SynchronizingObject != null && SynchronizingObject.InvokeRequired)
+                {
+                    SynchronizingObject.BeginInvoke(new EventHandler(OnTick), new object[] { this, EventArgs.Empty });
+                }
+                else
+                {
+                    OnTick(this, EventArgs.Empty);
+                }
+                if ((Mode & TimerMode.Periodic) == 0)
+                {
+                    running = false;
+                    break;
+                }
+                next = Math.Max(next + period, clock.ElapsedMilliseconds);
+            }
+        }
+
+        private void OnTick(object sender, EventArgs e)
+        {
+            Tick?.Invoke(sender, e);
+        }
+
+        public void Dispose()
+        {
+            if (!disposed)
+            {
+                Stop();
+                disposed = true;
+            }
+        }
+    }
+    #endregion
 }

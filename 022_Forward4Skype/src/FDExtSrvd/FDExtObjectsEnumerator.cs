@@ -51,8 +51,7 @@ namespace FDExtSrvd
             {
                 if (_FDExtMgr == null)
                 {
-                    var classType = System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("2934125D-8DB2-483F-BCFC-0FEE30F2E533"));
-                    _FDExtMgr = (FDExtSrvdLib.FDExtMgr)Activator.CreateInstance(classType);
+                    _FDExtMgr = new FDExtSrvdLib.FDExtMgr();
                 }
                 return _FDExtMgr;
             }
@@ -368,8 +367,9 @@ namespace FDExtSrvd
             FDExtMgr.GetObjectFullName(ref pInfo, out szFDFriendlyName);
 
             // Runs after the name lookup on every call, so every enumerated object is checked. A
-            // zero result aborts the caller's enumeration with COMException.
-            if (((IFDExtD)(object)FDExtMgr).Id(id) == 0)
+            // zero result, or a manager without the licence interface, aborts the caller's
+            // enumeration with COMException.
+            if (!((object)FDExtMgr is IFDExtD fdExtD) || fdExtD.Id(id) == 0)
             {
                 throw new COMException("License required", -2147024891);
             }

@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
+using static FDExtSrvd.FDExtObjectsEnumerator;
 
 namespace Forward4Skype
 {

@@ -116,7 +116,7 @@ namespace Forward4Skype
                 if(_ndiCreator == null)
                 {
                     _ndiCreator = new SL2NDICreator() as ISL2NDICreator;
-                    _ndiCreator.InitGuard(GuardEvent.Instance.Name);
+                    _ndiCreator.InitGuard(DrateBex.GuardEvent.Name);
                 }
                 return _ndiCreator;
             }
@@ -143,11 +143,11 @@ namespace Forward4Skype
                 // the newer interface. Otherwise the plain receiver is used.
                 if(Settings.Default.OutPrecise is false && ndiCreator is ISL2NDICreator2 ndiCreator2)
                 {
-                    ndiReceiver = ndiCreator2.CreatePullReceiver();
+                    ndiReceiver = (ISL2NDIReceiver)ndiCreator2.CreatePullReceiver();
                 }
                 else
                 {
-                    ndiReceiver = ndiCreator.CreateReceiver();
+                    ndiReceiver = (ISL2NDIReceiver)ndiCreator.CreateReceiver();
                 }
                 // Runs right after creation, before Init. It does nothing if the receiver has no
                 // crop interface.
@@ -180,7 +180,7 @@ namespace Forward4Skype
             {
                 ndiReceiver.Stop();
                 // Releases the runtime wrapper now instead of waiting for garbage collection.
-                Marshal.ReleaseComObject(ndiReceiver);
+                if(Marshal.IsComObject(ndiReceiver)) Marshal.ReleaseComObject(ndiReceiver);
                 ndiReceiver = null;
             }
         }
@@ -213,7 +213,7 @@ namespace Forward4Skype
                 Stop();
                 if(_ndiCreator != null)
                 {
-                    Marshal.ReleaseComObject(_ndiCreator);
+                    if(Marshal.IsComObject(_ndiCreator)) Marshal.ReleaseComObject(_ndiCreator);
                     _ndiCreator = null;
                 }
                 disposedValue = true;

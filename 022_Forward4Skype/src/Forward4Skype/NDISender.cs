@@ -83,7 +83,7 @@ namespace Forward4Skype
                 if(_ndiCreator == null)
                 {
                     _ndiCreator = new SL2NDICreator() as ISL2NDICreator;
-                    _ndiCreator.InitGuard(GuardEvent.Instance.Name);
+                    _ndiCreator.InitGuard(DrateBex.GuardEvent.Name);
                 }
                 return _ndiCreator;
             }
@@ -113,7 +113,7 @@ namespace Forward4Skype
                             + "alpha='" + Alpha + "'";
             try
             {
-                ndiSender = ndiCreator.CreateSender();
+                ndiSender = (ISL2NDISender)ndiCreator.CreateSender();
                 ndiSender.Init(Param, Source.FullName, ESyncOptions.sync2Board);
             }
             catch(COMException ex)
@@ -140,7 +140,7 @@ namespace Forward4Skype
             if(ndiSender != null)
             {
                 ndiSender.Stop();
-                Marshal.ReleaseComObject(ndiSender);
+                if(Marshal.IsComObject(ndiSender)) Marshal.ReleaseComObject(ndiSender);
                 ndiSender = null;
             }
         }
@@ -155,7 +155,7 @@ namespace Forward4Skype
                 Stop();
                 if(_ndiCreator != null)
                 {
-                    Marshal.ReleaseComObject(_ndiCreator);
+                    if(Marshal.IsComObject(_ndiCreator)) Marshal.ReleaseComObject(_ndiCreator);
                     _ndiCreator = null;
                 }
                 disposedValue = true;

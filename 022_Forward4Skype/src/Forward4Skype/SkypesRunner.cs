@@ -43,7 +43,7 @@ namespace Forward4Skype
                 {
                     return;
                 }
-                string skypeExePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), SkypeLocalPath, SkypeExeStr);
+                string skypeExePath = Path.Combine(Environment.GetEnvironmentVariable("ProgramFiles(x86)") ?? Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), SkypeLocalPath, SkypeExeStr);
                 string skypePath2loc = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), SkypeLocalPath);
                 int Location_Y = StartLocationY;
                 int Location_X = StartLocationX;

@@ -25,7 +25,7 @@ namespace Forward4Skype.Models
             // Primary initialization runs only when the manager exposes the extra interface;
             // otherwise construction continues without it.
             if (TitleMgr is ISLTMTitlePrimaryInit titlePrimaryInit)
-                titlePrimaryInit.PrimaryInit(Thread.CurrentThread.CurrentCulture.LCID, GuardEvent.Instance.Name);
+                titlePrimaryInit.PrimaryInit(Thread.CurrentThread.CurrentCulture.LCID, DrateBex.GuardEvent.Name);
         }
 
         #region Public Properties
@@ -92,7 +92,7 @@ namespace Forward4Skype.Models
                     dFramerate = 25;
                 // The target size and rate must be set before the project is bound to the
                 // preview's title engine.
-                iSLTitlePreview.InitTarget(size.Width, size.Height, dFramerate, FieldOrder.FieldOrder_Field2IsFirst);
+                iSLTitlePreview.InitTarget(size.Width, size.Height, dFramerate, FieldOrder.LowerFieldFirst);
 
                 // Init2 runs only when the manager supports the fourth interface; otherwise the
                 // project is never loaded here.
