@@ -1,6 +1,6 @@
 // Stand-in declarations for the FDExtSrvd capture interfaces, enums and structs that 013 (DrateBex)
 // uses (the type library is not here; IIDs as in no copy the repo holds, so these are plain
-// interfaces). No capture device implements them here: the manager has no device objects.
+// interfaces). The manager's capture sources (FDCaptureInput) answer them.
 using System;
 using System.Runtime.InteropServices;
 

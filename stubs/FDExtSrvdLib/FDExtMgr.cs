@@ -1,21 +1,35 @@
 // Stand-in for the Forward board driver's COM manager (FDExtSrvd, CLSID 2934125D-8DB2-483F-BCFC-0FEE30F2E533).
-// The boards are not here: this manager lists the boards named in the environment variable
-// FDEXTMGR_BOARDS ("Type:inputs;Type:inputs", e.g. "FD422:2"), none by default. It implements no
-// licence interface, so the callers' licence check finds no licence.
+// The boards are not here. Each caller's job starts from a board (GalbeTo's channels take a board
+// input, DrateBex's preview opens it, Forward4Skype's listing runs its licence check on the
+// board's objects), so one board is listed by default: "FD422:2", type FD422 with two video inputs
+// and two title targets. The environment variable FDEXTMGR_BOARDS replaces that list
+// ("Type:inputs;Type:inputs"; ";" lists none). The inputs are capture sources with no signal
+// (FDCaptureInput). It implements no licence interface, so the callers' licence check finds no licence.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace FDExtSrvdLib
 {
-	public class FDExtMgr
+	/// <summary>
+	/// The manager's counts as properties, as 022 reads them. The get_X accessor methods that 013's
+	/// type library names stand on FDExtMgr: C# lets one class hold only one of the two forms.
+	/// </summary>
+	public class FDExtMgrProperties
 	{
-		static readonly List<CFDObjectInfo> objects = new List<CFDObjectInfo>();
-		static int boards;
+		public int BoardsCount => FDExtMgr.boards;
+
+		public int FDObjectsCount => FDExtMgr.objects.Count;
+	}
+
+	public partial class FDExtMgr : FDExtMgrProperties
+	{
+		internal static readonly List<CFDObjectInfo> objects = new List<CFDObjectInfo>();
+		internal static int boards;
 
 		static FDExtMgr()
 		{
-			foreach(string board in (Environment.GetEnvironmentVariable("FDEXTMGR_BOARDS") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			foreach(string board in (Environment.GetEnvironmentVariable("FDEXTMGR_BOARDS") ?? "FD422:2").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				string[] parts = board.Split(':');
 				AddBoard(parts[0].Trim(), parts.Length > 1 ? int.Parse(parts[1]) : 1);
@@ -56,7 +70,7 @@ namespace FDExtSrvdLib
 			});
 		}
 
-		static ushort[] Chars(string text)
+		internal static ushort[] Chars(string text)
 		{
 			var chars = new ushort[128];
 			for(int i = 0; i < text.Length && i < chars.Length - 1; i++)
@@ -64,18 +78,15 @@ namespace FDExtSrvdLib
 			return chars;
 		}
 
-		static string Text(ushort[] chars)
+		internal static string Text(ushort[] chars)
 		{
+			chars = chars ?? new ushort[0];
 			int n = Array.IndexOf(chars, (ushort)0);
 			char[] text = new char[n < 0 ? chars.Length : n];
 			for(int i = 0; i < text.Length; i++)
 				text[i] = (char)chars[i];
 			return new string(text);
 		}
-
-		public int BoardsCount => boards;
-
-		public int FDObjectsCount => objects.Count;
 
 		public CFDObjectInfo this[int index] => objects[index];
 

@@ -1,34 +1,34 @@
 // Stand-in for the FDExtSrvd manager's accessor methods as 013 (DrateBex) calls them: its type
 // library version names the manager's properties get_X(...). They reach the same boards and
-// objects as FDExtMgr's properties. The boards' capture devices are not here, so asking for an
-// object's device interface fails as for a board that is not present.
+// objects as FDExtMgr's properties. A source object (video, mix or audio aux source) is handed out
+// as its capture input (FDCaptureInput); the other objects have none.
 using System;
 using System.Runtime.InteropServices;
 
 namespace FDExtSrvdLib
 {
-	public static class FDExtMgrAccessors
+	public partial class FDExtMgr
 	{
 		const int E_INVALIDARG = unchecked((int)0x80070057);
 		const int E_FAIL = unchecked((int)0x80004005);
 
-		public static int get_BoardsCount(this FDExtMgr mgr) => mgr.BoardsCount;
+		public int get_BoardsCount() => BoardsCount;
 
-		public static int get_FDObjectsCount(this FDExtMgr mgr) => mgr.FDObjectsCount;
+		public int get_FDObjectsCount() => FDObjectsCount;
 
-		public static CFDObjectInfo get_FDObjectInfoByIndex(this FDExtMgr mgr, int index)
+		public CFDObjectInfo get_FDObjectInfoByIndex(int index)
 		{
-			if(index < 0 || index >= mgr.FDObjectsCount)
+			if(index < 0 || index >= FDObjectsCount)
 				throw new COMException("No Forward object " + index, E_INVALIDARG);
-			return mgr[index];
+			return this[index];
 		}
 
 		/// <summary>The first valid object of the type at or after pNextIndex; pNextIndex moves past it.</summary>
-		public static CFDObjectInfo get_NextValidFDObjectInfo(this FDExtMgr mgr, ref int pNextIndex, CFDObjType type)
+		public CFDObjectInfo get_NextValidFDObjectInfo(ref int pNextIndex, CFDObjType type)
 		{
-			for(int i = Math.Max(pNextIndex, 0); i < mgr.FDObjectsCount; i++)
+			for(int i = Math.Max(pNextIndex, 0); i < FDObjectsCount; i++)
 			{
-				CFDObjectInfo info = mgr[i];
+				CFDObjectInfo info = this[i];
 				if(info.m_Valid == 0 || (type != CFDObjType.FDObjType_Any && info.m_FDObjType != type))
 					continue;
 				pNextIndex = i + 1;
@@ -38,59 +38,54 @@ namespace FDExtSrvdLib
 		}
 
 		/// <summary>The board's description: the Board object of that index.</summary>
-		public static object get_BoardByIndex(this FDExtMgr mgr, int index)
+		public object get_BoardByIndex(int index)
 		{
-			for(int i = 0, n = 0; i < mgr.FDObjectsCount; i++)
-				if(mgr[i].m_FDObjType == CFDObjType.FDObjType_Board && n++ == index)
-					return mgr[i];
+			for(int i = 0, n = 0; i < FDObjectsCount; i++)
+				if(this[i].m_FDObjType == CFDObjType.FDObjType_Board && n++ == index)
+					return this[i];
 			throw new COMException("No board " + index, E_INVALIDARG);
 		}
 
-		public static object get_FDObjectByIndex(this FDExtMgr mgr, int index, CFDObjType type)
+		public object get_FDObjectByIndex(int index, CFDObjType type)
 		{
-			CFDObjectInfo info = mgr.get_FDObjectInfoByIndex(index);
-			throw new COMException("The device of " + FDExtMgrText(info.m_BoardName) + " is not present", E_FAIL);
+			CFDObjectInfo info = get_FDObjectInfoByIndex(index);
+			if(info.m_FDObjType != CFDObjType.FDObjType_VideoSrc && info.m_FDObjType != CFDObjType.FDObjType_VideoMixSrc && info.m_FDObjType != CFDObjType.FDObjType_AudioAuxSrc)
+				throw new COMException(Text(info.m_FDObjName) + " of " + Text(info.m_BoardName) + " is no capture source", E_INVALIDARG);
+			return new FDCaptureInput(info).GetTransparentProxy();
 		}
 
-		public static object get_FDObjectByName(this FDExtMgr mgr, string name, CFDObjType type)
+		public object get_FDObjectByName(string name, CFDObjType type)
 		{
-			throw new COMException("The device " + name + " is not present", E_FAIL);
+			for(int i = 0; i < FDObjectsCount; i++)
+			{
+				CFDObjectInfo info = this[i];
+				GetObjectFullName(ref info, out string fullName);
+				if(fullName == name)
+					return get_FDObjectByIndex(i, type);
+			}
+			throw new COMException("No such Forward object: " + name, E_INVALIDARG);
 		}
 
-		public static object get_FDRemoteObjectByIndex(this FDExtMgr mgr, int index, CFDObjType type)
+		public object get_FDRemoteObjectByIndex(int index, CFDObjType type)
 		{
-			return mgr.get_FDObjectByIndex(index, type);
+			return get_FDObjectByIndex(index, type);
 		}
 
 		/// <summary>Remote hosts are reached through their own driver; none is here.</summary>
-		public static void ConnectRemoteHost(this FDExtMgr mgr, string hostName)
+		public void ConnectRemoteHost(string hostName)
 		{
 			throw new COMException("Remote host " + hostName + " not reachable", E_FAIL);
 		}
 
 		/// <summary>No title engine is installed with these boards.</summary>
-		public static void GetTitleEngineInfo(this FDExtMgr mgr, ref CFDObjectInfo info, out Guid clsid, out int index)
+		public void GetTitleEngineInfo(ref CFDObjectInfo info, out Guid clsid, out int index)
 		{
-			throw new COMException("No title engine for " + FDExtMgrText(info.m_FDObjName), E_FAIL);
+			throw new COMException("No title engine for " + Text(info.m_FDObjName), E_FAIL);
 		}
 
 		/// <summary>The names have no translations here: the info stays as it is.</summary>
-		public static void TranslateFDObjectInfo(this FDExtMgr mgr, uint localeId, ref CFDObjectInfo info)
+		public void TranslateFDObjectInfo(uint localeId, ref CFDObjectInfo info)
 		{
-		}
-
-		static string FDExtMgrText(ushort[] chars)
-		{
-			if(chars == null)
-				return "";
-			var text = new System.Text.StringBuilder();
-			foreach(ushort c in chars)
-			{
-				if(c == 0)
-					break;
-				text.Append((char)c);
-			}
-			return text.ToString();
 		}
 	}
 }

@@ -6,14 +6,9 @@ using Xunit;
 
 namespace DrateBex.Tests
 {
-    /// <summary>Boards, seats and GPI through the stand-in drivers (one board of two inputs here).</summary>
+    /// <summary>Boards, seats and GPI through the stand-in drivers (their one board of two inputs).</summary>
     public class BoardTests
     {
-        static BoardTests()
-        {
-            FDExtSrvdLib.FDExtMgr.AddBoard("FD422", 2);
-        }
-
         [Fact]
         public void BoardInputsAreListedOnceAcrossCloseAndCreate()
         {
@@ -31,6 +26,30 @@ namespace DrateBex.Tests
             Assert.Equal(2, face.Inputs.Count);
             Assert.Equal(2, face.Targets.Count);
             Assert.Equal(5, face.All.Count);
+        }
+
+        [Fact]
+        public unsafe void BoardInputOpensForPreviewWithItsFormatStateAndPicture()
+        {
+            Assert.True(FDExtFace.Instance.Create());
+            var input = new FDExtFace.VideoInput(FDExtFace.Instance.Inputs[0]);
+            Assert.True(input.Valid, input.ErrorText);
+            Assert.False(input.IsHD);
+            Assert.Equal(FDExtFace.Fields.TopFirst, input.Fields);
+            Assert.True(input.GetInputState(out bool signal, out bool data));
+            Assert.False(signal || data);
+
+            // A preview field as EntryInput reads it: half height, BGRA
+            uint[] picture = new uint[720 * 288];
+            long frame;
+            fixed (uint* p = picture)
+                input.GetPreview(0, new Common.Pixels((IntPtr)p, 720, 288, Common.Pixels.Format.RGB32), out frame, out bool wide);
+            input.GetVideoTime(out long now, out long time);
+            Assert.InRange(frame, 1, now);
+            Assert.True(Array.TrueForAll(picture, pixel => pixel == 0xFF000000u));
+            var levels = new double[] { 1, 1 };
+            input.GetSoundLevels(levels, out frame);
+            Assert.Equal(new double[] { 0, 0 }, levels);
         }
 
         [Fact]

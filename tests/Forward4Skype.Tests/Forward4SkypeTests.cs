@@ -21,6 +21,13 @@ namespace Forward4Skype.Tests
 {
     public class Forward4SkypeTests
     {
+        static Forward4SkypeTests()
+        {
+            // A machine without boards (the board stand-in lists one by default): a listing with a
+            // board is refused by the licence check, and the form would report it in a message box
+            Environment.SetEnvironmentVariable("FDEXTMGR_BOARDS", ";");
+        }
+
         private static void Pump(Func<bool> done, int milliseconds = 5000)
         {
             var clock = Stopwatch.StartNew();

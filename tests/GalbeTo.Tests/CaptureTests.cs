@@ -1,7 +1,8 @@
 using System;
 using System.IO;
 using System.Threading;
-using FDExtSrvdLib;
+using System.Linq;
+using DrateBex;
 using GalbeTo;
 using Xunit;
 
@@ -21,11 +22,10 @@ namespace GalbeTo.Tests
 
         static CaptureTests()
         {
-            // One board with one input, before the first face lists the devices
-            FDExtMgr.AddBoard("FDTest", 1);
+            // The first input of the board stand-in's board
             var face = new FDExtCaptureFace();
             face.Create("");
-            Input = FDExtCaptureFace.Inputs.Find(i => i.StartsWith("FDTest"));
+            Input = FDExtCaptureFace.Inputs[0];
             face.Close();
         }
 
@@ -49,6 +49,26 @@ namespace GalbeTo.Tests
             Assert.True(output.FileOk, output.FileError);
             output.SetSplitting(false, 0);
             return output;
+        }
+
+        [Fact]
+        public void ChannelInputOpensAndTheCheckStopsAtTheRefusedSeat()
+        {
+            // ChannelView.CheckCapture's order: the channel's input, opened as ChannelRunInfo.SetInput
+            // opens it (DrateBex's preview input, then the capture device), then a seat of its format
+            Assert.True(FDExtFace.Instance.Create());
+            var input = new FDExtFace.VideoInput(FDExtFace.Instance.Inputs.Single(i => i.UniqueName == Input));
+            Assert.True(input.Valid, input.ErrorText);
+            var face = new FDExtCaptureFace();
+            Assert.True(face.Create("4"));
+            Assert.True(face.SetVideoDevice(Input), face.Video.Error);
+            Assert.True(face.DeviceOk);
+
+            var licenses = new Licenses();
+            Assert.False(licenses.Add(face.Format.IsHD ? LicenseEnum.HD : LicenseEnum.SD));
+            Assert.False(string.IsNullOrEmpty(licenses.ErrorText));
+            Assert.Equal(0, licenses.SDCount + licenses.HDCount + licenses.K4Count);
+            face.Close();
         }
 
         [Fact]
