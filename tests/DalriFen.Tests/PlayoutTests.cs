@@ -100,12 +100,15 @@ namespace DalriFen.Tests
         [Fact]
         public void AutoRestoreEntryIsSetAndTakenOut()
         {
-            AutoRestore.Set(true);
-            using (var key = Registry.CurrentUser.OpenSubKey(AutoRestore.RunKey))
-                Assert.EndsWith("\" /restore", (string)key.GetValue(AutoRestore.EntryName));
-            AutoRestore.Set(false);
-            using (var key = Registry.CurrentUser.OpenSubKey(AutoRestore.RunKey))
-                Assert.Null(key.GetValue(AutoRestore.EntryName));
+            using (new RegistryGuard(AutoRestore.RunKey))
+            {
+                AutoRestore.Set(true);
+                using (var key = Registry.CurrentUser.OpenSubKey(AutoRestore.RunKey))
+                    Assert.EndsWith("\" /restore", (string)key.GetValue(AutoRestore.EntryName));
+                AutoRestore.Set(false);
+                using (var key = Registry.CurrentUser.OpenSubKey(AutoRestore.RunKey))
+                    Assert.Null(key.GetValue(AutoRestore.EntryName));
+            }
         }
 
         // D4: a MAM profile's clips and playlists come through the link, with the files' paths

@@ -42,45 +42,30 @@ namespace FDPlayer4VJ.Tests
             line.State = 1;
             Assert.True(gpi.IsStateChanged);
             Assert.Equal(1, gpi.CurrentStateUp);
+
+            // A GPI without its line never changes
+            var unbound = new SLGPILibrary.clGPIObject { Name = "In 2" };
+            unbound.GetStats();
+            Assert.False(unbound.IsStateChanged);
         }
 
         [Fact]
-        public void GpiWithoutLineNeverChanges()
-        {
-            var gpi = new SLGPILibrary.clGPIObject { Name = "In 2" };
-            gpi.GetStats();
-            Assert.False(gpi.IsStateChanged);
-        }
-
-        [Fact]
-        public void HotkeyTextReadsBackToTheSameKeys()
+        public void HotkeyTextReadsBackAndKeysMatchWhateverTheirOrder()
         {
             var hk = new clHotKey { sKeys = "Control+Shift+F5" };
             Assert.Equal(ModifierKeys.Control | ModifierKeys.Shift, hk.ModKeys);
             Assert.Equal(Key.F5, Assert.Single(hk.HotKeys));
-
-            var back = new clHotKey { sKeys = hk.sKeys };
-            Assert.True(back.IsEqualTo(hk));
+            Assert.True(new clHotKey { sKeys = hk.sKeys }.IsEqualTo(hk));
             Assert.Equal("Return", new clHotKey { sKeys = "Return" }.sKeys);
-        }
-
-        [Fact]
-        public void HotkeyTextDropsUnknownKeysAndEmptyIsNoBinding()
-        {
-            var hk = new clHotKey { sKeys = "Alt+NoSuchKey+A" };
-            Assert.Equal("Alt+A", hk.sKeys);
+            // Unknown keys are dropped; an empty text is no binding
+            Assert.Equal("Alt+A", new clHotKey { sKeys = "Alt+NoSuchKey+A" }.sKeys);
             Assert.True(new clHotKey { sKeys = "" }.IsEmpty);
-        }
 
-        [Fact]
-        public void HotkeysMatchWhateverTheKeyOrder()
-        {
             var ab = new clHotKey();
             ab.HotKeys.AddRange(new[] { Key.A, Key.B });
             var ba = new clHotKey();
             ba.HotKeys.AddRange(new[] { Key.B, Key.A });
             Assert.True(ab.IsEqualTo(ba));
-
             ba.ModKeys = ModifierKeys.Control;
             Assert.False(ab.IsEqualTo(ba));
         }

@@ -12,35 +12,26 @@ namespace QuaraFen.Tests
 {
     /// <summary>
     /// The program's windows, run under Xvfb. Message boxes are answered by closing them
-    /// (Cancel), and their captions are recorded. The tool-path settings are restored afterwards.
+    /// (Cancel), and their captions are recorded. The tool-path settings are put back afterwards.
     /// </summary>
     public class WindowTests : IDisposable
     {
         const string SettingsKey = @"Software\BelnoTia\QuaraFen\Settings";
-        readonly Dictionary<string, object> savedSettings = new Dictionary<string, object>();
+        readonly RegistryGuard registry = new RegistryGuard(SettingsKey);
         readonly string dir = Path.Combine(Path.GetTempPath(), "QuaraFen.Tests." + Guid.NewGuid().ToString("N"));
 
         public WindowTests()
         {
             Directory.CreateDirectory(dir);
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
-            {
-                foreach (string name in key.GetValueNames())
-                    savedSettings[name] = key.GetValue(name);
-                foreach (string name in key.GetValueNames())
-                    key.DeleteValue(name);
-            }
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SettingsKey, true))
+                if (key != null)
+                    foreach (string name in key.GetValueNames())
+                        key.DeleteValue(name);
         }
 
         public void Dispose()
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKey))
-            {
-                foreach (string name in key.GetValueNames())
-                    key.DeleteValue(name);
-                foreach (var pair in savedSettings)
-                    key.SetValue(pair.Key, pair.Value);
-            }
+            registry.Dispose();
             Directory.Delete(dir, true);
         }
 

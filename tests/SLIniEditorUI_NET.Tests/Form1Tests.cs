@@ -126,6 +126,27 @@ namespace SLIniEditorUI_NET.Tests
             Assert.Equal(9, Property("FadeIn").GetValue(_form.PropertyBag));
         }
 
+        [Fact]
+        public void SelectNoneInvertAndAll_DecideWhoseSettingsTheGridShows()
+        {
+            File.WriteAllText(_media.Path("a.slini"), "FadeIn=5\r\n");
+            Call("FillFileList", new List<string> { _media.Avi("a.avi", 64, 48, 10), _media.Avi("b.avi", 64, 48, 10) });
+
+            Call("UnSelectAll");
+            Assert.Empty(FileList.SelectedItems);
+            Call("InvertSelected");
+            Assert.Equal(2, FileList.SelectedItems.Count);
+            Assert.IsType<string>(Property("FadeIn").GetValue(_form.PropertyBag));
+
+            FileList.Items[0].Selected = false;
+            Call("InvertSelected");
+            Assert.Equal("a.avi", Assert.Single(FileList.SelectedItems.Cast<ListViewItem>()).SubItems[3].Text);
+            Assert.Equal(5, Property("FadeIn").GetValue(_form.PropertyBag));
+
+            Call("SelectAll");
+            Assert.Equal(2, FileList.SelectedItems.Count);
+        }
+
         [Theory]
         [InlineData("FadeIn", 999, 250)]
         [InlineData("FrameRate", 500.0, 120.0)]

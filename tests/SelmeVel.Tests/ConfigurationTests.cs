@@ -1,9 +1,9 @@
-using Microsoft.Win32;
 using SelmeVel.Helpers;
 using SelmeVel.Models;
 using SLGSM.Common.Helpers;
 using SLGSM.Common.Log;
 using System;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
@@ -16,6 +16,17 @@ namespace SelmeVel.Tests
     /// </summary>
     public class ConfigurationTests
     {
+        /// <summary>The models make their default data folder under LocalApplicationData: the tests point it at temp.</summary>
+        internal static void UseTempDataFolder()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "SelmeVelTests-data"));
+        }
+
+        static ConfigurationTests()
+        {
+            UseTempDataFolder();
+        }
+
         private static SingleSmsMonitoringModel CreateModel()
         {
             return new SingleSmsMonitoringModel(new Logger());
@@ -97,18 +108,7 @@ namespace SelmeVel.Tests
         [Fact]
         public void ProgramSettingsAreKeptInTheRegistry()
         {
-            bool existed;
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(RegistryHelper.ProgramSettingsFolder))
-            {
-                existed = key != null;
-            }
-            ProgramSettingsModel original = new ProgramSettingsModel();
-            if (existed)
-            {
-                original.LoadFromRegistry();
-                original.LoadLanguages();
-            }
-            try
+            using (new RegistryGuard(RegistryHelper.ProgramSettingsFolder))
             {
                 // as MainViewModel does, languages are loaded before the settings are saved
                 ProgramSettingsModel saved = new ProgramSettingsModel { LogFileFolder = "/tmp/selmevel-log", RemoveSmsOnDisconnect = true, ShowLastNMessage = 42 };
@@ -122,17 +122,6 @@ namespace SelmeVel.Tests
                 Assert.True(loaded.RemoveSmsOnDisconnect);
                 Assert.Equal(42, loaded.ShowLastNMessage);
                 Assert.Equal(saved.CurrLanguage, loaded.CurrLanguage);
-            }
-            finally
-            {
-                if (existed)
-                {
-                    original.SaveToRegistry();
-                }
-                else
-                {
-                    Registry.CurrentUser.DeleteSubKeyTree(RegistryHelper.ProgramSettingsFolder, false);
-                }
             }
         }
 

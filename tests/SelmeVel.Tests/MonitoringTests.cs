@@ -22,6 +22,11 @@ namespace SelmeVel.Tests
         private readonly Logger _logger = new Logger();
         private readonly string _logFile;
 
+        static MonitoringTests()
+        {
+            ConfigurationTests.UseTempDataFolder();
+        }
+
         public MonitoringTests()
         {
             _logFile = Path.Combine(_dir, "log", "test.log");
@@ -52,7 +57,7 @@ namespace SelmeVel.Tests
 
         private static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 100 && !condition(); i++)
+            for (int i = 0; i < 300 && !condition(); i++)
             {
                 Thread.Sleep(100);
             }

@@ -25,12 +25,9 @@ public class GroupDescTests
         Assert.Equal(0, group.SortedStartPos);
         Assert.Equal("Number", group.SortByInt);
         Assert.Null(group.SortByStr);
-    }
 
-    [Fact]
-    public void SortedByColumnItselfNeedsNoValue()
-    {
-        var group = Load("<Group Min='1' Max='5' ColumnName='Number' Sorted='1'/>");
+        // Sorted by the filter column itself: no value and no sort columns are needed
+        group = Load("<Group Min='1' Max='5' ColumnName='Number' Sorted='1'/>");
         Assert.Equal("", group.ColumnValue);
         Assert.Equal("", group.SortByInt);
         Assert.Equal("", group.SortByStr);

@@ -14,6 +14,8 @@ namespace ZenleLor.Common.Tests
     {
         const int Office = 7771;
         const string Key = @"Software\PrivaDor-Nsk\ZenleLor\7771";
+        // The form layout goes to the program's own key, the rest to the office's key.
+        readonly RegistryGuard registry = new RegistryGuard(@"Software\PrivaDor-Nsk\ZenleLor");
         ProgSettings prf = new ProgSettings();
 
         public SettingsTests()
@@ -29,6 +31,7 @@ namespace ZenleLor.Common.Tests
             prf.numberOfOffice = 1;
             prf.ConnectionString = "";
             Registry.CurrentUser.DeleteSubKeyTree(Key, false);
+            registry.Dispose();
         }
 
         [Fact]

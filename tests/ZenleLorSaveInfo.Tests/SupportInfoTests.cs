@@ -10,6 +10,7 @@ namespace ZenleLorSaveInfo.Tests
     public class SupportInfoTests : IDisposable
     {
         const string Key = @"Software\PrivaDor-Nsk\ZenleLor\7772";
+        readonly RegistryGuard registry = new RegistryGuard(@"Software\PrivaDor-Nsk\ZenleLor");
         readonly string arc = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zl-info-" + Guid.NewGuid().ToString("N"))).FullName;
 
         public SupportInfoTests()
@@ -25,6 +26,7 @@ namespace ZenleLorSaveInfo.Tests
         public void Dispose()
         {
             Registry.CurrentUser.DeleteSubKeyTree(Key, false);
+            registry.Dispose();
             Directory.Delete(arc, true);
         }
 
