@@ -26,6 +26,8 @@ namespace Forward4Skype.Tests
             // A machine without boards (the board stand-in lists one by default): a listing with a
             // board is refused by the licence check, and the form would report it in a message box
             Environment.SetEnvironmentVariable("FDEXTMGR_BOARDS", ";");
+            // The form saves its settings on closing: under Mono into XDG_DATA_HOME, kept in temp
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "Forward4SkypeTests-data"));
         }
 
         private static void Pump(Func<bool> done, int milliseconds = 5000)
