@@ -1,6 +1,9 @@
 // Added for 008 (SLIni editor): the declarations of 008's MovieListLibraryLib interop copy that
 // 020's copy lacks (ISLTMMovie4, ISLTMMovie7, SLTMMovieInfoEx, SLTMMovieInfoEx3, and the missing
-// base ISLTMMovie3), and the stand-in movie's side of them.
+// base ISLTMMovie3), and the stand-in movie's side of them. ISLTMMovie4 and ISLTMMovie7 also hold
+// the members that 013 (DrateBex) and 014 (FDPlayer4VJ) call on them; the movie implements those
+// in SLTMMovieDrateBex.cs and SLTMMovie7.cs.
+using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
@@ -78,6 +81,13 @@ namespace MovieListLibraryLib
         }
         [MethodImpl(MethodImplOptions.InternalCall)]
         void GetInfoEx([In, Out] ref SLTMMovieInfoEx pVal);
+        double TargetFrameRate { get; set; }
+        int AVPrepare(uint sampleRate, int channels, ESoundSampleType sampleType, int targetUpperFieldFirst);
+        IntPtr GetCurrShotA(out int pCx, out int pCy, out int pAlpha);
+        int GetCurrShotHr(out int pCx, out int pCy, out int pAlpha, IntPtr ppShot);
+        int IncrementShotNumberHr(int shots, ref int pRestShot);
+        int Prepare2(int targetUpperFieldFirst);
+        int SetPos(int shot);
     }
 
     [ComImport, Guid("28F8D5F0-9AFA-4774-A64C-A0E700A4196D"), InterfaceType(ComInterfaceType.InterfaceIsDual)]
@@ -85,6 +95,13 @@ namespace MovieListLibraryLib
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
         void GetInfoEx3([In, Out] ref SLTMMovieInfoEx3 pInfo, [MarshalAs(UnmanagedType.BStr)] out string pFileName);
+        double MarkIn { get; set; }
+        double MarkOut { get; set; }
+        double TargetFrameRate { get; set; }
+        void PrepareEx(ref PrepareInfo info);
+        int SetPos(int shot);
+        int IncrementShotNumberHr(int step, ref int shot);
+        void GetCurrShotEx(ref ShotInfo info);
     }
 
     public partial class SLTMMovie : ISLTMMovie4, ISLTMMovie7
@@ -111,7 +128,6 @@ namespace MovieListLibraryLib
         public virtual void GetInfoEx3(ref SLTMMovieInfoEx3 pInfo, out string pFileName)
         {
             int cb = pInfo._cb;
-            double duration = _info._srcFrameRate > 0 ? _info._srcDurationShots / _info._srcFrameRate : 0;
             pInfo = new SLTMMovieInfoEx3
             {
                 _cb = cb, _type = _info._type, _durationShots = _info._durationShots,
@@ -123,7 +139,7 @@ namespace MovieListLibraryLib
                 _srcAspectRatioX = _info._srcAspectRatioX, _srcAspectRatioY = _info._srcAspectRatioY,
                 _sliniFieldOrder = _info._sliniFieldOrder, _sliniAspectRatioX = _info._sliniAspectRatioX,
                 _sliniAspectRatioY = _info._sliniAspectRatioY, _sliniCrop = _info._sliniCrop,
-                _markIn = 0, _markOut = duration, _fullDuration = duration
+                _markIn = 0, _markOut = FullDuration, _fullDuration = FullDuration
             };
             pFileName = _file;
         }

@@ -72,27 +72,6 @@ namespace MovieListLibraryLib
 		}
 	}
 
-	/// <summary>
-	/// The frame grab members of ISLTMMovie7 (its interop copy, in SLTMMovie4.cs, is not partial
-	/// and declares GetInfoEx3 only); they reach the stand-in movie.
-	/// </summary>
-	public static class SLTMMovie7Members
-	{
-		extension(ISLTMMovie7 movie)
-		{
-			SLTMMovie Movie => (SLTMMovie)movie;
-			public string fileName => movie.Movie.fileName;
-			public double MarkIn { get => movie.Movie.MarkIn; set => movie.Movie.MarkIn = value; }
-			public double MarkOut { get => movie.Movie.MarkOut; set => movie.Movie.MarkOut = value; }
-			public double TargetFrameRate { get => movie.Movie.TargetFrameRate; set => movie.Movie.TargetFrameRate = value; }
-			public void PrepareEx(ref PrepareInfo info) => movie.Movie.PrepareEx(ref info);
-			public void Unprepare() => movie.Movie.Unprepare();
-			public void SetPos(int shot) => movie.Movie.SetPos(shot);
-			public int IncrementShotNumberHr(int step, ref int shot) => movie.Movie.IncrementShotNumberHr(step, ref shot);
-			public void GetCurrShotEx(ref ShotInfo info) => movie.Movie.GetCurrShotEx(ref info);
-		}
-	}
-
 	public partial class SLTMMovie
 	{
 		double? _markOut;
@@ -108,12 +87,15 @@ namespace MovieListLibraryLib
 
 		public virtual string fileName => _file;
 
+		/// <summary>The length of the source in seconds.</summary>
+		double FullDuration => _info._srcFrameRate > 0 ? _info._srcDurationShots / _info._srcFrameRate : 0;
+
 		public virtual double MarkIn { get; set; }
 
 		/// <summary>The whole source until set.</summary>
 		public virtual double MarkOut
 		{
-			get => _markOut ?? (_info._srcFrameRate > 0 ? _info._srcDurationShots / _info._srcFrameRate : 0);
+			get => _markOut ?? FullDuration;
 			set => _markOut = value;
 		}
 
@@ -179,11 +161,12 @@ namespace MovieListLibraryLib
 			_frames = null;
 		}
 
-		public virtual void SetPos(int shot)
+		public virtual int SetPos(int shot)
 		{
 			if (_frames == null)
 				throw new COMException("E_FAIL: movie is not prepared", unchecked((int)0x80004005));
 			_pos = Math.Max(0, Math.Min(shot, _frames.Count - 1));
+			return (int)SLTMHResults.SLTM_S_OK;
 		}
 
 		/// <summary>Decodes the frame at the position into the current shot, gives its number and moves on by step.</summary>
@@ -214,17 +197,12 @@ namespace MovieListLibraryLib
 			Marshal.Copy(shotBytes, 0, _shot, shotBytes.Length);
 			_shotSize = shotBytes.Length;
 			shot = _pos;
-			_pos = Math.Max(0, Math.Min(_pos + step, _frames.Count - 1));
-			return (int)SLTMHResults.SLTM_S_OK;
+			return SetPos(_pos + step);
 		}
 
 		public virtual void GetCurrShotEx(ref ShotInfo info)
 		{
-			if (_shot == IntPtr.Zero)
-				throw new COMException("E_FAIL: no current shot", unchecked((int)0x80004005));
-			info._cx = _info._srcCX;
-			info._cy = _info._srcCY;
-			info._pShot = _shot;
+			info._pShot = GetCurrShot(out info._cx, out info._cy);
 			info._shotFormat = (int)_shotFormat;
 			info._shotSizeBytes = _shotSize;
 		}

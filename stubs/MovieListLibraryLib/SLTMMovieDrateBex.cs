@@ -1,8 +1,9 @@
 // Added for 013 (DrateBex): the members of ISLTMMovie / ISLTMMovie4 / ISLTMMovieTypes that its
-// wrappers call (their interop copies are not partial, so the members are extension members that
-// reach the stand-in movie), the picture frame of an image movie, and the declarations of the
-// further movie interfaces 013 wraps (ISLTMMovie8, ISLTMMovieExtended, ISLTMMovieAudioNEx), which
-// the stand-in movie does not implement.
+// wrappers call (those of ISLTMMovie and ISLTMMovieTypes are extension members that reach the
+// stand-in, as 020's interop copies of these interfaces are not partial; ISLTMMovie4, in
+// SLTMMovie4.cs, declares its own), the picture frame of an image movie, and the declarations of
+// the further movie interfaces 013 wraps (ISLTMMovie8, ISLTMMovieExtended, ISLTMMovieAudioNEx),
+// which the stand-in movie does not implement.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -143,7 +144,7 @@ namespace MovieListLibraryLib
 		void AudioUseRemapping(int use);
 	}
 
-	/// <summary>The members of the movie interfaces that 013 calls; they reach the stand-in movie.</summary>
+	/// <summary>The members of ISLTMMovie and ISLTMMovieTypes that 013 and 014 call; they reach the stand-in.</summary>
 	public static class SLTMMovieDrateBexMembers
 	{
 		extension(ISLTMMovie movie)
@@ -171,18 +172,6 @@ namespace MovieListLibraryLib
 			public void Init(SLTMMovieType type, string fileName, int duration, int fadeIn, int fadeOut) => movie.Movie.Init(type, fileName, duration, fadeIn, fadeOut);
 			public int Prepare(int targetUpperFieldFirst) => movie.Movie.Prepare(targetUpperFieldFirst);
 			public void Unprepare() => movie.Movie.Unprepare();
-		}
-
-		extension(ISLTMMovie4 movie)
-		{
-			SLTMMovie Movie4 => (SLTMMovie)movie;
-			public double TargetFrameRate { get => movie.Movie4.TargetFrameRate; set => movie.Movie4.TargetFrameRate = value; }
-			public int AVPrepare(uint sampleRate, int channels, ESoundSampleType sampleType, int targetUpperFieldFirst) => movie.Movie4.AVPrepare(sampleRate, channels, sampleType, targetUpperFieldFirst);
-			public IntPtr GetCurrShotA(out int pCx, out int pCy, out int pAlpha) => movie.Movie4.GetCurrShotA(out pCx, out pCy, out pAlpha);
-			public int GetCurrShotHr(out int pCx, out int pCy, out int pAlpha, IntPtr ppShot) => movie.Movie4.GetCurrShotHr(out pCx, out pCy, out pAlpha, ppShot);
-			public int IncrementShotNumberHr(int shots, ref int pRestShot) => movie.Movie4.IncrementShotNumberHr(shots, ref pRestShot);
-			public int Prepare2(int targetUpperFieldFirst) => movie.Movie4.Prepare(targetUpperFieldFirst);
-			public int SetPos(int shot) { movie.Movie4.SetPos(shot); return (int)SLTMHResults.SLTM_S_OK; }
 		}
 
 		extension(ISLTMMovieTypes types)
@@ -260,6 +249,8 @@ namespace MovieListLibraryLib
 			_pos = 0;
 			return (int)SLTMHResults.SLTM_S_OK;
 		}
+
+		public virtual int Prepare2(int targetUpperFieldFirst) => Prepare(targetUpperFieldFirst);
 
 		/// <summary>No audio decoder is here.</summary>
 		public virtual int AVPrepare(uint sampleRate, int channels, ESoundSampleType sampleType, int targetUpperFieldFirst)
