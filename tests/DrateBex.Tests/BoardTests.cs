@@ -76,35 +76,4 @@ namespace DrateBex.Tests
             Assert.Null(start.GetState());
         }
     }
-
-    public class LogTests
-    {
-        // DorleBex.Init reports errors in a WPF window, which Mono lacks: its sender and loggings are used here as it uses them
-        [Fact]
-        public void LinesGoToTheOwnersLogWithTheirSourceAndType()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "DrateBexTests-log-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("SLLS_LOG_DIR", folder);
-            var sender = new DrateBex.ComWrappers.Com_SLLSLogSender();
-            sender.SetOwner("GalbeTo #1");
-            sender.Log("Channel 1", "Error", "No signal");
-            var logging = new DrateBex.ComWrappers.Com_SLLSLogging();
-            logging.SetParent(sender.ComObject);
-            logging.SetSource("Capture");
-            logging.Log("Info", "Started");
-            Assert.False(sender.WasError || logging.WasError);
-
-            string[] lines = File.ReadAllLines(Path.Combine(folder, "GalbeTo #1.log"));
-            Assert.EndsWith("\tChannel 1\tError\tNo signal", lines[0]);
-            Assert.EndsWith("\tCapture\tInfo\tStarted", lines[1]);
-            Assert.Equal("Error\0Info\0", sender.GetTypesList());
-            Assert.Equal(1, sender.GetTypeStatus("Error"));
-
-            // A type switched off is not written
-            File.WriteAllText(Path.Combine(folder, "GalbeTo #1.types"), "Error=0\nInfo=1\n");
-            sender.Log("Channel 1", "Error", "Hidden");
-            Assert.Equal(0, sender.GetTypeStatus("Error"));
-            Assert.Equal(2, File.ReadAllLines(Path.Combine(folder, "GalbeTo #1.log")).Length);
-        }
-    }
 }

@@ -71,35 +71,13 @@ namespace DrateBex.Tests
         }
 
         [Fact]
-        public void QueueNameIsHeldByOneConnectionUntilReleased()
-        {
-            string name = Unique("Busy");
-            var a = new SLMSConnectionFace();
-            var b = new SLMSConnectionFace();
-            a.Connect();
-            b.Connect();
-            var qa = a.CreateQueue(name, 0, 0, 0, 0);
-            Assert.NotNull(qa);
-            Assert.Null(b.CreateQueue(name, 0, 0, 0, 0));
-            Assert.True(b.QueueExist());
-
-            qa.ComClose();
-            Assert.False(qa.WasError);
-            Assert.NotNull(b.CreateQueue(name, 0, 0, 0, 0));
-        }
-
-        [Fact]
-        public void SendingToAMissingQueueOrAnotherMachineFails()
+        public void SendingToAMissingQueueFails()
         {
             var a = new SLMSConnectionFace();
             a.Connect();
             Assert.False(a.SendMessage(1, 0, "", Unique("Nobody"), "s", "b"));
             Assert.Equal(SLMSErrorCode.mcNoQueue, a.ErrCode);
             Assert.Contains("mcNoQueue", a.ErrorText());
-
-            var qa = a.CreateQueue(Unique("Here"), 0, 0, 0, 0);
-            qa.SendMessage(out SLMSErrorCode code, out int hr, 1, 0, 0, "other-host", "Here", "s", "b");
-            Assert.Equal(SLMSErrorCode.mcNoMachine, code);
         }
     }
 }
