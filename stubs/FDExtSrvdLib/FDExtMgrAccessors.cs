@@ -51,7 +51,7 @@ namespace FDExtSrvdLib
 			CFDObjectInfo info = get_FDObjectInfoByIndex(index);
 			if(info.m_FDObjType != CFDObjType.FDObjType_VideoSrc && info.m_FDObjType != CFDObjType.FDObjType_VideoMixSrc && info.m_FDObjType != CFDObjType.FDObjType_AudioAuxSrc)
 				throw new COMException(Text(info.m_FDObjName) + " of " + Text(info.m_BoardName) + " is no capture source", E_INVALIDARG);
-			return new FDCaptureInput(info).GetTransparentProxy();
+			return new FDCaptureInput(info);
 		}
 
 		public object get_FDObjectByName(string name, CFDObjType type)
