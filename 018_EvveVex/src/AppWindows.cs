@@ -81,6 +81,8 @@ namespace EvveVex
     {
         public readonly string Name;
         private TransString _title;
+        // The views of the window and their panes
+        private readonly Dictionary<FrameworkElement, string> _views = new Dictionary<FrameworkElement, string>();
 
         protected WindowSaveInfo(string name)
         {
@@ -152,12 +154,28 @@ namespace EvveVex
             place.Maximized.Val = window.WindowState == WindowState.Maximized;
         }
 
-        // Makes the window where it is not open, without showing it
+        // Makes the window where it is not open, without showing it: its texts translated and
+        // the views made for it in their panes
         public Window CreateItem()
         {
             if (CreatedItem == null)
-                AppWindows.SetInfo(New(), this);
+            {
+                Window window = New();
+                new WPFTranslation(window);
+                AppWindows.SetInfo(window, this);
+                foreach (var view in _views)
+                    GetPanes().Put(view.Value, view.Key);
+            }
             return CreatedItem;
+        }
+
+        // Puts the view in its pane: now where the window is open, else when it is made (a
+        // window made before the main window is shown can't take that window as its owner)
+        internal void PutView(string pane, FrameworkElement view)
+        {
+            _views[view] = pane;
+            if (CreatedItem != null)
+                GetPanes().Put(pane, view);
         }
 
         // Makes the window where it is not open and shows it (in front, with activate)
@@ -242,13 +260,12 @@ namespace EvveVex
         // The view, once made
         public T Instance { get; private set; }
 
-        // Makes the view where it is not made and puts it in its pane
+        // Makes the view where it is not made, its texts translated, and puts it in its pane
         public T Create()
         {
-            Panes panes = WindowInfo.GetPanes();
             if (Instance == null)
-                Instance = new T();
-            panes.Put(PositionPane, Instance);
+                new WPFTranslation(Instance = new T());
+            WindowInfo.PutView(PositionPane, Instance);
             return Instance;
         }
 

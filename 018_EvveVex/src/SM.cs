@@ -104,6 +104,12 @@ namespace Common
             return sm.Sep(" ").Add(value);
         }
 
+        // A character sequence is appended as its characters, as after +
+        public static SM operator -(SM sm, System.Collections.Generic.IEnumerable<char> chars)
+        {
+            return sm.Sep(" ") + (chars ?? "");
+        }
+
         public static implicit operator SM(string value)
         {
             return new SM().Add(value);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Common;
 using EvveVex;
 using Xunit;
@@ -138,6 +139,14 @@ namespace EvveVex.Tests
             string s = SM.New - "Player.Fade" - 100 - '(' + "1.00" + ')';
             Assert.Equal("Player.Fade 100 (1.00)", s);
             Assert.Equal("a, b", (string)(SM.New.Sep(", ") + "a").Sep(", ").Add("b"));
+        }
+
+        [Fact]
+        public void StringMakerAppendsCharactersAfterMinus()
+        {
+            // GalbeTo's GetState answer: the state, then one character a channel
+            var channels = new[] { 0, 1, 3 };
+            Assert.Equal("Idle 013", (string)(SM.New + "Idle" - channels.Select(c => (char)('0' + c))));
         }
     }
 
