@@ -80,8 +80,10 @@ namespace DrateBex
         if(!IsOpen) return;
         IsOpen=false;
         // The COM object is released here, so any wrapper built on OpenObject must be dropped
-        // first, as the subclass Close methods do.
-        Marshal.ReleaseComObject(OpenObject);
+        // first, as the subclass Close methods do. A stand-in object of this machine is no COM
+        // object: it is released by Dispose
+        if(Marshal.IsComObject(OpenObject)) Marshal.ReleaseComObject(OpenObject);
+        else (OpenObject as IDisposable)?.Dispose();
         OpenObject=null;
       }
 

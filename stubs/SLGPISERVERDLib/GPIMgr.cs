@@ -1,7 +1,8 @@
 // Stand-in for the GPI server COM library (coclass SLGPIMgr): the manager of the GPI inputs and
-// outputs of the boards' GPI hardware. No GPI hardware is here: the manager lists no GPI, so
-// enumeration ends at once and creating a GPI by index or name fails as for an unknown one.
-// The GPI objects' interfaces are declared for their callers; nothing here implements them.
+// outputs of the boards' GPI hardware. No GPI hardware is here: the lines are named by the
+// environment variable SLGPI_LINES, "name:Type;name:Type" with Type a CGPITypes name without
+// "GPIT_" (e.g. "Start:InputBool;Stop:InputBool;Tally:OutputBool"); unset, there is no line.
+// A line's object (SLGPILine, GPILine.cs) keeps its level in a file of SLGPI_DIR.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -110,12 +111,25 @@ namespace SLGPISERVERDLib
 		const int E_INVALIDARG = unchecked((int)0x80070057);
 		const int ERROR_NOT_FOUND = unchecked((int)0x80070490);
 
-		/// <summary>The GPI lines the hardware offers, in index order; none here.</summary>
+		/// <summary>The GPI lines the hardware offers, in index order.</summary>
 		protected readonly List<KeyValuePair<string, CGPITypes>> Lines = new List<KeyValuePair<string, CGPITypes>>();
 
-		/// <summary>The hardware is scanned for the types in the mask; no hardware answers.</summary>
+		public SLGPIMgrClass()
+		{
+			Rescan((1 << (int)CGPITypes.GPIT_TotalTypes) - 1);
+		}
+
+		/// <summary>The lines of SLGPI_LINES whose types are in the mask.</summary>
 		public virtual void Rescan(int GPITypes_Mask)
 		{
+			Lines.Clear();
+			foreach (string line in (Environment.GetEnvironmentVariable("SLGPI_LINES") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int colon = line.LastIndexOf(':');
+				var type = (CGPITypes)Enum.Parse(typeof(CGPITypes), "GPIT_" + line.Substring(colon + 1).Trim());
+				if ((GPITypes_Mask >> (int)type & 1) != 0)
+					Lines.Add(new KeyValuePair<string, CGPITypes>(line.Substring(0, colon).Trim(), type));
+			}
 		}
 
 		public virtual void GetCountOfGPIs(out int pCount)
@@ -157,10 +171,9 @@ namespace SLGPISERVERDLib
 			}
 		}
 
-		/// <summary>The GPI object of a line is the hardware's; none is here.</summary>
 		public virtual void CreateGPIByIndex(int Index, out object ppIUnkGPI)
 		{
-			throw new COMException("GPI device not present: " + Line(Index).Key, ERROR_NOT_FOUND);
+			ppIUnkGPI = new SLGPILine(Line(Index).Key);
 		}
 
 		public virtual void CreateGPIByName(string GPIName, out object ppGPI)

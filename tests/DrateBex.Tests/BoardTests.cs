@@ -75,5 +75,56 @@ namespace DrateBex.Tests
             Assert.Equal("Signal Start not found", (string)start.ErrorText);
             Assert.Null(start.GetState());
         }
+
+        [Fact]
+        public void GpiLevelRaisedOutsideReachesTheInputAndAnOutputKeepsItsState()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "SLGPI-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("SLGPI_LINES", "In 1:InputBool;In 2:InputBool;Out 1:OutputBool");
+            Environment.SetEnvironmentVariable("SLGPI_DIR", dir);
+            try
+            {
+                SLGPIFace.Instance.Close();
+                SLGPIFace.Instance.Init();
+                Assert.Equal(new[] { "In 1", "In 2" }, SLGPIFace.Instance.InputBool.Select(g => g.Name));
+                Assert.Equal("Out 1", Assert.Single(SLGPIFace.Instance.OutputBool).Name);
+
+                var start = new GPIInputBoolBindName();
+                start.SetName("In 1");
+                Assert.True(start.Valid, (string)start.ErrorText);
+                Assert.False(start.GetState());
+                int ticks = 0;
+                Assert.False(start.CheckChange(true, ref ticks));
+
+                Directory.CreateDirectory(dir);
+                File.WriteAllText(Path.Combine(dir, "In 1"), "1");
+                Assert.True(start.CheckChange(true, ref ticks));
+                Assert.InRange(Environment.TickCount - ticks, 0, 5000);
+                Assert.True(start.GetState());
+                Assert.False(start.CheckChange(true, ref ticks));
+                File.WriteAllText(Path.Combine(dir, "In 1"), "0");
+                bool on = false, off = false;
+                Assert.True(start.CheckChange(true, ref on, ref off));
+                Assert.False(on);
+                Assert.True(off);
+
+                var tally = new GPIBoolBindName();
+                tally.SetName("Out 1");
+                tally.SetState(true);
+                Assert.Equal("1", File.ReadAllText(Path.Combine(dir, "Out 1")));
+                tally.SetState(false);
+                Assert.Equal("0", File.ReadAllText(Path.Combine(dir, "Out 1")));
+
+                // The lines are no COM objects: closing them must not release them as such
+                SLGPIFace.Instance.Close();
+            }
+            finally
+            {
+                SLGPIFace.Instance.Close();
+                Environment.SetEnvironmentVariable("SLGPI_LINES", null);
+                Environment.SetEnvironmentVariable("SLGPI_DIR", null);
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            }
+        }
     }
 }
