@@ -1,9 +1,9 @@
 // Stand-in for the native audio scanner COM component of SLAudioScannerLib (IFenteNiaMS, CLSID
 // 6E310CA1-4AE9-40D6-97E5-56348DE7DD15). It decodes PCM and IEEE-float WAV files (one audio stream),
 // measures the peak, RMS or ITU-R BS.1770 integrated loudness, works out the gain that brings the
-// file to the target level and writes it to the file's .SLIni side file. Video containers are
-// listed as supported so that the audio-beside-video rules apply, but this stand-in has no video
-// decoder: SetFile on them fails with E_ACCESSDENIED, the code the caller reports as NODECODER.
+// file to the target level and writes it to the file's .SLIni side file. Of an AVI file it reads the
+// first audio stream, PCM or float as in a WAV, from the chunks GETAVIINFOLib lists; there is no
+// decoder for compressed audio: SetFile fails with E_ACCESSDENIED, reported as NODECODER.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -60,8 +60,7 @@ namespace SLAudioScannerLib
             pnAudioStreams = 0;
             pbMustBeIndexed = 0;
             if (!File.Exists(name)) throw new COMException("File not found: " + name, E_FILENOTFOUND);
-            if (!IsAudio(name)) throw new COMException("No decoder for " + Path.GetExtension(name), E_NODECODER);
-            var wav = WavReader.Open(name);
+            var wav = WavReader.Open(name, IsAudio(name));
             if (wav.DataLength == 0) { wav.Dispose(); throw new COMException("The file has no audio data.", E_NOTFOUND); }
             _wav = wav;
             _name = name;
@@ -220,23 +219,56 @@ namespace SLAudioScannerLib
             return values.Count == 0 ? null : values;
         }
 
-        /// <summary>RIFF/WAVE reader for PCM (8/16/24/32 bit) and IEEE float (32/64 bit) data.</summary>
+        /// <summary>
+        /// Reader of PCM (8/16/24/32 bit) and IEEE float (32/64 bit) data: the data chunk of a WAV
+        /// file, or the audio chunks of an AVI file's first audio stream read as one run of data.
+        /// </summary>
         sealed class WavReader : IDisposable
         {
             BinaryReader _reader;
-            long _dataStart;
+            readonly List<long> _chunkStarts = new List<long>(), _chunkLengths = new List<long>();
             bool _float;
             public int Channels, SampleRate, BlockAlign, Bits;
             public long DataLength, Position;
 
-            public static WavReader Open(string name)
+            public static WavReader Open(string name, bool wave)
             {
                 var w = new WavReader();
                 w._reader = new BinaryReader(new FileStream(name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
-                try { w.ReadHeader(); }
-                catch (EndOfStreamException) { w.Dispose(); throw new COMException("Not a valid WAV file.", E_NODECODER); }
+                try { if (wave) w.ReadHeader(); else w.ReadAvi(name); }
+                catch (EndOfStreamException) { w.Dispose(); throw new COMException("Not a valid " + (wave ? "WAV" : "AVI") + " file.", E_NODECODER); }
                 catch { w.Dispose(); throw; }
                 return w;
+            }
+
+            /// <summary>The first audio stream of an AVI file; with none, there is no audio data.</summary>
+            void ReadAvi(string name)
+            {
+                var avi = new GETAVIINFOLib.GetAVIInfo();
+                int count, written;
+                try
+                {
+                    avi.FastLoad(name);
+                    avi.GetAudioChunkNumber(0, out count);
+                }
+                catch (COMException e)
+                {
+                    if (e.ErrorCode == unchecked((int)0x80070057)) return; // no audio stream
+                    throw new COMException("Not a valid AVI file.", E_NODECODER);
+                }
+                var format = new byte[256];
+                avi.GetAudioFormatInfo(0, out format[0], format.Length, out written);
+                ReadFormat(new BinaryReader(new MemoryStream(format, 0, written)), written);
+                for (int i = 0; i < count; i++)
+                {
+                    int begin;
+                    uint size, bytes;
+                    avi.GetAudioChunkInfo(0, i, out begin, out size, out bytes);
+                    _chunkStarts.Add(begin);
+                    _chunkLengths.Add(bytes);
+                    DataLength += bytes;
+                }
+                DataLength -= DataLength % BlockAlign;
             }
 
             void ReadHeader()
@@ -253,29 +285,16 @@ namespace SLAudioScannerLib
                     long next = r.BaseStream.Position + size + (size & 1);
                     if (id == "fmt ")
                     {
-                        int tag = r.ReadUInt16();
-                        Channels = r.ReadUInt16();
-                        SampleRate = r.ReadInt32();
-                        r.ReadInt32();
-                        BlockAlign = r.ReadUInt16();
-                        Bits = r.ReadUInt16();
-                        if (tag == 0xFFFE && size >= 40)
-                        {
-                            r.ReadBytes(8);
-                            tag = r.ReadUInt16(); // first two bytes of the sub-format GUID
-                        }
-                        _float = tag == 3;
-                        if ((tag != 1 && tag != 3) || Channels == 0 || SampleRate == 0 || BlockAlign != Channels * (Bits / 8)
-                            || (_float ? (Bits != 32 && Bits != 64) : (Bits != 8 && Bits != 16 && Bits != 24 && Bits != 32)))
-                            throw new COMException("Unsupported WAV format (compressed or unusual sample size).", E_NODECODER);
+                        ReadFormat(r, size);
                         fmt = true;
                     }
                     else if (id == "data")
                     {
                         if (!fmt) break;
-                        _dataStart = r.BaseStream.Position;
-                        DataLength = Math.Min(size, r.BaseStream.Length - _dataStart);
+                        _chunkStarts.Add(r.BaseStream.Position);
+                        DataLength = Math.Min(size, r.BaseStream.Length - r.BaseStream.Position);
                         DataLength -= DataLength % BlockAlign;
+                        _chunkLengths.Add(DataLength);
                         return;
                     }
                     r.BaseStream.Position = next;
@@ -284,15 +303,43 @@ namespace SLAudioScannerLib
                 DataLength = 0;
             }
 
+            /// <summary>The format block (WAVEFORMATEX, or WAVEFORMATEXTENSIBLE by its sub-format).</summary>
+            void ReadFormat(BinaryReader r, long size)
+            {
+                int tag = r.ReadUInt16();
+                Channels = r.ReadUInt16();
+                SampleRate = r.ReadInt32();
+                r.ReadInt32();
+                BlockAlign = r.ReadUInt16();
+                Bits = r.ReadUInt16();
+                if (tag == 0xFFFE && size >= 40)
+                {
+                    r.ReadBytes(8);
+                    tag = r.ReadUInt16(); // first two bytes of the sub-format GUID
+                }
+                _float = tag == 3;
+                if ((tag != 1 && tag != 3) || Channels == 0 || SampleRate == 0 || BlockAlign != Channels * (Bits / 8)
+                    || (_float ? (Bits != 32 && Bits != 64) : (Bits != 8 && Bits != 16 && Bits != 24 && Bits != 32)))
+                    throw new COMException("Unsupported audio format (compressed or unusual sample size).", E_NODECODER);
+            }
+
             /// <summary>Feeds up to maxBytes of samples to the meter; false once all data is read.</summary>
             public bool Read(Meter meter, long maxBytes)
             {
                 long count = Math.Min(DataLength - Position, maxBytes);
                 count -= count % BlockAlign;
                 if (count <= 0) return false;
-                _reader.BaseStream.Position = _dataStart + Position;
-                byte[] buf = _reader.ReadBytes((int)count);
-                if (buf.Length < count) throw new IOException("Unexpected end of the audio data.");
+                var buf = new byte[count];
+                long skip = Position;
+                int chunk = 0;
+                while (skip >= _chunkLengths[chunk]) skip -= _chunkLengths[chunk++];
+                for (int done = 0; done < count; chunk++, skip = 0)
+                {
+                    _reader.BaseStream.Position = _chunkStarts[chunk] + skip;
+                    int part = (int)Math.Min(count - done, _chunkLengths[chunk] - skip);
+                    if (_reader.Read(buf, done, part) < part) throw new IOException("Unexpected end of the audio data.");
+                    done += part;
+                }
                 int bytes = Bits / 8;
                 var frame = new double[Channels];
                 for (int i = 0; i < buf.Length; i += BlockAlign)

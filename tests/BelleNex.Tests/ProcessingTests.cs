@@ -9,27 +9,27 @@ namespace BelleNex.Tests
 {
     public class ProcessingTests : EngineTest
     {
-        // B1 + B2: a watched folder is scanned, a file added while running is picked up by the
-        // watcher, each file gets its .SLIni with the gain to the target, the log gets an entry per
-        // file; Stop ends the worker.
+        // B1 + B2 on the shipped settings: a watched folder is scanned, a file added while running
+        // is picked up by the watcher, each AVI gets its .SLIni with the gain of its PCM audio to
+        // the target, the log gets an entry per file; Stop ends the worker.
         [Fact]
         public void WatchedFolderFilesGetSLIniAndLogEntries()
         {
-            string tone = Path.Combine(Root, "tone.wav");
-            WriteWav(tone, 0.5);
+            string tone = Path.Combine(Root, "tone.avi");
+            WriteAvi(tone, 0.5);
             AddFolder(Root, deep: false, mode: SoundNormalizationMode.Max, level: -1);
 
             FolderScaner.Instance.StartProcessing();
-            WaitFor(() => File.Exists(tone + ".SLIni"), "tone.wav.SLIni");
+            WaitFor(() => File.Exists(Path.Combine(Root, "tone.SLIni")), "tone.SLIni");
 
-            string later = Path.Combine(Root, "later.wav");
-            WriteWav(later, 0.25, channels: 2);
-            WaitFor(() => File.Exists(later + ".SLIni"), "later.wav.SLIni (watcher)");
+            string later = Path.Combine(Root, "later.avi");
+            WriteAvi(later, 0.25, channels: 2);
+            WaitFor(() => File.Exists(Path.Combine(Root, "later.SLIni")), "later.SLIni (watcher)");
 
-            var ini = ReadSLIni(tone + ".SLIni");
+            var ini = ReadSLIni(Path.Combine(Root, "tone.SLIni"));
             Assert.Equal("0", ini["Error"]);
             Assert.Equal(-1 + 6.02, double.Parse(ini["Volume"], System.Globalization.CultureInfo.InvariantCulture), 1);
-            WaitFor(() => EngineTest.Log.Snapshot().Any(e => e.Item2.Contains("File: " + later) && e.Item1 == LogEventType.Information), "log entry of later.wav");
+            WaitFor(() => EngineTest.Log.Snapshot().Any(e => e.Item2.Contains("File: " + later) && e.Item1 == LogEventType.Information), "log entry of later.avi");
             var entry = EngineTest.Log.Snapshot().First(e => e.Item2.Contains("File: " + tone));
             Assert.Contains("Correct '.slini' detected.", entry.Item2);
             Assert.Contains("ElapsedTime", entry.Item2);
@@ -45,6 +45,7 @@ namespace BelleNex.Tests
         [Fact]
         public void AudioBesideVideoIsSkippedAndUndecodableFileIsAnError()
         {
+            FolderScaner.Instance.NormalizeWAVWithoutAVI = true; // stand-alone WAVs (off as shipped)
             File.WriteAllText(Path.Combine(Root, "clip.avi"), "no video here");
             WriteWav(Path.Combine(Root, "clip_eng.wav"), 0.5);
             WriteWav(Path.Combine(Root, "clip_en.wav"), 0.5);
@@ -65,6 +66,7 @@ namespace BelleNex.Tests
         [Fact]
         public void ProcessErrorsAgainReprocessesOnlyErrorFiles()
         {
+            FolderScaner.Instance.NormalizeWAVWithoutAVI = true; // stand-alone WAVs (off as shipped)
             string good = Path.Combine(Root, "good.wav"), bad = Path.Combine(Root, "bad.wav");
             WriteWav(good, 0.5);
             File.WriteAllText(bad, "RIFF but not really");
