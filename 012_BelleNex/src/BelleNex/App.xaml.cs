@@ -3,6 +3,7 @@ using BelleNex.Audio;
 using System;
 using System.ComponentModel;
 using System.Configuration;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Windows;
@@ -185,13 +186,13 @@ namespace BelleNex
                         catch
                         { }
                         folderSettings.SoundNormalizationMode = (SoundNormalizationMode)Enum.Parse(typeof(SoundNormalizationMode), AppOptions.Instance.AppSettings[n + "-sound-mode"].Value);
-                        folderSettings.SoundLevel = double.Parse(AppOptions.Instance.AppSettings[n + "-sound-level"].Value);
+                        folderSettings.SoundLevel = double.Parse(AppOptions.Instance.AppSettings[n + "-sound-level"].Value, NumberStyles.Float, CultureInfo.InvariantCulture);
                         double soundLevelRms = folderSettings.SoundLevelRms = FolderSettings.DefaultSoundLevelRms;
                         var v = AppOptions.Instance.AppSettings[n + "-sound-levelRms"];
                         if (v != null)
                         {
                             // If parsing fails, TryParse sets the value to 0, not to the default.
-                            double.TryParse(v.Value, out soundLevelRms);
+                            double.TryParse(v.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out soundLevelRms);
                         }
                         folderSettings.SoundLevelRms = soundLevelRms;
 
@@ -199,7 +200,7 @@ namespace BelleNex
                         v = AppOptions.Instance.AppSettings[n + "-sound-levelBS1770"];
                         if (v != null)
                         {
-                            double.TryParse(v.Value, out soundLevelBS1770);
+                            double.TryParse(v.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out soundLevelBS1770);
                         }
                         folderSettings.SoundLevelBS1770 = soundLevelBS1770;
                         try
@@ -249,11 +250,11 @@ namespace BelleNex
                 AppOptions.Instance.AppSettings.Add(str + "-datarate", settings.DataRateLimit.ToString());
                 AppOptions.Instance.AppSettings.Add(str + "-priority", settings.Priority.ToString());
                 AppOptions.Instance.AppSettings.Add(str + "-sound-mode", settings.SoundNormalizationMode.ToString());
-                // Doubles are written with the current culture, which is also what double.Parse
-                // uses on load.
-                AppOptions.Instance.AppSettings.Add(str + "-sound-level", settings.SoundLevel.ToString());
-                AppOptions.Instance.AppSettings.Add(str + "-sound-levelRms", settings.SoundLevelRms.ToString());
-                AppOptions.Instance.AppSettings.Add(str + "-sound-levelBS1770", settings.SoundLevelBS1770.ToString());
+                // Doubles are written in the invariant culture, as OnStartup reads them: the current
+                // culture follows the UI language, which may change before the next start.
+                AppOptions.Instance.AppSettings.Add(str + "-sound-level", settings.SoundLevel.ToString(CultureInfo.InvariantCulture));
+                AppOptions.Instance.AppSettings.Add(str + "-sound-levelRms", settings.SoundLevelRms.ToString(CultureInfo.InvariantCulture));
+                AppOptions.Instance.AppSettings.Add(str + "-sound-levelBS1770", settings.SoundLevelBS1770.ToString(CultureInfo.InvariantCulture));
                 AppOptions.Instance.AppSettings.Add(str + "-disabled", settings.Disabled.ToString());
             }
             AppOptions.Save();
