@@ -1,6 +1,7 @@
 // Stand-in for the native about-box COM object (CLSID 92B01CAD-E832-4516-AE94-EB0BD965EDB6) that
-// SLAbout.Dialog creates: there is no COM here, so off Windows the dialog creates this class. It
-// takes the strings and the extra info and shows them in a plain Windows Forms box.
+// SLAbout.Dialog creates: there is no COM here, so off Windows, or where the native class isn't
+// registered, the dialog creates this class. It takes the strings and the extra info and shows
+// them in a plain Windows Forms box.
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -7,8 +7,8 @@ using System.Threading;
 namespace SLAbout
 {
     /// <summary>
-    /// Wraps a COM about-box object; every failure is swallowed, so a missing component shows up
-    /// only as Show returning false.
+    /// Wraps a COM about-box object; where the native component can't be created, the plain
+    /// AboutBox stands in. Other failures are swallowed and show up only as Show returning false.
     /// </summary>
     public class Dialog : IDisposable
     {
@@ -16,11 +16,12 @@ namespace SLAbout
         {
             try
             {
-                // If the class is not registered, _aboutObj stays null and Show returns false.
                 _aboutObj = AboutBox.NativeAvailable ? Activator.CreateInstance(Type.GetTypeFromCLSID(CLSID)) : new AboutBox();
             }
             catch(Exception)
             {
+                // The class is not registered: the plain about box stands in.
+                _aboutObj = new AboutBox();
             }
         }
 
