@@ -1,10 +1,14 @@
 // Stand-in for the GSMComm modem library (GsmComm.GsmCommunication), which no package registry serves.
 // The GSM modem on a serial port is a device and is not rebuilt: the modem's message memory is kept
 // in this process per port name (PhoneMemory), messages come into it through PhoneMemory.Receive,
-// and GsmCommMain reads and deletes them the way a modem's message list does.
+// and GsmCommMain reads and deletes them the way a modem's message list does. From outside the
+// program a message comes in as a file: <GSMCOMM_MODEM_DIR>/<port>/*.txt (default folder
+// <temp>/GsmComm), its text the message, its write time the time stamp; the modem takes it into
+// its SIM memory (and removes the file) when the program next reads the port.
 using GsmComm.PduConverter;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace GsmComm.GsmCommunication
@@ -68,10 +72,53 @@ namespace GsmComm.GsmCommunication
             }
         }
 
+        /// <summary>
+        /// Folder of the messages that arrive at the port from outside: a port name such as
+        /// "COM3" or "/dev/ttyUSB0" gives the folder "COM3" or "ttyUSB0".
+        /// </summary>
+        private static string InboxFolder(string portName)
+        {
+            string root = Environment.GetEnvironmentVariable("GSMCOMM_MODEM_DIR");
+            if (String.IsNullOrEmpty(root))
+            {
+                root = Path.Combine(Path.GetTempPath(), "GsmComm");
+            }
+            return Path.Combine(root, Path.GetFileName(portName.Replace('\\', '/')));
+        }
+
+        /// <summary>
+        /// The message files of the port's folder arrive at the modem, oldest first.
+        /// </summary>
+        private static void ReceiveFiles(string portName)
+        {
+            DirectoryInfo inbox = new DirectoryInfo(InboxFolder(portName));
+            if (!inbox.Exists)
+            {
+                return;
+            }
+            foreach (FileInfo file in inbox.GetFiles("*.txt").OrderBy(f => f.LastWriteTimeUtc).ThenBy(f => f.Name))
+            {
+                DateTimeOffset time = new DateTimeOffset(file.LastWriteTime);
+                string text;
+                try
+                {
+                    text = File.ReadAllText(file.FullName);
+                    file.Delete();
+                }
+                catch (IOException)
+                {
+                    // Still being written: it is taken on a later read.
+                    continue;
+                }
+                Receive(portName, PhoneStorageType.Sim, new SmsPdu(text, new SmsTimestamp(time)));
+            }
+        }
+
         internal static DecodedShortMessage[] Read(string portName, string storage, PhoneMessageStatus status)
         {
             lock (_lock)
             {
+                ReceiveFiles(portName);
                 DecodedShortMessage[] result = Messages(portName, storage)
                     .Where(m => m.Status == status).ToArray();
                 // As on a modem, listing unread messages marks them read.
