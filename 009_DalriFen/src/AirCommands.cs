@@ -1197,7 +1197,7 @@ namespace DalriFen
       bool schedules)
     {
       AirPlayerSets sets = AirPlayerSets.Instance;
-      sets.MirrSaveIdle();
+      sets.MirrSaveIdle(schedules);
 
       Sets.ParseRestore(MirrSaveState);
       if (settings)

@@ -566,8 +566,11 @@ namespace DalriFen {
     }
 
     public void MirrSaveIdle(bool erase = true) {
-      AirListManager.Instance.List1.EraseList(true);
-      AirListManager.Instance.List2.EraseList(true);
+      // The schedules are erased only when asked (a settings import keeps them).
+      if (erase) {
+        AirListManager.Instance.List1.EraseList(true);
+        AirListManager.Instance.List2.EraseList(true);
+      }
       Player.VideoStop();
       Player.TitleStop();
       Player.SoundStop();

@@ -25,7 +25,7 @@ namespace DalriFen {
 			public string TitleStr() {
 				// Strips a fixed prefix from the queue name for display; a null queue shows the
 				// machine only.
-				string s = Queue == null ? null : Queue.StartsWith("SolreTia") ? Queue.Substring(7) : Queue;
+				string s = Queue == null ? null : Queue.StartsWith("SolreTia") ? Queue.Substring("SolreTia".Length) : Queue;
 				return s == null ? Machine : Machine + "   #" + s;
 			}
 		}

@@ -22,7 +22,17 @@ namespace DalriFen
 
 		static readonly DateTimeOffset NoStop = DateTimeOffset.MaxValue.AddDays(-1);
 
-		public ErrInfo Error = new ErrInfo("SLTMTitleFace");
+		/// <summary>
+		/// The face's own calls run through Error's Do: it is valid from the start, as a wrapper
+		/// whose object is there, and stays valid when it takes a failed call's report.
+		/// </summary>
+		public class FaceError : ErrInfo
+		{
+			public FaceError() : base("SLTMTitleFace") { _Valid = true; }
+			public new void From(ErrInfo other) { base.From(other); _Valid = true; }
+		}
+
+		public FaceError Error = new FaceError();
 		public List<TObjFace> Objects = new List<TObjFace>();
 		public TObjFace[] Def = new TObjFace[9];
 		readonly int[] Next = new int[9];

@@ -18,6 +18,7 @@ namespace DalriFen
         public SettingWindow()
         {
             InitializeComponent();
+            Info.TitleVal = TypeTitle;
 
             // An owned window stays above the main window and is minimized with it.
             Owner = Application.Current.MainWindow;
