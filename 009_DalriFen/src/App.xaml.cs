@@ -17,7 +17,8 @@ namespace DalriFen
     {
         public App() 
         {
-            AppInfo.StartMany(true, true);
+            // "/restart" to a running copy closes it (Messager), and this start waits to run as it.
+            AppInfo.StartMany(true, true, AppInfo.CmdArg(1).EqualsNoCase("/restart"));
 
             // With "/close" as the first argument the process exits before CommonWork.Start runs.
             if (AppInfo.CmdArg(1).EqualsNoCase("/close"))

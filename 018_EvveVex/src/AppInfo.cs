@@ -120,9 +120,11 @@ namespace EvveVex
 
         /// <summary>
         /// Numbers this copy. forward: a start that asks for a running copy sends it the command
-        /// line; exit: such a start ends (else it runs as a new copy with the next free number).
+        /// line; exit: such a start ends (else it runs as a new copy with the next free number);
+        /// wait: such a start first waits (up to a minute) for that copy to end on what it was
+        /// sent (a restart) and then runs as that copy.
         /// </summary>
-        public static void StartMany(bool forward = false, bool exit = false)
+        public static void StartMany(bool forward = false, bool exit = false, bool wait = false)
         {
             int wanted = Environment.GetCommandLineArgs().Skip(1).Select(CopyNumber).FirstOrDefault(n => n > 0);
             int number = TakeNumber(Product, wanted, out _mutex);
@@ -130,9 +132,15 @@ namespace EvveVex
             {
                 if (forward)
                     Send(Product + "#" + wanted, string.Join("\n", new[] { Environment.CurrentDirectory, wanted.ToString() }.Concat(Args())));
-                if (exit)
+                for (int i = 0; wait && number == 0 && i < 600; i++)
+                {
+                    Thread.Sleep(100);
+                    number = TakeNumber(Product, wanted, out _mutex);
+                }
+                if (exit && number == 0)
                     Environment.Exit(0);
-                number = TakeNumber(Product, 0, out _mutex);
+                if (number == 0)
+                    number = TakeNumber(Product, 0, out _mutex);
             }
             Variant = number.ToString();
             Common.AppDispatcher.Main = Dispatcher.CurrentDispatcher;
