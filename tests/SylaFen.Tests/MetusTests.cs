@@ -86,8 +86,8 @@ namespace SylaFen.Tests
             PlayList evening = Assert.Single(playlists);
             Assert.Equal(("Evening block", 5), (evening.Name, evening.PlayListID));
             Assert.Equal(
-                "<movie file=\"/media/news/weather.mxf\" markin=\"00:00:01:00\" duration=\"00:01:31:00\" title=\"Weather\" />\r\n" +
-                "<movie file=\"/media/news/sport/goals.mxf\" markin=\"00:00:00:00\" duration=\"00:00:45:12\" title=\"Goals\" />\r\n",
+                "<movie file=\"/media/news/weather.mxf\" markin=\"00:00:01.00\" duration=\"00:01:30.00\" actual_duration_from_file=\"0\" title=\"Weather\" />\r\n" +
+                "<movie file=\"/media/news/sport/goals.mxf\" markin=\"00:00:00.00\" duration=\"00:00:45.48\" actual_duration_from_file=\"0\" title=\"Goals\" />\r\n",
                 evening.Commands);
         }
 

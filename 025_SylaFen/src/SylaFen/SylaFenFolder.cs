@@ -316,9 +316,13 @@ namespace SylaFen
                 if (videos[j].ObjectType == ObjectType.Video && videos[j].ObjectID != 0)
                 {
                     Clip c = this.GetInfo(videos[j].ObjectID);
+                    // In и Out - таймкоды меток клипа; команда берёт markin и длину (duration) как
+                    // "чч:мм:сс.сс", а markin - только при actual_duration_from_file="0"
+                    TimeSpan markIn = TimeSpan.FromSeconds(this.Time2Double(videos[j].In, c.FrameRate));
+                    TimeSpan length = TimeSpan.FromSeconds(this.Time2Double(videos[j].Out, c.FrameRate)) - markIn;
                     res +=
-                        string.Format("<movie file=\"{0}\" markin=\"{1}\" duration=\"{2}\" title=\"{3}\" />\r\n",
-                        c.PathToFile, videos[j].In, videos[j].Out, c.Name);
+                        string.Format("<movie file=\"{0}\" markin=\"{1:hh\\:mm\\:ss\\.ff}\" duration=\"{2:hh\\:mm\\:ss\\.ff}\" actual_duration_from_file=\"0\" title=\"{3}\" />\r\n",
+                        c.PathToFile, markIn, length, c.Name);
                 }
             return res;
         }
