@@ -1,8 +1,8 @@
 // Stand-in for the SLLogDll COM library, the programs' sender to the central log service. The
-// service is not here: each owner's lines go to the file <SLLS_LOG_DIR>/<owner>.log (default folder
-// <local application data>/SLLogService), one tab-separated line each: time, source, type, message.
-// The log types an owner has used are kept in <owner>.types as "type=1" lines; a type set to 0
-// there is not written.
+// service is not here: the sender follows the log service configuration (SLLogServiceLib's
+// SLLogService.cfg). Each owner's lines go to the file <log folder>/<owner>.log, one tab-separated
+// line each: time, source, type, message. A type logged for the first time is entered in the
+// configuration as on; a type switched off there is not written.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,12 +51,15 @@ namespace SLLogDllLib
 		static readonly object sync = new object();
 		string owner = "Default";
 
+		static readonly SLLogServiceLib.SLLSConfigureClass configure = new SLLogServiceLib.SLLSConfigureClass();
+
+		/// <summary>The log folder of the configuration.</summary>
 		public static string Folder
 		{
 			get
 			{
-				return Environment.GetEnvironmentVariable("SLLS_LOG_DIR")
-					?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SLLogService");
+				configure.GetLogFolder(out string folder);
+				return folder;
 			}
 		}
 
@@ -80,16 +83,7 @@ namespace SLLogDllLib
 
 		Dictionary<string, int> ReadTypes()
 		{
-			var types = new Dictionary<string, int>();
-			string file = FileOf(".types");
-			if (File.Exists(file))
-				foreach (string line in File.ReadAllLines(file))
-				{
-					int eq = line.LastIndexOf('=');
-					if (eq > 0)
-						types[line.Substring(0, eq)] = line.Substring(eq + 1).Trim() == "0" ? 0 : 1;
-				}
-			return types;
+			return SLLogServiceLib.SLLSConfigureClass.TypeStates();
 		}
 
 		public void Log(string Source, string Type, string Message)
@@ -100,7 +94,7 @@ namespace SLLogDllLib
 				var types = ReadTypes();
 				if (!types.TryGetValue(Type ?? "", out int status))
 				{
-					File.AppendAllText(FileOf(".types"), (Type ?? "") + "=1" + Environment.NewLine);
+					configure.SetTypeStatus(Type ?? "", 1);
 					status = 1;
 				}
 				if (status == 0)
@@ -110,7 +104,7 @@ namespace SLLogDllLib
 			}
 		}
 
-		/// <summary>The types this owner has logged, each ended by a zero character.</summary>
+		/// <summary>The types of the configuration, each ended by a zero character.</summary>
 		public string GetTypesList()
 		{
 			lock (sync)

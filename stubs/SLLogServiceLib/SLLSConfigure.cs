@@ -1,7 +1,8 @@
 // Stand-in for the log service configuration COM library (coclass SLLSConfigure). The log service
 // is not here: its folder, file limit and the on/off state of each log type are kept in a plain
 // "name=value" file, SLLogService.cfg in the application data folder, that every instance reads
-// and writes.
+// and writes, and that the log sender (SLLogDllLib) follows. The folder is SLLS_LOG_DIR (default
+// <local application data>/SLLogService) until one is set.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,8 +57,8 @@ namespace SLLogServiceLib
 
 		public void GetLogFolder(out string folder)
 		{
-			folder = Load().TryGetValue(FolderKey, out string f) ? f
-				: Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "SLLogs");
+			folder = Load().TryGetValue(FolderKey, out string f) ? f : Environment.GetEnvironmentVariable("SLLS_LOG_DIR")
+				?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SLLogService");
 		}
 
 		public void SetLogFolder(string folder) => Change(d => d[FolderKey] = folder ?? "");
@@ -74,6 +75,10 @@ namespace SLLogServiceLib
 		}
 
 		public void SetTypeStatus(string type, int on) => Change(d => d[TypePrefix + type] = on != 0 ? "1" : "0");
+
+		/// <summary>The log types the configuration holds, each with its state (1 on, 0 off).</summary>
+		public static Dictionary<string, int> TypeStates() => Load().Where(p => p.Key.StartsWith(TypePrefix, StringComparison.OrdinalIgnoreCase))
+			.ToDictionary(p => p.Key.Substring(TypePrefix.Length), p => p.Value == "0" ? 0 : 1, StringComparer.OrdinalIgnoreCase);
 
 		public void DeleteType(string type) => Change(d => d.Remove(TypePrefix + type));
 	}

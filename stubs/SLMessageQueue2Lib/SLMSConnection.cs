@@ -2,7 +2,10 @@
 // machine. A queue is a folder under SLMS_QUEUES_DIR (default: <temp>/SLMessageQueue2); each message
 // is a file in it, read and removed in the order sent. A queue belongs to the connection that
 // created it until it is released; its owner is told of new messages by the window message it
-// gave (PostMessage, on Windows). Other machines are not reached: a message to one fails.
+// gave (PostMessage, on Windows). A message is delivered only to a queue that a connection holds;
+// other machines are not reached. A queue that sends or pings is told how it went by a message of
+// its own: an error message (its code; the machine and queue addressed as subject and body) where
+// the other queue was not reached, or, where asked, a notify (ReplyTo = MessId) of the delivery.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -95,7 +98,7 @@ namespace SLMessageQueue2Lib
 		public void SendMessage(out SLMSErrorCode ErrorCode, out int ResultCode, int MessId, int ReplyTo, string toMachine, string ToQueue, string Subject, string Body)
 		{
 			ResultCode = 0;
-			ErrorCode = SLMSQueueClass.Post(SLMSMessageType.mtMessage, MessId, ReplyTo, toMachine, ToQueue, "", Subject, Body);
+			ErrorCode = SLMSQueueClass.Post(MessId, ReplyTo, toMachine, ToQueue, "", Subject, Body);
 		}
 	}
 
@@ -111,11 +114,18 @@ namespace SLMessageQueue2Lib
 
 		static long sequence;
 
+		/// <summary>
+		/// The folders of the queues this process holds: their owner files are not opened again here,
+		/// as closing a second handle to a file drops the process's lock on it.
+		/// </summary>
+		static readonly HashSet<string> Held = new HashSet<string>();
+
 		readonly string name;
 		readonly string folder;
 		readonly FileStream owner;
 		readonly FileSystemWatcher watcher;
 		int lost;
+		bool released;
 
 		SLMSQueueClass(string name, FileStream owner, int hwnd, int cmd, int wparam, int lparam)
 		{
@@ -149,10 +159,14 @@ namespace SLMessageQueue2Lib
 			string folder = Folder(name);
 			Directory.CreateDirectory(folder);
 			FileStream owner;
+			lock (Held)
 			try
 			{
+				if (Held.Contains(folder))
+					return null;
 				owner = new FileStream(Path.Combine(folder, "owner"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
 				owner.Lock(0, 1);
+				Held.Add(folder);
 			}
 			catch (IOException)
 			{
@@ -161,28 +175,68 @@ namespace SLMessageQueue2Lib
 			return new SLMSQueueClass(name, owner, hwnd, cmd, wparam, lparam);
 		}
 
-		/// <summary>Writes a message into the queue's folder; the queue must exist (have been created once).</summary>
-		internal static SLMSErrorCode Post(SLMSMessageType type, int messId, int replyTo, string toMachine, string toQueue, string fromQueue, string subject, string body)
+		/// <summary>Whether a queue of this machine is held by a connection (mcSuccess), or why it is not reached.</summary>
+		static SLMSErrorCode Reach(string toMachine, string toQueue)
 		{
 			if (!IsLocal(toMachine))
 				return SLMSErrorCode.mcNoMachine;
 			string folder = Folder(toQueue ?? "");
 			if (string.IsNullOrEmpty(toQueue) || !Directory.Exists(folder))
 				return SLMSErrorCode.mcNoQueue;
+			lock (Held)
+				if (Held.Contains(folder))
+					return SLMSErrorCode.mcSuccess;
+			try
+			{
+				using (var probe = new FileStream(Path.Combine(folder, "owner"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+					probe.Lock(0, 1);
+				return SLMSErrorCode.mcNoQueue;
+			}
+			catch (IOException)
+			{
+				return SLMSErrorCode.mcSuccess;
+			}
+		}
+
+		/// <summary>Delivers a message to a queue that a connection holds.</summary>
+		internal static SLMSErrorCode Post(int messId, int replyTo, string toMachine, string toQueue, string fromQueue, string subject, string body)
+		{
+			SLMSErrorCode code = Reach(toMachine, toQueue);
+			if (code == SLMSErrorCode.mcSuccess)
+				Write(Folder(toQueue), SLMSMessageType.mtMessage, SLMSErrorCode.mcSuccess, messId, replyTo, Environment.MachineName, fromQueue, subject, body);
+			return code;
+		}
+
+		/// <summary>Writes a message into a queue's folder; an error message carries its code.</summary>
+		static void Write(string folder, SLMSMessageType type, SLMSErrorCode code, int messId, int replyTo, string fromMachine, string fromQueue, string subject, string body)
+		{
 			string file = Path.Combine(folder, DateTime.UtcNow.Ticks.ToString("D20") + "_" + Interlocked.Increment(ref sequence).ToString("D10") + "_" + Guid.NewGuid().ToString("N"));
 			using (var writer = new BinaryWriter(File.Create(file + ".tmp"), Encoding.UTF8))
 			{
 				writer.Write((int)type);
+				if (type == SLMSMessageType.mtError)
+					writer.Write((int)code);
 				writer.Write(messId);
 				writer.Write(replyTo);
 				writer.Write(DateTime.Now.ToFileTime());
-				writer.Write(Environment.MachineName);
+				writer.Write(fromMachine ?? "");
 				writer.Write(fromQueue ?? "");
 				writer.Write(subject ?? "");
 				writer.Write(body ?? "");
 			}
 			File.Move(file + ".tmp", file + Ext);
-			return SLMSErrorCode.mcSuccess;
+		}
+
+		/// <summary>
+		/// Tells this queue how a message to another went: an error message, from the machine and
+		/// queue addressed, that names them as its subject and body; or a notify of the delivery.
+		/// </summary>
+		void Report(SLMSErrorCode code, int messId, string toMachine, string toQueue, bool notify, string subject)
+		{
+			if (code != SLMSErrorCode.mcSuccess)
+				Write(folder, SLMSMessageType.mtError, code, 0, messId, toMachine, toQueue, toMachine, toQueue);
+			else if (notify)
+				Write(folder, SLMSMessageType.mtNotify, code, 0, messId, toMachine, toQueue, subject, "");
 		}
 
 		[DllImport("user32.dll")]
@@ -218,7 +272,10 @@ namespace SLMessageQueue2Lib
 			Lost = lost;
 		}
 
-		/// <summary>Takes the oldest message; with none left the message is an error of code mcNoMessage.</summary>
+		/// <summary>
+		/// Takes the oldest message (an error message with its code); with none left the message is
+		/// an error of code mcNoMessage.
+		/// </summary>
 		public void GetMessage(out SLMSErrorCode ErrorCode, out int ResultCode, out SLMSMessageType MessType, out int MessId, out int ReplyTo, out int SentLo, out int SentHi, out string FromMachine, out string FromQueue, out string Subject, out string Body)
 		{
 			ResultCode = 0;
@@ -229,6 +286,7 @@ namespace SLMessageQueue2Lib
 					using (var reader = new BinaryReader(File.OpenRead(file), Encoding.UTF8))
 					{
 						MessType = (SLMSMessageType)reader.ReadInt32();
+						ErrorCode = MessType == SLMSMessageType.mtError ? (SLMSErrorCode)reader.ReadInt32() : SLMSErrorCode.mcSuccess;
 						MessId = reader.ReadInt32();
 						ReplyTo = reader.ReadInt32();
 						long sent = reader.ReadInt64();
@@ -240,7 +298,6 @@ namespace SLMessageQueue2Lib
 						Body = reader.ReadString();
 					}
 					File.Delete(file);
-					ErrorCode = SLMSErrorCode.mcSuccess;
 					return;
 				}
 				catch (EndOfStreamException)
@@ -256,53 +313,52 @@ namespace SLMessageQueue2Lib
 			FromMachine = FromQueue = Subject = Body = null;
 		}
 
-		/// <summary>With Notify set, the sender's queue gets a notify message (ReplyTo = MessId) once the message is delivered.</summary>
+		/// <summary>
+		/// A queue not named is the one of this queue's name. Where the message is not delivered an
+		/// error message comes back; with Notify set, a notify once it is delivered.
+		/// </summary>
 		public void SendMessage(out SLMSErrorCode ErrorCode, out int ResultCode, int MessId, int ReplyTo, int Notify, string toMachine, string ToQueue, string Subject, string Body)
 		{
 			ResultCode = 0;
-			ErrorCode = Post(SLMSMessageType.mtMessage, MessId, ReplyTo, toMachine, ToQueue, name, Subject, Body);
-			if (ErrorCode == SLMSErrorCode.mcSuccess && Notify != 0)
-				Post(SLMSMessageType.mtNotify, 0, MessId, null, name, ToQueue, Subject, "");
+			string queue = string.IsNullOrEmpty(ToQueue) ? name : ToQueue;
+			ErrorCode = Post(MessId, ReplyTo, toMachine, queue, name, Subject, Body);
+			Report(ErrorCode, MessId, toMachine, queue, Notify != 0, Subject);
 		}
 
-		/// <summary>Succeeds while the queue is held by a connection.</summary>
+		/// <summary>
+		/// Succeeds while the queue is held by a connection, and a notify comes back; otherwise an
+		/// error message. A queue not named is the one of this queue's name.
+		/// </summary>
 		public void Ping(out SLMSErrorCode ErrorCode, out int ResultCode, int MessId, string toMachine, string ToQueue)
 		{
 			ResultCode = 0;
-			if (!IsLocal(toMachine))
-			{
-				ErrorCode = SLMSErrorCode.mcNoMachine;
-				return;
-			}
-			string folder = Folder(ToQueue ?? "");
-			if (string.IsNullOrEmpty(ToQueue) || !Directory.Exists(folder))
-			{
-				ErrorCode = SLMSErrorCode.mcNoQueue;
-				return;
-			}
-			try
-			{
-				using (var probe = new FileStream(Path.Combine(folder, "owner"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
-					probe.Lock(0, 1);
-				ErrorCode = SLMSErrorCode.mcNoQueue;
-			}
-			catch (IOException)
-			{
-				ErrorCode = SLMSErrorCode.mcSuccess;
-			}
+			string queue = string.IsNullOrEmpty(ToQueue) ? name : ToQueue;
+			ErrorCode = Reach(toMachine, queue);
+			Report(ErrorCode, MessId, toMachine, queue, true, "");
 		}
 
-		/// <summary>Releases the queue; messages sent to it stay until it is created again.</summary>
+		/// <summary>Releases the queue; messages not read stay until it is created again.</summary>
 		public void Dispose()
 		{
 			if (watcher != null)
 				watcher.Dispose();
-			owner.Dispose();
+			Release();
 		}
 
 		~SLMSQueueClass()
 		{
-			owner.Dispose();
+			Release();
+		}
+
+		void Release()
+		{
+			lock (Held)
+			{
+				if (!released)
+					Held.Remove(folder);
+				released = true;
+				owner.Dispose();
+			}
 		}
 	}
 }

@@ -53,10 +53,11 @@ namespace SLTMTitleRunTime
 		/// <summary>The last background notice handed to the object.</summary>
 		public string LastNotice { get; private set; }
 
+		/// <summary>The object plays on until the stop time (the end of the transition) on the board clock.</summary>
 		public void Stop(double stopTime, double transition)
 		{
 			if (Status == SLTMRunTimeStatus.SLTM_ITitleRTime4_Playing)
-				Status = SLTMRunTimeStatus.SLTM_ITitleRTime4_Arm;
+				stopAt = stopTime;
 		}
 
 		/// <summary>An object has no properties of its own here: nothing to show.</summary>

@@ -1,10 +1,11 @@
 // Added for 014 (FDPlayer4VJ): the members of the title runtime stand-in that a clip player
 // calls: the manager's Init on a board, its audio level and warning switch, and each title
 // object's task info, looping and play position. Nothing is decoded or played out: a task's
-// length comes from its mark-in/mark-out, and the play position runs on the clock from the first
-// look at it after Start, so an object without marks plays until it is aborted. The board clock
-// runs from the first title object made.
+// length comes from its mark-in/mark-out, and the play position runs on the board clock from the
+// start time Start gave, so an object without marks plays until it is stopped or aborted. The
+// board clock runs from the first title object made; the engine stand-in reads the same clock.
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.Text.RegularExpressions;
 
@@ -69,8 +70,10 @@ namespace SLTMTitleRunTime
 	public partial class SLTitleRunTime
 	{
 		static readonly Regex Marks = new Regex(@"^\s*markin:(\S+)\s+markout:(\S+)\s+(.*)$");
-		static readonly DateTime BoardClockStart = DateTime.Now;
-		DateTime? playStart;
+		static readonly Stopwatch Board = Stopwatch.StartNew();
+
+		/// <summary>The board clock, seconds.</summary>
+		public static double Clock => Board.Elapsed.TotalSeconds;
 
 		public bool Loopped { get; set; }
 
@@ -104,24 +107,17 @@ namespace SLTMTitleRunTime
 			string file;
 			endTime = TaskLength(Task, out file);
 			paused = false;
-			DateTime now = DateTime.Now;
-			boardTime = (now - BoardClockStart).TotalSeconds;
+			boardTime = Clock;
 			if (Status != SLTMRunTimeStatus.SLTM_ITitleRTime4_Playing)
 			{
-				playStart = null;
 				duration = 0;
 				return;
 			}
-			if (playStart == null)
-				playStart = now;
-			double played = (now - playStart.Value).TotalSeconds;
+			double played = Math.Max(0, boardTime - playStart);
 			double position = endTime > 0 && Loopped ? played % endTime : played;
 			duration = Math.Max(0, endTime - position);
 			if (endTime > 0 && !Loopped && played >= endTime)
-			{
 				Abort(0);
-				playStart = null;
-			}
 		}
 	}
 }

@@ -114,18 +114,44 @@ namespace SLTMTitleRunTime
 
 		public string Name { get; }
 		public string Task { get; private set; }
-		public SLTMRunTimeStatus Status { get; private set; } = SLTMRunTimeStatus.SLTM_ITitleRTime4_Arm;
+		SLTMRunTimeStatus status = SLTMRunTimeStatus.SLTM_ITitleRTime4_Arm;
+		double playStart, stopAt;
 
-		public void LoadTask(string task)
+		/// <summary>Playing from Start until the stop time that Stop gave has come on the board clock.</summary>
+		public SLTMRunTimeStatus Status
 		{
-			Task = task;
-			Status = SLTMRunTimeStatus.SLTM_ITitleRTime4_Arm;
+			get
+			{
+				if (status == SLTMRunTimeStatus.SLTM_ITitleRTime4_Playing && Clock >= stopAt)
+					status = SLTMRunTimeStatus.SLTM_ITitleRTime4_Arm;
+				return status;
+			}
+			private set { status = value; }
 		}
 
+		/// <summary>
+		/// A task that names a file needs the file, as PreloadTask does; a task of several lines
+		/// (a live input's "name = value" lines) names none.
+		/// </summary>
+		public void LoadTask(string task)
+		{
+			Status = SLTMRunTimeStatus.SLTM_ITitleRTime4_Arm;
+			TaskLength(task, out string file);
+			if (file.Length > 0 && file.IndexOf('\n') < 0 && !System.IO.File.Exists(file))
+			{
+				Task = null;
+				throw new COMException("Task not found: " + file, unchecked((int)0x80070002));
+			}
+			Task = task;
+		}
+
+		/// <summary>Plays from the start time, or from now where that has passed.</summary>
 		public void Start(double startTime, double duration)
 		{
 			if (Task == null)
 				throw new COMException("No task loaded", unchecked((int)0x8000FFFF));
+			playStart = Math.Max(startTime, Clock);
+			stopAt = double.MaxValue;
 			Status = SLTMRunTimeStatus.SLTM_ITitleRTime4_Playing;
 		}
 

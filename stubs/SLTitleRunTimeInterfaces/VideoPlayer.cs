@@ -1,11 +1,11 @@
 // Stand-in for the video-player engine (the background, sound and live players of a playout
 // board, and the title engine they play into). No board or decoder is here: the players keep
-// what they are told (the prepared file and its marks, live-line enables, volumes and mutes),
-// report it back, and time runs on this machine's clock. The engine's registration check always
-// refuses: RegistrationFailed reports failed, and nothing here makes it pass.
+// what they are told (the prepared file and its marks, a PostPlay fragment as the PostPlay server
+// stand-in holds it, live-line enables, volumes and mutes), report it back, and time runs on the
+// board clock of the title runtime stand-in. The engine's registration check always refuses:
+// RegistrationFailed reports failed, and nothing here makes it pass.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Runtime.InteropServices;
 
 namespace SLTitleRunTimeInterfaces
@@ -202,8 +202,17 @@ namespace SLTitleRunTimeInterfaces
 
 		public void PrepareRemoteRPMClip(string server, string id, double skip, out double duration)
 			=> throw new COMException("RPM server is not here", unchecked((int)0x800706ba));
+		/// <summary>The fragment as the PostPlay server holds it, from skip seconds after its In to its Out.</summary>
 		public void PrepareRemotePostPlayClip(string server, string id, double skip, out double duration)
-			=> throw new COMException("No fragment " + id, unchecked((int)0x80070057));
+		{
+			slpostplaysrvdLib.PostPlayServerClass.StorageOf(server).ReadFragment(new Guid(id), out var fragment);
+			double length = (fragment.FiletimeOut - fragment.FiletimeIn) / 1e7;
+			Prepared.Clear();
+			Prepared.Add((fragment.Name, skip, length));
+			duration = Math.Max(0, length - skip);
+			PrepareState = SLTMVideoPlayerPrepareState.SLTMVideoPlayerPreparedVideo;
+			ErrorDescription = null;
+		}
 
 		public int get_EnableLive(SLTMVPVideoLineType line) => LiveEnable[(int)line];
 		public void set_EnableLive(SLTMVPVideoLineType line, int enable) => LiveEnable[(int)line] = enable;
@@ -312,8 +321,8 @@ namespace SLTitleRunTimeInterfaces
 	/// </summary>
 	public class SLTitleEngine : ISLTitleEngineRegistration, ISLTitleEngineTime, ISLTitleTargetLevel
 	{
-		static readonly Stopwatch Watch = Stopwatch.StartNew();
-		public static double Clock => Watch.Elapsed.TotalSeconds;
+		/// <summary>The board clock, seconds: the one the title objects run on.</summary>
+		public static double Clock => SLTMTitleRunTime.SLTitleRunTime.Clock;
 
 		public readonly int BoardIndex;
 		public SLTitleEngine(int boardIndex) { BoardIndex = boardIndex; }
