@@ -1416,7 +1416,21 @@ namespace SLTitlePreviewCtrl
                     return;
                 }
                 
-                IntPtr hDC = User.GetDC(hWnd); ;
+                IntPtr hDC;
+                try
+                {
+                    hDC = noGetDC ? IntPtr.Zero : User.GetDC(hWnd);
+                }
+                catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+                {
+                    noGetDC = true;
+                    hDC = IntPtr.Zero;
+                }
+                if (noGetDC)
+                {
+                    DrawWithGdiPlus(imHolder);
+                    return;
+                }
 
                 if (hDC != IntPtr.Zero)
                 {
@@ -1462,6 +1476,25 @@ namespace SLTitlePreviewCtrl
             catch(Exception)
             {
                 ++_paintSkipShots;
+            }
+        }
+
+        // user32's GetDC isn't there (Mono on Linux): frames are drawn with GDI+.
+        private static bool noGetDC;
+
+        /// <summary>
+        /// Draws the frame as DrawToScreen does, with GDI+: a bitmap over the screen image's buffer
+        /// (32-bit BGRA, top-down), drawn on the control.
+        /// </summary>
+        private void DrawWithGdiPlus(ImageHolder imHolder)
+        {
+            Rectangle drawRect = CalcDrawRect();
+            screenImage.SetSize(drawRect.Width, drawRect.Height);
+            screenImage.CopyImage(imHolder);
+            using (Bitmap bitmap = new Bitmap(screenImage.DX, screenImage.DY, screenImage.Stride, System.Drawing.Imaging.PixelFormat.Format32bppRgb, screenImage.Image))
+            using (Graphics graphics = CreateGraphics())
+            {
+                graphics.DrawImageUnscaled(bitmap, drawRect.X, drawRect.Y);
             }
         }
 

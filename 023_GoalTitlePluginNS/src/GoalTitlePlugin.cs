@@ -179,7 +179,7 @@ namespace GoalTitlePluginNS
                 {
                     // The COM player-info object is created once and reused. A maximum of 0
                     // players counts as unavailable and drops it.
-                    _slSportPlayerInfo = _slSportPlayerInfo ?? (RalleNiaTime)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("4084B7CB-B2DD-49FC-98B1-BBD364DEF274"))) as IRalleNiaPlayerInfo;
+                    _slSportPlayerInfo = _slSportPlayerInfo ?? new RalleNiaTime() as IRalleNiaPlayerInfo;
                     if (_slSportPlayerInfo != null)
                     {
                         int nMaxPlayers = 0;

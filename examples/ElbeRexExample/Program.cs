@@ -20,11 +20,13 @@ namespace ElbeRexExample
             var errors = ReaderFromSqlState.DBConnectError | ReaderFromSqlState.DBReadError | ReaderFromSqlState.DBReadEmpty;
             for (int i = 0; i < 100 && reader.Count == 0 && (reader.State & errors) == 0; i++)
                 Thread.Sleep(100);
+            // Stop resets the state: it is read first.
+            var state = reader.State;
             reader.Stop();
-            Console.Error.WriteLine("State: " + reader.State);
+            Console.Error.WriteLine("State: " + state);
             while (reader.Read())
                 Console.WriteLine(reader.GetXML());
-            return (reader.State & errors) == 0 ? 0 : 1;
+            return (state & errors) == 0 ? 0 : 1;
         }
     }
 }

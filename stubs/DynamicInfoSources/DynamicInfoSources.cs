@@ -51,12 +51,11 @@ namespace SLSportPlayerDynamicInfoSource
 {
     /// <summary>
     /// "Score", "Fouls" and "FoulsTotal" of each player from the sport timer's player information
-    /// server (a COM server, created by its class id); the player id is the player's button (index)
-    /// on the timer console. Without the server there are no values.
+    /// (the sport timer's stand-in, created as the other programs create it); the player id is the
+    /// player's button (index) on the timer console. With no players there are no values.
     /// </summary>
     public class SLSportTimeDynamicInfoSource : IDynamicInfoSource<DynamicInfo>
     {
-        static readonly Guid s_playerInfoClsid = new Guid("4084B7CB-B2DD-49FC-98B1-BBD364DEF274");
         IRalleNiaPlayerInfo _playerInfo;
         List<DynamicInfo> _infos = new List<DynamicInfo>();
 
@@ -67,7 +66,7 @@ namespace SLSportPlayerDynamicInfoSource
             var infos = new List<DynamicInfo>();
             try
             {
-                _playerInfo = _playerInfo ?? Activator.CreateInstance(Marshal.GetTypeFromCLSID(s_playerInfoClsid)) as IRalleNiaPlayerInfo;
+                _playerInfo = _playerInfo ?? new RalleNiaTime() as IRalleNiaPlayerInfo;
             }
             catch (Exception)
             {

@@ -1,7 +1,8 @@
 // Stand-in for the native SLIniFileEdit COM class (the .slini editing server, not here). It
 // reads and writes the "key=value" .slini file of one media file: the stock properties below,
 // defaults taken over from "default.slini" in the same folder, and every other key of the file as
-// a custom string property.
+// a custom string property. The custom keys are one list for all the files opened, in the order
+// they were first met, as the editor addresses a custom key by its index in any selected file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -43,7 +44,20 @@ namespace SLIniEditorLib
 
         string _file;
         Property[] _stock = new Property[0];
-        Property[] _custom = new Property[0];
+        static readonly List<string> CustomKeys = new List<string>();
+        Dictionary<string, string> _defaults = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        Property[] _custom
+        {
+            get
+            {
+                lock (CustomKeys)
+                    return CustomKeys.Select(k => new Property
+                    {
+                        Name = k, DisplayName = k, Descr = k, Type = EPropertyType.ePropertyTypeString,
+                        Default = _defaults.ContainsKey(k) ? _defaults[k] : string.Empty, FromDirectoryFile = _defaults.ContainsKey(k)
+                    }).ToArray();
+            }
+        }
         Dictionary<string, string> _saved = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         Dictionary<string, string> _current = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -57,20 +71,17 @@ namespace SLIniEditorLib
             _current = new Dictionary<string, string>(_saved, StringComparer.OrdinalIgnoreCase);
 
             _stock = StockSchema();
-            var defaults = ReadFile(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(baseFile)), DefaultFileName));
+            var defaults = _defaults = ReadFile(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(baseFile)), DefaultFileName));
             foreach (var p in _stock.Where(p => defaults.ContainsKey(p.Name)))
             {
                 p.Default = Parse(p, defaults[p.Name]);
                 p.FromDirectoryFile = true;
             }
-            _custom = defaults.Keys.Concat(_saved.Keys)
-                .Where(k => !_stock.Any(p => string.Equals(p.Name, k, StringComparison.OrdinalIgnoreCase)))
-                .Distinct(StringComparer.OrdinalIgnoreCase)
-                .Select(k => new Property
-                {
-                    Name = k, DisplayName = k, Descr = k, Type = EPropertyType.ePropertyTypeString,
-                    Default = defaults.ContainsKey(k) ? defaults[k] : string.Empty, FromDirectoryFile = defaults.ContainsKey(k)
-                }).ToArray();
+            lock (CustomKeys)
+                CustomKeys.AddRange(defaults.Keys.Concat(_saved.Keys)
+                    .Where(k => !_stock.Any(p => string.Equals(p.Name, k, StringComparison.OrdinalIgnoreCase)))
+                    .Distinct(StringComparer.OrdinalIgnoreCase)
+                    .Where(k => !CustomKeys.Contains(k, StringComparer.OrdinalIgnoreCase)).ToList());
         }
 
         static Dictionary<string, string> ReadFile(string file)

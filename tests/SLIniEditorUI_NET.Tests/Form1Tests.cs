@@ -147,6 +147,25 @@ namespace SLIniEditorUI_NET.Tests
             Assert.Equal(2, FileList.SelectedItems.Count);
         }
 
+        [Fact]
+        public void CustomKeysOfFourFiles_AreOneListForTheSelection()
+        {
+            File.WriteAllText(_media.Path("b.slini"), "Zed=x\r\n");
+            File.WriteAllText(_media.Path("c.slini"), "Tag=blue\r\n");
+            File.WriteAllText(_media.Path("d.slini"), "Mood=calm\r\n");
+            Call("FillFileList", new[] { "a", "b", "c", "d" }.Select(n => _media.Avi(n + ".avi", 64, 48, 10)).ToList());
+            Assert.Equal(4, FileList.SelectedItems.Count);
+            Assert.IsType<string>(Property("Custom.Tag").GetValue(_form.PropertyBag));
+
+            FileList.Items[2].Selected = FileList.Items[3].Selected = false;
+            Property("Custom.Tag").SetValue(_form.PropertyBag, "red");
+            Call("SaveSelected");
+
+            Assert.Equal("Tag=red", File.ReadAllText(_media.Path("a.slini")).Trim());
+            Assert.Equal(new[] { "Tag=red", "Zed=x" }, File.ReadAllLines(_media.Path("b.slini")).OrderBy(l => l));
+            Assert.Equal("Tag=blue", File.ReadAllText(_media.Path("c.slini")).Trim());
+        }
+
         [Theory]
         [InlineData("FadeIn", 999, 250)]
         [InlineData("FrameRate", 500.0, 120.0)]

@@ -212,7 +212,7 @@ namespace SLIniEditorUI_NET.Properties {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to File %s changed. Reload?.
+        ///   Looks up a localized string similar to The settings of this file have been changed. Save them and open the trim editor?.
         /// </summary>
         internal static string FileChangedMessage {
             get {
