@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Data.SqlClient;
 
@@ -119,9 +120,7 @@ namespace ZenleLor.Plugins
                 // The registry values are stored as DWORD by SetValue(int) below. The unboxing
                 // casts throw if a value of another kind was stored.
                 toolStripComboBox1.SelectedIndex = (int)regKey.GetValue("Period", 0);
-                // The date is saved with ToString() and read back with DateTime.Parse, both using
-                // the current culture. A change of culture between runs can make parsing fail.
-                toolStripDateTimePicker1.Value = DateTime.Parse(regKey.GetValue("Date", DateTime.Now.Date.ToString()).ToString());
+                toolStripDateTimePicker1.Value = ReadDate(regKey);
                 int chv = (int)regKey.GetValue("Channel", 0);
                 foreach (var item in toolStripComboBox2.Items)
                 {
@@ -129,6 +128,16 @@ namespace ZenleLor.Plugins
                 }
                 regKey.Close();
             }
+        }
+        // The date is saved and read back in the invariant culture: a language switch changes the
+        // current culture between runs.
+        public static DateTime ReadDate(RegistryKey regKey)
+        {
+            return DateTime.Parse(regKey.GetValue("Date", DateTime.Now.Date.ToString(CultureInfo.InvariantCulture)).ToString(), CultureInfo.InvariantCulture);
+        }
+        public static void WriteDate(RegistryKey regKey, DateTime date)
+        {
+            regKey.SetValue("Date", date.ToString(CultureInfo.InvariantCulture), RegistryValueKind.String);
         }
         private void toolStripButton1_Click(object sender, EventArgs e)
         {
@@ -167,7 +176,7 @@ namespace ZenleLor.Plugins
                 rezh = (int)regKey.GetValue("Rezh", -1);
                 cmpz = (int)regKey.GetValue("Cmpz", -1);
                 regKey.SetValue("Period", toolStripComboBox1.SelectedIndex);
-                regKey.SetValue("Date", toolStripDateTimePicker1.Value.ToString(), RegistryValueKind.String);
+                WriteDate(regKey, toolStripDateTimePicker1.Value);
                 // This throws if no channel is selected, for example when the channels table is
                 // empty.
                 regKey.SetValue("Channel", ((ChItem)toolStripComboBox2.SelectedItem).ID);

@@ -42,7 +42,7 @@ namespace DalriFen
 		public double LastTime;
 		public event Action<TObjFace> ObjectChanged;
 
-		object Manager;
+		public object Manager { get; private set; }
 		Com_ISLTMTitleRunTimeMgr Mgr;
 
 		/// <summary>Creates the project manager; true while it is there.</summary>
@@ -82,12 +82,24 @@ namespace DalriFen
 				Offset = zorder,
 			};
 			init.Call();
-			if (init.QInit.LastError) { Error.From(init.QInit); return false; }
+			return TakeObjects(init.QInit, logo);
+		}
+
+		/// <summary>
+		/// Takes the objects of the project the manager has loaded: the logotype in slot 0 and the
+		/// first eight other objects, in file order, in slots 1..8; with auto-assign off,
+		/// TitleObjectsChanged puts the settings' names in their place.
+		/// </summary>
+		public bool TakeObjects(Com_ISLTMTitleRunTimeMgr4 loaded, string logo)
+		{
+			if (loaded.LastError) { Error.From(loaded); return false; }
 			int n = Mgr.NumObjects;
 			for (int i = 0; i < n; i++)
 				Objects.Add(new TObjFace(Mgr, i) { SettedStop = NoStop, CalculatedStop = NoStop });
 			if (Mgr.LastError) { Error.From(Mgr); ManagerFailed = true; return false; }
 			SetTitleObjName(0, logo);
+			var titles = Objects.Where(o => o != Def[0]).Take(8).ToList();
+			for (int i = 0; i < titles.Count; i++) Def[i + 1] = titles[i];
 			return true;
 		}
 

@@ -164,9 +164,9 @@ namespace DalvaVia
         public void GetFoulsInfoVersion(int bGuest, out uint pnFoulsInfoVersion) =>
             pnFoulsInfoVersion = Version(Players[bGuest].Select(p => p.FoulsTotal));
 
-        // What each team's players had when last asked, to find who changed since.
-        readonly int[][] _seenScores = { new int[0], new int[0] };
-        readonly int[][] _seenFouls = { new int[0], new int[0] };
+        // What each team's players had when last asked (first, when the object was made), to find who changed since.
+        readonly int[][] _seenScores = { Players[0].Select(p => p.Score).ToArray(), Players[1].Select(p => p.Score).ToArray() };
+        readonly int[][] _seenFouls = { Players[0].Select(p => p.FoulsTotal).ToArray(), Players[1].Select(p => p.FoulsTotal).ToArray() };
         readonly int[] _lastScorer = new int[2];
         readonly int[] _lastFouler = new int[2];
 

@@ -1,8 +1,10 @@
 // Stand-in for the native about-box COM object (CLSID 92B01CAD-E832-4516-AE94-EB0BD965EDB6) that
 // SLAbout.Dialog creates: there is no COM here, so off Windows, or where the native class isn't
 // registered, the dialog creates this class. It takes the strings and the extra info and shows
-// them in a plain Windows Forms box.
+// them in a plain Windows Forms box; a string that isn't set comes from the executable's version
+// information, as the dialog hands the native box the executable's module.
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -18,6 +20,8 @@ namespace SLAbout
 
         public string GetString(eSLAboutInfoType index) => _strings[(int)index];
 
+        private static string Text(string set, string fromFile) => string.IsNullOrEmpty(set) ? fromFile : set;
+
         public void SetString(int lIndex, string bstrString)
         {
             _strings[lIndex] = bstrString;
@@ -32,21 +36,22 @@ namespace SLAbout
 
         public void ShowAboutDlg2(long lParentHwnd, long lModuleHandle, int lIconID, int lUserLicenseRequire, int lLocale)
         {
+            var file = FileVersionInfo.GetVersionInfo(Application.ExecutablePath);
             using (var form = new Form())
             {
-                var program = GetString(eSLAboutInfoType.eSLAInfoProgramName);
+                var program = Text(GetString(eSLAboutInfoType.eSLAInfoProgramName), file.ProductName);
                 form.Text = GetString(eSLAboutInfoType.eSLAInfoAboutDlgTitle) ?? ("About " + program);
                 form.FormBorderStyle = FormBorderStyle.FixedDialog;
                 form.MinimizeBox = form.MaximizeBox = form.ShowInTaskbar = false;
                 form.StartPosition = FormStartPosition.CenterParent;
                 form.ClientSize = new Size(380, 190);
 
-                var copyright = string.Join(" ", new[] { GetString(eSLAboutInfoType.eSLAInfoCopyrightStr), GetString(eSLAboutInfoType.eSLAInfoCopyrightCompany) });
+                var copyright = string.Join(" ", new[] { Text(GetString(eSLAboutInfoType.eSLAInfoCopyrightStr), file.LegalCopyright), Text(GetString(eSLAboutInfoType.eSLAInfoCopyrightCompany), file.CompanyName) });
                 var text = new Label
                 {
                     Location = new Point(12, 12),
                     Size = new Size(356, 130),
-                    Text = string.Join(Environment.NewLine, new[] { program, GetString(eSLAboutInfoType.eSLAInfoVersionNum), GetString(eSLAboutInfoType.eSLAInfoProgramDescr), copyright.Trim() })
+                    Text = string.Join(Environment.NewLine, new[] { program, Text(GetString(eSLAboutInfoType.eSLAInfoVersionNum), file.FileVersion), Text(GetString(eSLAboutInfoType.eSLAInfoProgramDescr), file.Comments), copyright.Trim() })
                 };
                 var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(293, 155) };
                 form.Controls.Add(text);

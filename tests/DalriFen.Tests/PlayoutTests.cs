@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using DalriFen;
+using DalriFen.ComWrappers;
 using Microsoft.Win32;
 using slpostplaysrvdLib;
 using Xunit;
@@ -29,6 +30,23 @@ namespace DalriFen.Tests
             Assert.False(expired);
             Assert.Equal(target.RegistrationFailedText().Default, target.ErrText);
             target.Close();
+        }
+
+        // D5: a loaded title project puts its objects besides the logotype in title slots 1..8, in
+        // file order. (SetProject loads it through a WPF wait, which Mono lacks.)
+        [Fact]
+        public void ProjectObjectsFillTheTitleSlots()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "dalrifen-titles.xml");
+            File.WriteAllText(file, "<project><object name=\"Score\"/><object name=\"Logo\"/><object name=\"Clock\"/></project>");
+            var face = new SLTMTitleFace();
+            Assert.True(face.Init());
+            var loaded = new Com_ISLTMTitleRunTimeMgr4(face.Manager);
+            var board = Guid.Empty;
+            loaded.Init(file, 0, ref board, 0);
+
+            Assert.True(face.TakeObjects(loaded, "Logo"));
+            Assert.Equal(new[] { "Logo", "Score", "Clock", null }, Enumerable.Range(0, 4).Select(n => face.GetTitleObj(n)?.Name).ToArray());
         }
 
         // D1: a device category that is not on this machine is not opened.
