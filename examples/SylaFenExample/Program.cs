@@ -38,7 +38,7 @@ static class Program
             {
                 Console.WriteLine("Clips:");
                 foreach (Clip c in folder.GetClips())
-                    Console.WriteLine("  {0}\t{1}\tin {2}s\tout {3}s\t{4}s", c.Name, c.PathToFile, c.MarkIn, c.MarkOut, c.Duration);
+                    Console.WriteLine("  {0}\t{1}\t{2} fps\tin {3}s\tout {4}s\t{5}s", c.Name, c.PathToFile, c.FrameRate, c.MarkIn, c.MarkOut, c.Duration);
                 Console.WriteLine("Playlists:");
                 foreach (PlayList p in folder.GetPlayLists())
                     Console.Write("  {0}\n{1}", p.Name, p.Commands);

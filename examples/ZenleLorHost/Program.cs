@@ -1,7 +1,8 @@
 // Example host for the RAO report plug-in (004_ZenleLorPlugin). The ZenleLor program that loads
 // IPlugin is not in the repo, so this does its part and no more: the dongle check, the settings
-// dialog, a main form with the channel box the plug-in reads, and IPlugin.Execute.
+// dialog, a main form with the channel box the plug-in reads (the database's channels), and IPlugin.Execute.
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using ZenleLor.Common;
@@ -29,8 +30,10 @@ namespace ZenleLorHost
 
             Form host = new Form { Text = "ZenleLor", Width = 640, Height = 120 };
             ToolStrip toolStrip2 = new ToolStrip { Name = "toolStrip2" };
-            toolStrip2.Items.Add(new ToolStripCmbBox { Name = "Chnl" });
+            ToolStripCmbBox chnl = new ToolStripCmbBox { Name = "Chnl" };
+            toolStrip2.Items.Add(chnl);
             host.Controls.Add(toolStrip2);
+            FillChannels(chnl, prf.ConnectionString);
 
             IPlugin plugin = new RepRAO();
             host.Shown += (s, e) =>
@@ -46,6 +49,30 @@ namespace ZenleLorHost
             };
             Application.Run(host);
             Shilding.Stop();
+        }
+
+        // The database's channels, the first one selected; where the database can't be reached the box stays empty.
+        static void FillChannels(ToolStripCmbBox chnl, string connectionString)
+        {
+            DataTable channels = new DataTable();
+            try
+            {
+                using (SqlConnection connection = new SqlConnection(connectionString))
+                using (SqlCommand command = new SqlCommand("SELECT id, name FROM channels", connection))
+                {
+                    connection.Open();
+                    channels.Load(command.ExecuteReader());
+                }
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            chnl.DisplayMember = "name";
+            chnl.ValueMember = "id";
+            chnl.DataSource = channels;
+            if (channels.Rows.Count > 0)
+                chnl.CmbBoxControl.SelectedIndex = 0;
         }
     }
 }

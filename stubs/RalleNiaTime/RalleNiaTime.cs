@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading;
 
 namespace DalvaVia
 {
@@ -68,10 +69,16 @@ namespace DalvaVia
         {
             public string Number = "";
             public string Name = "";
-            public int Score;
-            public int FoulsTotal;
+            int _score, _foulsTotal;
+            // Each change of Score or FoulsTotal is stamped with a running count, as the console
+            // knows who changed last.
+            public long ScoreChanged, FoulsChanged;
+            public int Score { get => _score; set { _score = value; ScoreChanged = Interlocked.Increment(ref _changes); } }
+            public int FoulsTotal { get => _foulsTotal; set { _foulsTotal = value; FoulsChanged = Interlocked.Increment(ref _changes); } }
             public int FoulsPeriod;
         }
+
+        static long _changes;
 
         public class Penalty
         {
@@ -164,31 +171,26 @@ namespace DalvaVia
         public void GetFoulsInfoVersion(int bGuest, out uint pnFoulsInfoVersion) =>
             pnFoulsInfoVersion = Version(Players[bGuest].Select(p => p.FoulsTotal));
 
-        // What each team's players had when last asked (first, when the object was made), to find who changed since.
-        readonly int[][] _seenScores = { Players[0].Select(p => p.Score).ToArray(), Players[1].Select(p => p.Score).ToArray() };
-        readonly int[][] _seenFouls = { Players[0].Select(p => p.FoulsTotal).ToArray(), Players[1].Select(p => p.FoulsTotal).ToArray() };
-        readonly int[] _lastScorer = new int[2];
-        readonly int[] _lastFouler = new int[2];
-
-        static int LastChanged(int[][] seen, int bGuest, int[] now, int last)
+        // The team's player whose count changed last (the first player where none has changed).
+        static int LastChanged(int bGuest, Func<Player, long> changed)
         {
-            for (int i = 0; i < now.Length; ++i)
-                if (i >= seen[bGuest].Length || now[i] != seen[bGuest][i])
+            int last = 0;
+            for (int i = 1; i < Players[bGuest].Count; ++i)
+                if (changed(Players[bGuest][i]) > changed(Players[bGuest][last]))
                     last = i;
-            seen[bGuest] = now;
             return last;
         }
 
         public void GetLastPlayerScore(int bGuest, out int pnPlayer, out int pnScore, out uint pnScoreInfoVersion)
         {
-            pnPlayer = _lastScorer[bGuest] = LastChanged(_seenScores, bGuest, Players[bGuest].Select(p => p.Score).ToArray(), _lastScorer[bGuest]);
+            pnPlayer = LastChanged(bGuest, p => p.ScoreChanged);
             pnScore = Slot(bGuest, pnPlayer).Score;
             GetScoreInfoVersion(bGuest, out pnScoreInfoVersion);
         }
 
         public void GetLastPlayerFoulsPeriod(int bGuest, out int pnPlayer, out int pnFouls, out uint pnFoulsInfoVersion)
         {
-            pnPlayer = _lastFouler[bGuest] = LastChanged(_seenFouls, bGuest, Players[bGuest].Select(p => p.FoulsTotal).ToArray(), _lastFouler[bGuest]);
+            pnPlayer = LastChanged(bGuest, p => p.FoulsChanged);
             pnFouls = Slot(bGuest, pnPlayer).FoulsPeriod;
             GetFoulsInfoVersion(bGuest, out pnFoulsInfoVersion);
         }
