@@ -337,23 +337,19 @@ namespace SqlServer
         // ---- RPC ----
 
         /// <summary>
-        /// An RPC: sp_executesql (id 10) runs its statement with the parameters after the declarations;
-        /// a named procedure runs as EXEC name with all its parameters in order.
+        /// An RPC to sp_executesql (id 10): its statement runs with the parameters after the declarations.
         /// </summary>
         void Rpc(byte[] d, string folder, BinaryWriter w)
         {
             int p = BitConverter.ToInt32(d, 0);
-            int nameLength = BitConverter.ToUInt16(d, p);
-            string proc = nameLength == 0xFFFF ? null : Unicode.GetString(d, p + 2, nameLength * 2);
-            if (proc == null && BitConverter.ToUInt16(d, p + 2) != 10)
-                throw new SqlError(2812, "The stand-in runs no system procedure but sp_executesql.");
-            p += 2 + (proc == null ? 2 : nameLength * 2) + 2;   // name or id, then option flags
+            if (BitConverter.ToUInt16(d, p) != 0xFFFF || BitConverter.ToUInt16(d, p + 2) != 10)
+                throw new SqlError(2812, "The stand-in runs no procedure call but sp_executesql.");
+            p += 6;   // 0xFFFF, the id, then option flags
             var all = new List<Param>();
             while (p < d.Length && d[p] < 0x80)   // 0xFF/0x80 would start a further RPC of the batch
                 all.Add(ReadParam(d, ref p));
-            string statement = proc != null ? "EXEC " + proc + " " + string.Join(", ", all.Select(a => a.Name + (a.Output ? " OUT" : "")))
-                : all.Count > 0 ? all[0].Value : null;
-            var args = proc != null ? all : all.Skip(2).ToList();
+            string statement = all.Count > 0 ? all[0].Value : null;
+            var args = all.Skip(2).ToList();
             if (statement == null)
                 throw new SqlError(50000, "sp_executesql without a statement.");
             Execute(statement, args, folder, w, true);
