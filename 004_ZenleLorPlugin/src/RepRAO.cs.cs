@@ -41,8 +41,8 @@ namespace ZenleLor.Plugin
             {
                 System.Windows.Forms.MessageBox.Show(win, ex.Message);
             }
-            // Chnl is passed to the form, but the form's constructor selects the channel from the
-            // registry instead.
+            // Chnl is passed to the form, which selects it when the registry holds no saved
+            // channel.
             using (ZenleLor.Plugins.RepRAOFrm frm = new ZenleLor.Plugins.RepRAOFrm(Chnl, ConnectionString))
             {
                 frm.ShowDialog();
@@ -121,7 +121,7 @@ namespace ZenleLor.Plugins
                 // casts throw if a value of another kind was stored.
                 toolStripComboBox1.SelectedIndex = (int)regKey.GetValue("Period", 0);
                 toolStripDateTimePicker1.Value = ReadDate(regKey);
-                int chv = (int)regKey.GetValue("Channel", 0);
+                int chv = (int)regKey.GetValue("Channel", channel);
                 foreach (var item in toolStripComboBox2.Items)
                 {
                     if (((ChItem)item).ID == chv) { toolStripComboBox2.SelectedItem = item; break; }
@@ -276,7 +276,7 @@ namespace ZenleLor.Plugins
             htm += "}}\n";
             htm += "</style></head><body>";
 
-            htm += "<h1>ОТЧЕТ</h1><h2>об использовании аудиовизуальных произведений, содержащих музыкальные произведения (с текстом и без текста)<br>за " + GetPeriodName(dtf, dtt) + " </h2>";
+            htm += "<h1>ОТЧЕТ</h1><h2>об использовании аудиовизуальных произведений, содержащих музыкальные произведения (с текстом и без текста)<br>" + GetPeriodName(dtf, dtt) + " </h2>";
             htm += "<table width=\"100%\"><tr><th>Наименование аудиовизуального произведения (номер и название серии)<th>Дата и время выхода (число, часы минуты)<th>Год создания<th>Жанр (тип)<th>Киностудия (производитель)<th>Страна создания<th>Режиссёр<th>Композитор оригинальной музыки<th>Длитеьность";
             using (SqlConnection connection = new SqlConnection(cs))
             {

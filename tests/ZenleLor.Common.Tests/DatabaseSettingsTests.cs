@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Windows.Forms;
 using Xunit;
 
 namespace ZenleLor.Common.Tests
@@ -49,6 +51,35 @@ namespace ZenleLor.Common.Tests
 
             prf.ConnectionString = connection;
             Assert.Equal("Архив студии", prf.arcname);
+        }
+
+        [Fact]
+        public void VideoSwitchSavedOnInTheDatabaseIsReadBackOn()
+        {
+            prf.ConnectionString = connection;
+            prf.arcvd = true;
+            prf.ConnectionString = "Data Source=127.0.0.1,1;Connect Timeout=1";
+            prf.arcvd = false;
+
+            prf.ConnectionString = connection;
+            Assert.True(prf.arcvd);
+        }
+
+        // The dialog opens with video checked: clearing it while audio is still off checks it again.
+        [Fact]
+        public void DialogShowsVideoOffAudioOnAsSaved()
+        {
+            prf.ConnectionString = connection;
+            prf.arcau = true;
+            prf.arcvd = false;
+            prf.culture = "en-US";
+
+            Shilding.Start(0);
+            using (var dlg = new Preferens(true))
+            {
+                Assert.False(((CheckBox)dlg.Controls.Find("ArV", true).Single()).Checked);
+                Assert.True(((CheckBox)dlg.Controls.Find("ArA", true).Single()).Checked);
+            }
         }
     }
 }

@@ -131,8 +131,9 @@ namespace ZenleLor.Common
             }
             else
             {
-                this.ArV.Checked = this.prf.arcvd;
+                // Audio first: video starts checked, and clearing it while audio is off checks it again.
                 this.ArA.Checked = this.prf.arcau;
+                this.ArV.Checked = this.prf.arcvd;
             }
             this.ArPt.Text = this.prf.arcdir;
             this.ArPtOA.Text = this.prf.arcdirOA;
@@ -221,8 +222,8 @@ namespace ZenleLor.Common
                     this.ArNm.Text = this.prf.arcname;
                     if (Shilding.CanWork != 1)
                         this.ArPtOA.Text = this.prf.arcdirOA;
-                    this.ArV.Checked = this.prf.arcvd;
                     this.ArA.Checked = this.prf.arcau;
+                    this.ArV.Checked = this.prf.arcvd;
                     this.tmplOfAnounce.Text = this.prf.tmplOfNameAB;
                     this.tmplOfRclm.Text = this.prf.tmplOfNameRB;
                     this.DialogResult = DialogResult.OK;

@@ -1181,7 +1181,7 @@ namespace ZenleLor.Common
                                 cmd.ExecuteNonQuery();
 
                                 if (cmd.Parameters["@vl"].Value != DBNull.Value)
-                                    m_video = Convert.ToBoolean(cmd.Parameters["@vl"].Value.ToString());
+                                    m_video = cmd.Parameters["@vl"].Value.ToString() == "1";
 
                                 return m_video;
                             }
@@ -1245,7 +1245,7 @@ namespace ZenleLor.Common
                                 cmd.ExecuteNonQuery();
 
                                 if (cmd.Parameters["@vl"].Value != DBNull.Value)
-                                    m_audio = Convert.ToBoolean(cmd.Parameters["@vl"].Value.ToString());
+                                    m_audio = cmd.Parameters["@vl"].Value.ToString() == "1";
 
                                 return m_audio;
                             }
