@@ -67,10 +67,9 @@ namespace StaticTablePlugin
                     // preselected file.
                     oDialog.FileName =
                         ViewModel.XamlFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                    // GetFullPath resolves a relative directory against the current working
-                    // directory. A bare file name gives an empty directory, and GetFullPath then
-                    // throws. The outer catch reports that.
-                    oDialog.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.XamlFile4Dialog));
+                    // GetFullPath resolves a relative path against the current working directory,
+                    // so a bare file name opens the dialog there.
+                    oDialog.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.XamlFile4Dialog));
                 }
                 // ShowDialog returns bool?. Comparing with true treats both false and null as
                 // cancelled.
@@ -123,7 +122,7 @@ namespace StaticTablePlugin
             {
                 oDialog.FileName =
                     ViewModel.XamlCellFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                oDialog.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.XamlCellFile4Dialog));
+                oDialog.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.XamlCellFile4Dialog));
             }
             if (true == oDialog.ShowDialog())
             {
@@ -142,7 +141,7 @@ namespace StaticTablePlugin
             {
                 oDialog.FileName =
                     ViewModel.GroupsFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                oDialog.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.GroupsFile4Dialog));
+                oDialog.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.GroupsFile4Dialog));
             }
             if (true == oDialog.ShowDialog())
             {
@@ -161,7 +160,7 @@ namespace StaticTablePlugin
             {
                 oDialog.FileName =
                     ViewModel.ReplacesFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                oDialog.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.ReplacesFile4Dialog));
+                oDialog.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.ReplacesFile4Dialog));
             }
             if (true == oDialog.ShowDialog())
             {
@@ -180,7 +179,7 @@ namespace StaticTablePlugin
             {
                 oDialog.FileName =
                     ViewModel.AppearanceTypeSelectionFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                oDialog.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.AppearanceTypeSelectionFile4Dialog));
+                oDialog.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.AppearanceTypeSelectionFile4Dialog));
             }
             if (true == oDialog.ShowDialog())
             {
@@ -208,7 +207,7 @@ namespace StaticTablePlugin
             {
                 oDialog.FileName =
                     ViewModel.CSVFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                oDialog.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.CSVFile4Dialog));
+                oDialog.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.CSVFile4Dialog));
             }
             if (true == oDialog.ShowDialog())
             {
@@ -227,7 +226,7 @@ namespace StaticTablePlugin
             {
                 oDialog.FileName =
                     ViewModel.SQLConfigFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                oDialog.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.SQLConfigFile4Dialog));
+                oDialog.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.SQLConfigFile4Dialog));
             }
             if (true == oDialog.ShowDialog())
             {
