@@ -140,16 +140,16 @@ namespace StaticTablePlugin
             // The typed storyboard starts first and with Compose so it runs alongside the base
             // one.
             Storyboard sbTyped = GetAppearanceSbByType(_appearanceSbType);
-            sbTyped?.Begin(mainCanvas, HandoffBehavior.Compose);
+            sbTyped?.Begin(mainCanvas, HandoffBehavior.Compose, true);
             // With no typed storyboard the base one replaces any running animation; otherwise it
             // composes so the typed one keeps running.
-            _appearanceSB.Sb?.Begin(mainCanvas, sbTyped == null ? HandoffBehavior.SnapshotAndReplace : HandoffBehavior.Compose);
+            _appearanceSB.Sb?.Begin(mainCanvas, sbTyped == null ? HandoffBehavior.SnapshotAndReplace : HandoffBehavior.Compose, true);
         }
         public void StopPreviewAnimation()
         {
             Storyboard sbTyped = GetAppearanceSbByType(_appearanceSbType);
-            sbTyped?.Stop();
-            _appearanceSB.Sb?.Stop();
+            sbTyped?.Stop(mainCanvas);
+            _appearanceSB.Sb?.Stop(mainCanvas);
         }
         public void StartPreviewNextStepAnimation(int index)
         {

@@ -56,8 +56,8 @@ namespace StaticInfoPlugin
         public void StartPreviewAnimation()
         {
             Storyboard sbTyped = GetAppearanceSbByType(_appearanceSbType);
-            sbTyped?.Begin(mainCanvas, HandoffBehavior.Compose);
-            _appearanceSB.Sb?.Begin(mainCanvas, sbTyped == null ? HandoffBehavior.SnapshotAndReplace : HandoffBehavior.Compose);
+            sbTyped?.Begin(mainCanvas, HandoffBehavior.Compose, true);
+            _appearanceSB.Sb?.Begin(mainCanvas, sbTyped == null ? HandoffBehavior.SnapshotAndReplace : HandoffBehavior.Compose, true);
         }
 
         public void StopPreviewAnimation()
@@ -77,7 +77,7 @@ namespace StaticInfoPlugin
                 return;
             }
             if (index >= 0 && index < _nextSbs.Count)
-                _nextSbs[index].Begin(mainCanvas, HandoffBehavior.Compose);
+                _nextSbs[index].Begin(mainCanvas, HandoffBehavior.Compose, true);
         }
 
         protected override void FillRestrictedNames()
