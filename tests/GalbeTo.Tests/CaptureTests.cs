@@ -136,5 +136,11 @@ namespace GalbeTo.Tests
             Assert.False(face.DeviceOk);
             face.Close();
         }
+
+        [Fact]
+        public void FileSizeIsShownInItsUnit()
+        {
+            Assert.StartsWith("1.00 ", (string)FileStats.Short(1024));
+        }
     }
 }

@@ -103,14 +103,14 @@ namespace GalbeTo
 
         private static string Short(long value, long Base)
         {
-            // Three significant digits are shown. For example 1,258,291 bytes against 1 MB gives
-            // "1.20", and 130,000 against 1 MB gives "123". The value times 100000 overflows long
-            // only near 92 TB.
-            if (value * 10 >= Base)        return ((value *1000/Base)).ToString();      //123
-            if (value * 100 >= Base)       return ((value *1000/Base)).ToString()+"." + (value * 10000 / Base % 10).ToString();       //12.3
+            // Three significant digits of value in units of Base/1024 are shown. For example
+            // 1,258,291 bytes against 1 GB gives "1.20" (MB), and 130,000 against 1 MB gives "126"
+            // (KB). The value times 102400 overflows long only near 90 TB.
+            if (value * 10 >= Base)        return ((value *1024/Base)).ToString();      //123
+            if (value * 100 >= Base)       return ((value *1024/Base)).ToString()+"." + (value * 10240 / Base % 10).ToString();       //12.3
             // Below a tenth of Base the value would be shown as "0.xx", but Short only calls this
             // when the value is at least Base/1024.
-            return ((value * 1000 / Base)).ToString() + "." + (value * 100000 / Base % 100).ToString("D2");                //1.23
+            return ((value * 1024 / Base)).ToString() + "." + (value * 102400 / Base % 100).ToString("D2");                //1.23
         }
 
         // Translatable strings values.
