@@ -949,6 +949,7 @@ namespace GalbeTo
             if (InCapture & on)
             {
                 StopCapture();
+                ShowStopCapture();
                 StartCapture(null);
             }
         }
