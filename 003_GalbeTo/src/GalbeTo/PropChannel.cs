@@ -459,7 +459,7 @@ namespace GalbeTo
 		//------------------------------------------
 		private void buttonCpuAll_Click(object sender, RoutedEventArgs e)
 		{
-			long check = (((long)1) >> CPUAffinity.CPUCount) - 1;
+			long check = (((long)1) << CPUAffinity.CPUCount) - 1;
 			checklistAffinity.CheckMask = check;
 			// Reuses the click handler to store and apply the new mask.
 			checklistAffinity_AnyClick(null, null);
