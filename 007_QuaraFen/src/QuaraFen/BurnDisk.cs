@@ -116,8 +116,11 @@ namespace QuaraFen {
 				progressBar1.Location = new Point(ISOFile.Location.X, ISOFile.Location.Y);
 				ISOFile.Visible = false;
 				progressBar1.Value = 0;
-				FileStream to = new FileStream(ISOFile.Text, FileMode.Create, FileAccess.Write);
-				FileStream from = new FileStream(Path.Combine(tmpPath, "dvd.iso"), FileMode.Open, FileAccess.Read);
+				FileStream to = null;
+				FileStream from = null;
+				try {
+				to = new FileStream(ISOFile.Text, FileMode.Create, FileAccess.Write);
+				from = new FileStream(Path.Combine(tmpPath, "dvd.iso"), FileMode.Open, FileAccess.Read);
 				// The buffer holds 100 MB, but only 1 MB is read per pass, so the maximum counts
 				// megabytes; a 4.5 GB image gives about 4300 steps plus one spare.
 				Buffer = new byte[0x6400000];
@@ -138,6 +141,22 @@ namespace QuaraFen {
 				}
 				to.Close();
 				from.Close();
+				} catch {
+					if(from != null) {
+						from.Close();
+					}
+					try {
+						if(to != null) {
+							to.Close();
+						}
+					} catch {
+					}
+					MessageBox.Show(this, Properties.Resources.ImpSaveISO, Properties.Resources.SaveOfFileISO, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					progressBar1.Visible = false;
+					ISOFile.Visible = true;
+					this.Enabled = true;
+					return;
+				}
 				progressBar1.Visible = false;
 				ISOFile.Visible = true;
 				if(MessageBox.Show(this, string.Format(Properties.Resources.DvdIsoWasBeSaved, ISOFile.Text), Properties.Resources.DvdSaving, MessageBoxButtons.OKCancel) == DialogResult.OK) {
