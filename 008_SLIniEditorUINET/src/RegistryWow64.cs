@@ -64,7 +64,7 @@ public static class RegistryWow64
 
 		int samDesired = (int)RegistryRights.ReadKey;
 		if (writable)
-			samDesired = (int)RegistryRights.WriteKey;
+			samDesired |= (int)RegistryRights.WriteKey;
 
 		IntPtr hkResult = IntPtr.Zero;
 		// Any nonzero status is wrapped in a Win32Exception carrying that error code.
@@ -72,9 +72,8 @@ public static class RegistryWow64
 		if (result != 0)
 			throw new Exception("Exception encountered opening registry key.", new Win32Exception(result));
 
-		// ownsHandle is false, so the returned RegistryKey never closes hkResult and the native
-		// handle stays open after the key is disposed.
-		RegistryKey rkSubKey = RegistryWow64._pointerToRegistryKey(hkResult, writable, false);
+		// ownsHandle is true, so the returned RegistryKey closes hkResult when the key is disposed.
+		RegistryKey rkSubKey = RegistryWow64._pointerToRegistryKey(hkResult, writable, true);
 
 		return rkSubKey;
 	}

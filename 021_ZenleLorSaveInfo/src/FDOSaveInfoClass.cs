@@ -706,7 +706,7 @@ namespace ZenleLorSaveInfo
             int samDesired = (int)RegistryRights.ReadKey;
             if (writable) // we have to open the key
             {
-                samDesired = (int)RegistryRights.WriteKey;
+                samDesired |= (int)RegistryRights.WriteKey;
             }
 
             IntPtr hResult = IntPtr.Zero;
@@ -717,7 +717,7 @@ namespace ZenleLorSaveInfo
             if (result != 0)
                 throw new Exception("Exception encountered opening registry key.", new System.ComponentModel.Win32Exception(result));
 
-            return PointerToRegistryKey(hResult, writable, false);
+            return PointerToRegistryKey(hResult, writable, true);
         }
 
         #region Private Methods
