@@ -17,7 +17,7 @@ namespace SLIniEditorUI_NET
         {
             get
             {
-                // The bag is cached until FillFileList resets the field to null. It stays null
+                // The bag is cached until FillFileList or FileList_DoubleClick resets the field to null. It stays null
                 // while the list is empty, so each read retries until a file is loaded.
                 if (_propertyBag == null)
                 {
@@ -1164,6 +1164,7 @@ namespace SLIniEditorUI_NET
             slIniFileEdit.Init(MakeSlIniName(mediaInfo.File, mediaInfo._type), (uint)Program.currentLanguage);
             var newMediaFile = new MediaFile(mediaInfo, slIniFileEdit);
             mediaFile.Dispose();
+            _propertyBag = null;
             var itemIndex = this.fileList.Items.IndexOf(this.fileList.SelectedItems[0]);
             // The item is replaced in place, so it keeps its position. The selection is then
             // applied to the grid again, and the markers are refreshed.
