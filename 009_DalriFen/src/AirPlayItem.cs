@@ -334,14 +334,15 @@ public class BackWorker : DumpStepThread
     Busy = false;
     Checked = false;
     Task = null;
-    // Urgent actions queued while busy run here in order; one that throws stays at the head and is
-    // retried in the same loop.
+    // Urgent actions queued while busy run here in order; one that throws is dropped and the
+    // rest still run.
     while(UrgentList.Count > 0)
       {
+      Action urgent = UrgentList[0];
+      UrgentList.RemoveAt(0);
       try
         {
-        UrgentList[0]();
-        UrgentList.RemoveAt(0);
+        urgent();
         }
       catch {}
       }

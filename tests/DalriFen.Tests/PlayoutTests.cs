@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using DalriFen;
 using DalriFen.ComWrappers;
 using Microsoft.Win32;
@@ -57,6 +59,24 @@ namespace DalriFen.Tests
             Assert.False(target.Open("NoSuchCategory", null, null, true, false));
             Assert.Null(target.Engine);
             Assert.Contains("NoSuchCategory", target.ErrText);
+        }
+
+        // An urgent action queued while the back worker is busy and throwing when the task is
+        // notified is dropped; the actions after it still run and the notify ends.
+        [Fact]
+        public void ThrowingUrgentActionIsDroppedAndTheRestRun()
+        {
+            var worker = new BackWorker();
+            Assert.True(worker.SetWorkTask(new BackWorkerTask { Action = "test" }, TimeSpan.Zero));
+            bool ran = false;
+            worker.SetUrgent(() => throw new InvalidOperationException());
+            worker.SetUrgent(() => ran = true);
+            Assert.True(worker.WaitFree(TimeSpan.FromSeconds(5)));
+            var notify = new Thread(() => typeof(BackWorker).GetMethod("Notify", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(worker, null)) { IsBackground = true };
+            notify.Start();
+            Assert.True(notify.Join(5000));
+            Assert.True(ran);
+            worker.Exit();
         }
     }
 
