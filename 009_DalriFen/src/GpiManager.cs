@@ -74,8 +74,9 @@ namespace DalriFen {
 			public bool CheckInput() {
 				// Click stays set until CheckGpiWait consumes it, so a change seen by CheckInputs
 				// is not lost before the wait check runs.
-				Click = CheckChange(Sets.ActiveState.Val, ref Ticks);
-				if (Click) {
+				bool changed = CheckChange(Sets.ActiveState.Val, ref Ticks);
+				if (changed) Click = true;
+				if (changed) {
 					int tc = Environment.TickCount;
 					int diff = Ticks - tc;
 					// Ticks more than 10 s away from the current tick count in either direction is
@@ -89,7 +90,7 @@ namespace DalriFen {
 					}
 				}
 
-				return Click;
+				return changed;
 			}
 
 			public bool CheckAndAction() {
