@@ -788,6 +788,7 @@ namespace DalriFen
 				return;
 			// The search runs LessIndex on the current page order, and that order is forced to
 			// name ascending first. The column header is switched to match.
+			this.Searching = true;
 			if (this.CurrentPage.Sets.SortAttribute.Str != "name")
 			{
 				this.CurrentPage.SetSort("name", false);
