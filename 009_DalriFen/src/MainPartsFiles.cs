@@ -412,6 +412,7 @@ namespace DalriFen
         {
           RunIndexer = false;
           history = false;
+          d = null;
           LastDirectoryInfo = Directory.Info;
         }
         IEnumerable<DirectoryPool.File> f = Directory.Files.GetFiles(Sets.Filter.Str);
@@ -532,6 +533,10 @@ namespace DalriFen
       Sets.Filter.Str = storage;
       Checked = false;
     }
+    private static bool NeedsCheck(PageItem p)
+    {
+      return !p.Checked && p.File != null && p.File.IsDirectoryConnected();
+    }
     public void Check(RpmList rpm, out bool change, out bool list)
     {
       change = false;
@@ -548,8 +553,8 @@ namespace DalriFen
       while(true)
       {
         // Each call advances to the next unchecked item and starts at most one CheckTask for it;
-        // already checked items are skipped without waiting.
-        if (CheckIndex < 0 || this[CheckIndex].Checked) 
+        // already checked items and items that cannot be checked are skipped without waiting.
+        if (CheckIndex < 0 || !NeedsCheck(this[CheckIndex])) 
         {
           CheckIndex++;
           if (CheckIndex >= Count)
@@ -565,7 +570,7 @@ namespace DalriFen
             return;
           }
         }
-        if (!this[CheckIndex].Checked)
+        if (NeedsCheck(this[CheckIndex]))
         {
           new CheckTask(this, CheckIndex);
           change = true;
