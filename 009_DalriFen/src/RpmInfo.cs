@@ -137,7 +137,7 @@ namespace DalriFen {
         goto Lse;
       }
       Lok:
-      bool ch = In != other.In || Out != other.Out || State != other.State || FullName != other.FullName || Logo != other.Logo || Title != other.Title || UserLock != other.UserLock || AppLock != other.AppLock || Duration != other.Duration || (WasPlayed == 0) != (other.WasPlayed == 0);
+      bool ch = Valid != other.Valid || In != other.In || Out != other.Out || State != other.State || FullName != other.FullName || Logo != other.Logo || Title != other.Title || UserLock != other.UserLock || AppLock != other.AppLock || Duration != other.Duration || (WasPlayed == 0) != (other.WasPlayed == 0);
       From(other, Separate);   // changed by user - keep save this, not full path
       return ch;
       Lse: ErrorText = "Server not found";
