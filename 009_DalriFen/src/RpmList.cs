@@ -23,7 +23,7 @@ namespace DalriFen {
       State = RpmThread.MNotConnected;
     }
     public object ConnectionObject() {
-      return Thread == null ? null : Thread.Connection.ComObject;
+      return Thread == null || Thread.Connection == null ? null : Thread.Connection.ComObject;
     }
     /// <summary>
     /// Runs once until Close; the thread is wired and activated before the first check.
