@@ -61,6 +61,7 @@ namespace DalriFen {
       // The local entry at index 0 cannot be removed.
       if (rpm == this[0]) return;
       base.Remove(rpm);
+      rpm.Close();
       Sets.Servers.Remove(rpm.Sets);
     }
     public void OpenAll() {
