@@ -465,6 +465,7 @@ namespace DalriFen
 
 		public bool Mute(int src)
 		{
+			if (src == 0) return (Wav != null) && (Wav.Mute != 0);
 			return ((AudioE != null) && (AudioE.get_Mute(VLine(src)) != 0));
 		}
 		public void SetMute(int src, bool mute)
