@@ -157,6 +157,7 @@ namespace DalriFen
             checkBack.IsChecked = Back && !isTT;
             checkBack.IsEnabled = !isTT;
             checkFore.IsChecked = Fore;
+            textFullMemory.Text = Foremb.ToString();
             checkReconnect.IsChecked = Conf.Reconnect.Val;
             textBackMemory.IsEnabled = Back && !isTT;
             textBackMemory.Text = Backmb.ToString();
