@@ -62,9 +62,11 @@ namespace DalriFen
         public void ParseSettings(string value)
         {
             Settings set = new Settings();
-            // The parse error is ignored, so a bad document leaves the scratch instance partly
-            // filled or at its constructor defaults, and those values are still copied.
+            // A document that fails to parse is not applied, so the live settings keep their
+            // current values.
             ItemToXml.Parse(set, value, out Exception exc);
+            if (exc != null)
+                return;
 
             // Only name, picture and icon are taken from Configuration; device, memory and process
             // settings stay as they are.
