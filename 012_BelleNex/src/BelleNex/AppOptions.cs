@@ -155,6 +155,7 @@ namespace BelleNex
 				}
 			}
 
+			_culture = _defaultCulture;
 			appSettings.GuiLanguage = _defaultCulture.LCID;
 			Save();
 		}
