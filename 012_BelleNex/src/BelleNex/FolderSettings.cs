@@ -319,19 +319,26 @@ namespace BelleNex
 
         private void TextBox_KeyDown(object sender, KeyEventArgs e)
         {
-            // Lets through only digits, minus and decimal point keys; every other key, Backspace,
-            // Delete, Tab and the arrows included, is swallowed. Text pasted in still reaches the
+            // Lets through only digits, minus and decimal point keys, plus Backspace, Delete, Tab
+            // and the arrows; every other key is swallowed. Text pasted in still reaches the
             // box.
             if ((e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) &&
                                         e.Key != Key.Subtract && e.Key != Key.OemMinus
-                                        && e.Key != Key.OemPeriod && e.Key != Key.Decimal)
+                                        && e.Key != Key.OemPeriod && e.Key != Key.Decimal
+                                        && e.Key != Key.Back && e.Key != Key.Delete && e.Key != Key.Tab
+                                        && e.Key != Key.Left && e.Key != Key.Right
+                                        && e.Key != Key.Up && e.Key != Key.Down)
                 e.Handled = true;
         }
 
         private void TextBox_KeyDown_1(object sender, KeyEventArgs e)
         {
             // Digits only, for whole-number fields such as the delay; no sign or decimal point.
-            if ((e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9))
+            // Backspace, Delete, Tab and the arrows still pass.
+            if ((e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9)
+                                        && e.Key != Key.Back && e.Key != Key.Delete && e.Key != Key.Tab
+                                        && e.Key != Key.Left && e.Key != Key.Right
+                                        && e.Key != Key.Up && e.Key != Key.Down)
                 e.Handled = true;
         }
         #endregion // Command Handlers
@@ -381,10 +388,10 @@ namespace BelleNex
             if (value == null)
             { return _visibility0; }
 
-            // A boxed int? arrives as a plain int or as null, so this test also matches any int,
-            // and the zero check below is never reached: zero yields Visibility1 here.
-            if (value is int?) { return (((int?)value).HasValue) ? _visibility1 : _visibility0; }
+            // A boxed int? arrives as a plain int or as null, so the int test comes first and
+            // zero yields Visibility0.
             if (value is int) { return (((int)value) == 0) ? _visibility0 : _visibility1; }
+            if (value is int?) { return (((int?)value).HasValue) ? _visibility1 : _visibility0; }
             if (!(value is bool)) { return _visibility0; }
 
             bool flag = (bool)value;

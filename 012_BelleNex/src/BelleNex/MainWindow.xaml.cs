@@ -563,9 +563,12 @@ namespace BelleNex
 
 		private void _textBoxTimeout_KeyDown(object sender, KeyEventArgs e)
 		{
-			// Only top-row and keypad digit keys reach the text box; every other key is swallowed
-			// here, and text that still arrives is checked by IntRangeRule.
-			if ((Key.D0 <= e.Key && e.Key <= Key.D9) || (Key.NumPad0 <= e.Key && e.Key <= Key.NumPad9))
+			// Only top-row and keypad digit keys, Backspace, Delete, Tab and the arrows reach the
+			// text box; every other key is swallowed here, and text that still arrives is checked
+			// by IntRangeRule.
+			if ((Key.D0 <= e.Key && e.Key <= Key.D9) || (Key.NumPad0 <= e.Key && e.Key <= Key.NumPad9)
+				|| e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Tab
+				|| e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Up || e.Key == Key.Down)
 			{
 			}
 			else
