@@ -13,14 +13,14 @@ public static class Desktop
     {
         get
         {
-            // Re-reads the screens on every enumeration and multiplies each bound by the factor
-            // from TryInitialize, 1.0 until then; factor 1.5 turns Left 100 into 150.
+            // Re-reads the screens on every enumeration and divides each bound by the factor
+            // from TryInitialize, 1.0 until then; factor 1.5 turns Left 150 into 100.
             return System.Linq.Enumerable.Select(System.Windows.Forms.Screen.AllScreens,
                 screen => new Rect(
-                    screen.WorkingArea.Left * dpiFactor.Width,
-                    screen.WorkingArea.Top * dpiFactor.Height,
-                    screen.WorkingArea.Width * dpiFactor.Width,
-                    screen.WorkingArea.Height * dpiFactor.Height));
+                    screen.WorkingArea.Left / dpiFactor.Width,
+                    screen.WorkingArea.Top / dpiFactor.Height,
+                    screen.WorkingArea.Width / dpiFactor.Width,
+                    screen.WorkingArea.Height / dpiFactor.Height));
         }
     }
 
