@@ -76,9 +76,10 @@ namespace DrateBex.ComWrappers
         public void PrepareMulti(ref MovieListLibraryLib.PrepareInfoMulti pPrepareInfo)
         {
             MovieListLibraryLib.PrepareInfoMulti pinfo = pPrepareInfo;
-            // Changes the native call makes to the struct stay in the local copy and are not
-            // returned to the caller.
+            // Changes the native call makes to the struct land in the local copy and are then
+            // copied back to the caller.
             Do(() => { Com.PrepareMulti(ref pinfo); }, "PrepareMulti");
+            pPrepareInfo = pinfo;
         }
 
         public void AudioStreamGetInfoEx(int index, ref SLTMAudioStreamInfoEx pInfo)
