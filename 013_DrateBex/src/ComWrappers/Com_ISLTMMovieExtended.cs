@@ -458,19 +458,21 @@ namespace DrateBex.ComWrappers
         }
         public void PrepareExtended(ref MovieListLibraryLib.PrepareInfoMulti pPrepareInfo)
         {
-            // Changes the native call makes to the struct stay in the local copy and are not
-            // returned to the caller.
+            // Changes the native call makes to the struct are made in the local copy and are
+            // returned to the caller afterwards.
             MovieListLibraryLib.PrepareInfoMulti z = pPrepareInfo;
             Do(() => { Com.PrepareExtended(ref z); }, "PrepareExtended");
+            pPrepareInfo = z;
         }
 
         public int GetCurrFrame(ref MovieListLibraryLib.SLFrame pFrame)
         {
-            // The frame is passed through a local copy, so changes made by the native call are not
-            // visible in pFrame.
+            // The frame is passed through a local copy, and changes made by the native call are
+            // copied back to pFrame.
             MovieListLibraryLib.SLFrame z = pFrame;
             int ret = 0;
             Do(() => { ret = Com.GetCurrFrame(ref z); }, "GetCurrFrame");
+            pFrame = z;
             return ret;
         }
     }
