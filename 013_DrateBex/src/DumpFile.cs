@@ -197,7 +197,7 @@ namespace DrateBex
 
    public string CurrentTitle()
    {
-    return Loop[LoopIndex].Title;
+    return Loop[(LoopIndex+Loop.Length-1)%Loop.Length].Title;
    }
 
   }
