@@ -270,7 +270,7 @@ namespace DrateBex
       /// </summary>
       private int zoomrange(int a,int b,int c)
       {
-        if(c==0) return 0;
+        if(c==0||b==0) return 0;
         if(b<=c) return (a*c+b/2)/b;
         return (a*(c+1)+1)/(b+1);
       }

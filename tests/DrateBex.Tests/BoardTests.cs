@@ -64,6 +64,13 @@ namespace DrateBex.Tests
         }
 
         [Fact]
+        public void HandleWithEqualBoundsZoomsToTheTargetsStart()
+        {
+            var info = new SLGPIFace.HandleInfo { MinValue = 5, MaxValue = 5, Value = 5 };
+            Assert.Equal(10, info.Zoom(10, 100));
+        }
+
+        [Fact]
         public void WithoutGpiHardwareANamedSignalIsNotFound()
         {
             SLGPIFace.Instance.Init();
