@@ -37,10 +37,10 @@ namespace DrateBex
 			Visibility=match ? Visibility.Hidden : Visibility.Visible;
 			if (!match)
 			{
-				// Division of doubles never throws, so dx of zero becomes infinity rather than
-				// falling back to 1.
-				try { dx=1/dx; } catch { dx=1; }
-				try { dy=1/dy; } catch { dy=1; }
+				// Division of doubles never throws, so a zero ratio is tested first and falls
+				// back to 1.
+				try { dx=dx!=0 ? 1/dx : 1; } catch { dx=1; }
+				try { dy=dy!=0 ? 1/dy : 1; } catch { dy=1; }
 				SetRectangle(dx, dy);
 			}
 		}
