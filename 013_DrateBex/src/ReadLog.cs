@@ -136,7 +136,7 @@ namespace DrateBex
 
   long GetLong(char[] chars,int offset)
   {
-   return GetInt(chars,offset)+((long)GetInt(chars,offset+2)<<32);
+   return (long)(uint)GetInt(chars,offset)+((long)GetInt(chars,offset+2)<<32);
   }
 
   string GetString(char[] chars,ref int index)

@@ -101,5 +101,28 @@ namespace DrateBex.Tests
             File.WriteAllBytes(name, new byte[] { 1, 2, 3 });
             Assert.False(new SaveFileBin(name).Load());
         }
+
+        [Fact]
+        public void LogEntryTimeWithTheLowWordsTopBitSetIsReadExactly()
+        {
+            long ft = new DateTime(2024, 3, 5, 9, 7, 2, DateTimeKind.Utc).ToFileTimeUtc() | 0x80000000L;
+            string text = "\u0004\0Info\u0003\0App\u0001\0S\u0005\0Hello";
+            var chars = new char[6 + text.Length];
+            for (int i = 0; i < 4; i++)
+                chars[i] = (char)(ft >> (16 * i));
+            chars[4] = (char)7;
+            text.CopyTo(0, chars, 6, text.Length);
+            DumbCrypt.Decrypt(chars, 0, chars.Length, 0);
+            var bytes = new byte[3 + chars.Length * 2];
+            bytes[0] = 1; bytes[1] = 2; bytes[2] = 3;
+            Buffer.BlockCopy(chars, 0, bytes, 3, chars.Length * 2);
+            string name = Path.Combine(Path.GetTempPath(), "DrateBexTests-" + Guid.NewGuid().ToString("N") + ".SLLog");
+            File.WriteAllBytes(name, bytes);
+
+            var message = Assert.Single(ReadLog.Read(name));
+            Assert.Equal(DateTime.FromFileTimeUtc(ft), message.Time);
+            Assert.Equal("Hello", message.Message);
+            File.Delete(name);
+        }
     }
 }
