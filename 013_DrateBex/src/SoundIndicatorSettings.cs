@@ -50,7 +50,8 @@ namespace DrateBex
             // are built does not enable Apply and Cancel.
             Set = true;
             InitializeComponent();
-            ShowParameters(SoundIndicator.Parameters.Default);
+            _Parameters = SoundIndicator.Parameters.Default;
+            ShowParameters(_Parameters);
         }
 
         void ShowParameters(SoundIndicator.Parameters parameters)
