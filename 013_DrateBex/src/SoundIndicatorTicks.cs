@@ -73,8 +73,8 @@ namespace DrateBex
 
         protected override System.Windows.Size MeasureOverride(System.Windows.Size availableSize)
         {
-            // Under unbounded space the control asks for nothing rather than an infinite size.
-            if (double.IsPositiveInfinity(availableSize.Width) || double.IsPositiveInfinity(availableSize.Height))
+            // Under unbounded length the control asks for nothing rather than an infinite size.
+            if ((this.Orientation == Orientation.Horizontal) ? double.IsPositiveInfinity(availableSize.Width) : double.IsPositiveInfinity(availableSize.Height))
             {
                 return new System.Windows.Size();
             }
