@@ -169,6 +169,7 @@ namespace FDPlayer4VJ
                 // control untouched until OK.
                 TakeMidi.CopyFrom(MainWindow.w_Main.b_Take.MidiControl);
                 StopMidi.CopyFrom(MainWindow.w_Main.b_Stop.MidiControl);
+                b_OK.IsEnabled = true;
 
                 utb_ButtonsPerChain.Value = MainWindow.ButtonsPerChain;
                 utb_ChainsCount.Value = MainWindow.ButtonsChainsCount;
