@@ -308,6 +308,7 @@ namespace FDPlayer4VJ
             if (sender != null)
             {
                 HotKey.sKeys = OldHotKeys = b.HotKey.sKeys;
+                MidiControl.CopyFrom(b.MidiControl);
                 sbutton.DialogOpened = true;
                 sbutton.CopyPropsFrom(b, true);
                 cb_Inactive.IsChecked = (sbutton.State == ButtonState.Inactive);
@@ -509,6 +510,7 @@ namespace FDPlayer4VJ
                 else
                 {
                     tt_Hotkey.Content = (HotKey.sKeys == "F1" ? ts_UsingofreservedbuttonF1isnotallowed : ts_UsingofreservedbuttonEscisnotallowed);
+                    HotKey.sKeys = "";
                     tb.Text = "";
                 }
 
@@ -780,6 +782,8 @@ namespace FDPlayer4VJ
             sbutton.HotKey.sKeys = "";
             sbutton.PseudoClick.GPIName = "";
             sbutton.PseudoClick.MidiControl.IsEmpty = true;
+            HotKey.sKeys = "";
+            MidiControl.IsEmpty = true;
             sbutton.Marks.IsEmpty = true;
             sbutton.State = ButtonState.Inactive;
             sbutton.FileType = eFileType.NotDefined;
@@ -830,6 +834,7 @@ namespace FDPlayer4VJ
 
         private void b_DelHotkey_Click(object sender, RoutedEventArgs e)
         {
+            HotKey.sKeys = "";
             tb_HotKey.Text = "";
         }
 
