@@ -934,10 +934,11 @@ namespace FDPlayer4VJ
 							WaitingForStop = null;
 							OnInterfaceStop(InCurB, null);
 						}
-					// A change from playing or loading to Arm without a requested stop means
-					// playback ended by itself, and it raises the same stop event.
+					// A change from playing or loading to Arm on an interface other than the
+					// awaited one (a natural end, or another aborted interface) raises the same
+					// stop event.
 					if ((InCurB.OldStatus == SLTMRunTimeStatus.SLTM_ITitleRTime4_Playing || InCurB.OldStatus == SLTMRunTimeStatus.SLTM_ITitleRTime4_Loading) &&
-						NewStatus == SLTMRunTimeStatus.SLTM_ITitleRTime4_Arm && WaitingForStop == null)
+						NewStatus == SLTMRunTimeStatus.SLTM_ITitleRTime4_Arm && WaitingForStop != InCurB)
 						OnInterfaceStop(InCurB, null);
 
 					InCurB.OldStatus = NewStatus;
@@ -1110,7 +1111,7 @@ namespace FDPlayer4VJ
 				SetUniqueState(ButInterf.b, ButtonState.Prepared);
 
 			// With AutoTake on, a file starts playing as soon as it is ready.
-			if (AutoTake && CurBoard != null)
+			if (AutoTake && CurBoard != null && ButInterf.b.State == ButtonState.Prepared)
 				StartPlaying(ButInterf);
 		}
 
@@ -1276,15 +1277,16 @@ namespace FDPlayer4VJ
 									Trace("CurBoard: NumObjects");
 									NumObjects = TitleMgr.NumObjects;
 									Trace("CurBoard: for");
-									_CurBoard.Interfaces.Clear();
+									var NewInterfaces = new List<clInterface>();
 									for (int i = 0; i < NumObjects; i++)
 									{
 										var i1 = TitleMgr.GetRunTimeInterface(i) as ISLTMTitleRunTime4;
-										_CurBoard.Interfaces.Add(new clInterface() { Subj = i1 });
+										NewInterfaces.Add(new clInterface() { Subj = i1 });
 										// Interfaces start not looping; StartPlaying turns looping
 										// on only for images.
 										i1.Loopped = false;
 									}
+									_CurBoard.Interfaces = NewInterfaces;
 									MyApp.RunInSameThread(delegate()
 									{
 										Trace("CurBoard: FillDeviceMenu");
@@ -1516,7 +1518,7 @@ namespace FDPlayer4VJ
 			// A blank session is given one tab even when a file with that name was read.
 			if (Blank || openRes != OpenXMLResult.OK)	// создаём одну закладку если ничего не прочитали из файла
 			{
-				clTab Tab = new clTab("Tab");
+				clTab Tab = new clTab(CalcDefTabHeader());
 				Tab.Header = CalcDefTabHeader();
 				tc_Buttons.Items.Add(Tab);
 				tc_Buttons.SelectedItem = Tab;
@@ -1904,6 +1906,7 @@ namespace FDPlayer4VJ
 						MyApp.ShowDebug(MyApp.DbgType.Exception, "Interface {0} abort: {1}", 3, CurBoard.Interfaces.IndexOf(i), ex.Message);
 					}
 					WaitingForStop = i;
+					if (WaitingForBePrepared == i) WaitingForBePrepared = null;
 				}
 			}
 		}
@@ -1940,6 +1943,7 @@ namespace FDPlayer4VJ
 						MyApp.ShowDebug(MyApp.DbgType.Exception, "Interface {0} abort: {1}", 3, CurBoard.Interfaces.IndexOf(interf), ex.Message);
 					}
 					WaitingForStop = i;
+					if (WaitingForBePrepared == i) WaitingForBePrepared = null;
 				}
 			}
 
