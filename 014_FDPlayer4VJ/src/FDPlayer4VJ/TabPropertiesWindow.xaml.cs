@@ -153,6 +153,8 @@ namespace FDPlayer4VJ {
 			//Name
 			tb_Name.Text = Tab.Header as string;
 			// HotKey
+			HotKey.CopyFrom(Tab.Hotkey);
+			MidiControl = null;
 			tb_HotKey.Text = Tab.Hotkey.sKeys;
 			tb_HotKey.Foreground = tb_Midi.Foreground = Brushes.Black;
 			// Midi
