@@ -297,7 +297,7 @@ namespace FDPlayer4VJ
         /// </summary>
         public void AddSettingsToXML()
         {
-            if (xdoc == null)
+            if (xdoc == null || xdoc.Element("Workspace") == null)
             {
                 xdoc = new XDocument(new XElement("Workspace"));
             }
@@ -528,10 +528,10 @@ namespace FDPlayer4VJ
                     MainWindow.ButtonsPerChain = Convert.ToInt32(xSet.Element("ButtonsPerChain").Value, System.Globalization.CultureInfo.InvariantCulture);
                     MainWindow.ButtonsChainsCount = Convert.ToInt32(xSet.Element("ButtonsChainsCount").Value, System.Globalization.CultureInfo.InvariantCulture);
                     MainWindow.ButtonFontSize = Convert.ToInt32(xSet.Element("FontSize").Value, System.Globalization.CultureInfo.InvariantCulture);
-                    MainWindow.w_Main.Left = Convert.ToInt32(xSet.Element("WindowLeft").Value, System.Globalization.CultureInfo.InvariantCulture);
-                    MainWindow.w_Main.Top = Convert.ToInt32(xSet.Element("WindowTop").Value, System.Globalization.CultureInfo.InvariantCulture);
-                    MainWindow.w_Main.Width = Convert.ToInt32(xSet.Element("WindowWidth").Value, System.Globalization.CultureInfo.InvariantCulture);
-                    MainWindow.w_Main.Height = Convert.ToInt32(xSet.Element("WindowHeight").Value, System.Globalization.CultureInfo.InvariantCulture);
+                    MainWindow.w_Main.Left = Convert.ToDouble(xSet.Element("WindowLeft").Value, System.Globalization.CultureInfo.InvariantCulture);
+                    MainWindow.w_Main.Top = Convert.ToDouble(xSet.Element("WindowTop").Value, System.Globalization.CultureInfo.InvariantCulture);
+                    MainWindow.w_Main.Width = Convert.ToDouble(xSet.Element("WindowWidth").Value, System.Globalization.CultureInfo.InvariantCulture);
+                    MainWindow.w_Main.Height = Convert.ToDouble(xSet.Element("WindowHeight").Value, System.Globalization.CultureInfo.InvariantCulture);
                     MainWindow.w_Main.AutoTake = Convert.ToBoolean(xSet.Element("AutoTake").Value, System.Globalization.CultureInfo.InvariantCulture);
                     MainWindow.w_Main.b_Take.HotKey.sKeys = xSet.Element("StartPlayHotkey").Value;
                     MainWindow.w_Main.b_Stop.HotKey.sKeys = xSet.Element("StopPlayHotkey").Value;
