@@ -680,7 +680,7 @@ namespace FDPlayer4VJ
         private void b_PictureName_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.OpenFileDialog ofd = new System.Windows.Forms.OpenFileDialog();
-            lFilters = CommonMethods.GetMediaFilters(true);
+            lFilters = CommonMethods.GetMediaFilters(true) ?? new List<string> { "*.*|*.*" };
             string str = "";
             foreach (string filter in lFilters) str += filter + "|";
             ofd.Filter = str.Remove(str.Length - 1);

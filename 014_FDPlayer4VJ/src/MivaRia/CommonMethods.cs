@@ -19,8 +19,8 @@ namespace MivaRia
         {
             // Both lists start with their own "all supported" summary entry, followed by "All
             // files" and then one entry per format.
-            List<string> fil = GetMediaFilters();
-            List<string> filimg = GetMediaFilters(true);
+            List<string> fil = GetMediaFilters() ?? new List<string> { ts_Allfiles };
+            List<string> filimg = GetMediaFilters(true) ?? new List<string>();
 
             if (filimg.Count > 1)
             {
