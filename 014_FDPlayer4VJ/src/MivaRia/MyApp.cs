@@ -59,6 +59,8 @@ namespace MivaRia
             }
             catch (Exception err)
             {
+                if (LogFile == null)
+                    LoggingUnavailable = true;
                 ShowDebug(DbgType.Exception, "ERROR while getting settings dir: " + err.Message, 2);
                 // On failure both the folder and the file name come back empty, so callers must
                 // check for "".
@@ -385,7 +387,7 @@ namespace MivaRia
             string configdir;
                 // The log file is opened lazily on the first message that passes the filter and
                 // then kept open in LogWrite for every later call.
-                if (LogFile == null)
+                if (LogFile == null && !LoggingUnavailable)
                 {
                     if (di_ConfigPath == null)
                     {
@@ -393,9 +395,10 @@ namespace MivaRia
                         // use, so logging before the session number is parsed fixes the wrong
                         // instance name.
                         MyApp.GetDefaultConfFile(out configdir);
-                        di_ConfigPath = new DirectoryInfo(configdir);
+                        if (!LoggingUnavailable)
+                            di_ConfigPath = new DirectoryInfo(configdir);
                     }
-                    if (!di_ConfigPath.Exists)
+                    if (di_ConfigPath != null && !di_ConfigPath.Exists)
                     {
                         try
                         {
@@ -403,8 +406,8 @@ namespace MivaRia
                         }
                         catch (Exception err2)
                         {
-                            sLastError = err2.Message;
                             LoggingUnavailable = true;
+                            sLastError = err2.Message;
                         }
                     }
                     if (!LoggingUnavailable)
