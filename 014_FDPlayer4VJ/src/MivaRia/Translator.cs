@@ -63,6 +63,7 @@ namespace MivaRia
 		bool AbsClose = false;
 		string XMLName = "";
 		public string FName = "";
+		string AutoFName = "";
 		static List<clElemDescr> TransStrings = new List<clElemDescr>(); // Фразы, которые нужно переводить (например в строки переменные в кодеvar ts  = new TransString()) 
 		ObservableCollection<cl_LVItem> lv_Coll = new ObservableCollection<cl_LVItem>(); // Список фраз, которые выводятся на форме
 		static CultureInfo _CurrentLanguage = null; // Язык на котором выведено окно в данный момент
@@ -252,7 +253,9 @@ namespace MivaRia
 			string Lang;
 			if (DesiredLang == "")
 			{
-				if (cb_Lang.SelectedItem != null)
+				if (cb_NewLang.SelectedItem != null)
+					Lang = ((cb_NewLang.SelectedItem as ComboBoxItem).Tag as CultureInfo).Name;
+				else if (cb_Lang.SelectedItem != null)
 					Lang = ((cb_Lang.SelectedItem as ComboBoxItem).Tag as CultureInfo).Name;
 				else
 					Lang = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
@@ -374,6 +377,9 @@ namespace MivaRia
 			lv_Main.ItemsSource = lv_Coll;
 			CalcNewWidth(lv_Main, GetMaxWidths(lv_Main, GetPropsAsStrings()));
 
+			lv_Main.SelectionChanged -= lv_Main_SelectionChanged;
+			lv_Main.MouseDoubleClick -= lv_Main_MouseDoubleClick;
+			lv_Main.KeyDown -= lv_Main_KeyDown;
 			lv_Main.SelectionChanged += new SelectionChangedEventHandler(lv_Main_SelectionChanged);
 			lv_Main.MouseDoubleClick += new MouseButtonEventHandler(lv_Main_MouseDoubleClick);
 			lv_Main.KeyDown += new KeyEventHandler(lv_Main_KeyDown);
@@ -1001,7 +1007,7 @@ namespace MivaRia
 				}
 			}
 
-			if (Descr is clWinDescr)
+			if (Descr is clWinDescr && Descr.Elem is Window)
 			{
 				clElemDescr cd = new clElemDescr(Descr.Elem);
 				AddChildString(cd, Descr, (Descr.Elem as Window).Title);
@@ -1108,8 +1114,8 @@ namespace MivaRia
 		{
 			clTSOperations TSO = new clTSOperations();
 			XElement xe = new XElement(nentry);
-			if (FName == "")
-				FName = WorkDir + CalcXMLName("");
+			if (FName == "" || FName == AutoFName)
+				FName = AutoFName = WorkDir + CalcXMLName("");
 			// The root's str_ attribute is the file path up to its first dot. Only the per-window
 			// children below are read back, through their first attribute.
 			xe.Add(new XAttribute(nstr, FName.Substring(0,FName.IndexOf('.'))));
