@@ -177,6 +177,7 @@ namespace MivaRia
                 // An empty old text would make Convert.ToInt32 throw when the event fires.
                 if (OldText == "")
                     OldText = "0";
+                string PrevText = OldText;
 
                 //using DataBinding it cause system wise delay, so we handle wich one of controls(ScrollBar,TextBox and Slider) raise ValueChanged 
 
@@ -208,7 +209,7 @@ namespace MivaRia
 
                 // Old and new values come from the text, so the event reports what the box showed
                 // before and after.
-                if (ValueChanged != null)
+                if (ValueChanged != null && OldText == PrevText)
                     ValueChanged(this, new RoutedPropertyChangedEventArgs<int>(
                         Convert.ToInt32(OldText), Convert.ToInt32(NewText)));
             }
