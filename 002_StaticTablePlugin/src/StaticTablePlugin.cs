@@ -536,7 +536,10 @@ namespace StaticTablePlugin
             uint half;
             double time;
             int mode;
-            // This call needs _sportTime to be set through SetTimerObject.
+            // Without a timer set through SetTimerObject only the wall clock is filled.
+            if (_sportTime == null)
+                return;
+
             _sportTime.GetPlayTime(out half, out time, out mode);
 
             // Minutes include whole hours, so 75 minutes 5 seconds of play shows as "75:05" and

@@ -1239,6 +1239,9 @@ namespace StaticInfoPlugin
             else
                 xamlParams[s_time] = DateTime.Now.ToString("HH:mm");
 
+            if (_sportTime == null)
+                return;
+
             _sportTime.GetPlayTime(out _, out double currentTime, out _);
 
             TimeSpan tmCur = TimeSpan.FromMilliseconds(currentTime * 1000);
