@@ -168,15 +168,24 @@ namespace BelleNex
             {
                 // The trailing separator stops a sibling such as "C:\a2" from matching as a child
                 // of "C:\a".
-                var path = entry.FullName + Path.DirectorySeparatorChar;
+                var name = entry.FullName;
+                var path = name + Path.DirectorySeparatorChar;
                 while (index < _list.Count)
                 {
                     entry = _list[index];
+                    if (string.Compare(name, 0,
+                                       entry.FullName, 0, name.Length,
+                                       StringComparison.OrdinalIgnoreCase) != 0)
+                    {
+                        break; //past all names sharing the folder prefix
+                    }
+
                     if (string.Compare(path, 0,
                                        entry.FullName, 0, path.Length,
                                        StringComparison.OrdinalIgnoreCase) != 0)
                     {
-                        break; //not child
+                        ++index; //sibling sharing the prefix, not child
+                        continue;
                     }
 
                     _list.RemoveAt(index);
