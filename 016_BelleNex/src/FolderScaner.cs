@@ -548,13 +548,13 @@ namespace BelleNex
         {
             lock (_foldersList)
             {
-                uint priority = uint.MaxValue;
+                uint? priority = null;
                 foreach (var folder in _foldersList)
                 {
-                    if (priority != uint.MaxValue &&
-                        priority != folder.Settings.Priority)
+                    if (priority.HasValue &&
+                        priority.Value != folder.Settings.Priority.GetValueOrDefault())
                         return false;
-                    priority = folder.Settings.Priority ?? uint.MaxValue;
+                    priority = folder.Settings.Priority.GetValueOrDefault();
                 }
             }
 
