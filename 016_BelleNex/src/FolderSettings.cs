@@ -592,9 +592,9 @@ namespace BelleNex
 		public override int GetHashCode()
 		{
 			// OR-ing the field hashes keeps equal objects equal in hash, though many values
-			// collide. A null folder path throws here.
+			// collide. A null folder path counts as zero.
 			return
-				_folderPath.GetHashCode()|
+				(_folderPath == null ? 0 : _folderPath.GetHashCode())|
 				_scanDeep.GetHashCode()|_limitDataRate.GetHashCode()|_dateRateLimit.GetHashCode()|
 				_soundNormalizationMode.GetHashCode()|_soundLevel.GetHashCode()|
 				_soundLevelRms.GetHashCode()|_soundLevelBS1770.GetHashCode() | _priority.GetHashCode() | _disabled.GetHashCode();
