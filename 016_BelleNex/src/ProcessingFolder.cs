@@ -1017,9 +1017,12 @@ namespace BelleNex
             if (scanQueueChanged) { this.OnPropertyChanged(_pcea_ScanQueueSize); }
             if (fileQueueChanged) { this.OnPropertyChanged(_pcea_FileQueueSize); }
 
-            // The status is recomputed only when a queue size changed. It is Idle when both queues
-            // are empty and Waiting otherwise.
-            if ((scanQueueChanged | fileQueueChanged) == true)
+            // The status is recomputed when a queue size changed or a scan or file run has ended.
+            // It is Idle when both queues are empty and Waiting otherwise.
+            var currentStatus = this.CurrentStatus;
+            if ((scanQueueChanged | fileQueueChanged) == true
+                || currentStatus == FolderProcessingStatus.Scanning
+                || currentStatus == FolderProcessingStatus.ProcessingFile)
             {
                 if ((_fileQueueSize + _scanQueueSize) == 0)
                 {
