@@ -406,10 +406,11 @@ namespace Common
             // date only, yyyy-MM-dd
             public bool GetDate(out DateTime value)
             {
-                if (SkipSp() && ScanInt(out Year) && ScanChar('-') && ScanInt(out Month) && ScanChar('-') && ScanInt(out Day))
+                if (SkipSp() && ScanInt(out Year) && ScanChar('-') && ScanInt(out Month) && ScanChar('-') && ScanInt(out Day)
+                    && Year >= 1 && Year <= 9999 && Month >= 1 && Month <= 12
+                    && Day >= 1 && Day <= DateTime.DaysInMonth(Year, Month))
                 {
-                    // DateTime throws on out-of-range parts such as month 13, so TryParse can
-                    // throw rather than return false.
+                    // Out-of-range parts such as month 13 make the parse fail instead.
                     value = new DateTime(Year, Month, Day);
                     return true;
                 }
@@ -472,54 +473,54 @@ namespace Common
         // DateTime string conversions
         public static string HmString(this DateTime value)
         {
-            // These formats use the current culture for separators, since no culture is passed.
-            return value.ToString("yyyy-MM-dd HH:mm");
+            // These formats use the invariant culture for separators and calendar.
+            return value.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
         }
 
         public static string SecString(this DateTime value)
         {
-            return value.ToString("yyyy-MM-dd HH:mm:ss");
+            return value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public static string SsString(this DateTime value)
         {
-            return value.ToString("yyyy-MM-dd HH:mm:ss.ff");
+            return value.ToString("yyyy-MM-dd HH:mm:ss.ff", CultureInfo.InvariantCulture);
         }
 
         public static string MsString(this DateTime value)
         {
-            return value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return value.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
         }
 
         public static string DateString(this DateTime value)
         {
-            return value.ToString("yyyy-MM-dd");
+            return value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
 
         // DateTimeOffset string conversions
         public static string HmString(this DateTimeOffset value)
         {
-            return value.ToString("yyyy-MM-dd HH:mm");
+            return value.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
         }
 
         public static string SecString(this DateTimeOffset value)
         {
-            return value.ToString("yyyy-MM-dd HH:mm:ss");
+            return value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         public static string SsString(this DateTimeOffset value)
         {
-            return value.ToString("yyyy-MM-dd HH:mm:ss.ff");
+            return value.ToString("yyyy-MM-dd HH:mm:ss.ff", CultureInfo.InvariantCulture);
         }
 
         public static string MsString(this DateTimeOffset value)
         {
-            return value.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            return value.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
         }
 
         public static string DateString(this DateTimeOffset value)
         {
-            return value.ToString("yyyy-MM-dd");
+            return value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
 
         public static string SsOffsetString(this DateTimeOffset value)

@@ -134,6 +134,12 @@ namespace EvveVex.Tests
         }
 
         [Fact]
+        public void DateWithAMonthOutOfRangeFailsToParse()
+        {
+            Assert.False("2024-13-01 10:00".TryParse(out DateTime date));
+        }
+
+        [Fact]
         public void StringMakerSpacesOnlyBetweenParts()
         {
             string s = SM.New - "Player.Fade" - 100 - '(' + "1.00" + ')';
