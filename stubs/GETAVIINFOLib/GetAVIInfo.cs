@@ -178,17 +178,17 @@ namespace GETAVIINFOLib
         }
 
         /// <summary>
-        /// One audio chunk: where its data begins in the file, the bytes it takes in the file
-        /// with its 8-byte header, and the bytes of audio it holds.
+        /// One audio chunk: where its data begins in the file, the bytes of audio it holds, and
+        /// the samples (blocks of the format's alignment) in those bytes.
         /// </summary>
-        public void GetAudioChunkInfo(int stream, int index, out int begin, out uint size, out uint dataBytes)
+        public void GetAudioChunkInfo(int stream, int index, out int begin, out uint size, out uint sampleCount)
         {
             AudioStream s = Stream(stream);
             if (index < 0 || index >= s.ChunkOffsets.Count)
                 throw new COMException("No audio chunk " + index, unchecked((int)0x80070057));
             begin = s.ChunkOffsets[index];
-            dataBytes = (uint)s.ChunkSizes[index];
-            size = dataBytes + 8;
+            size = (uint)s.ChunkSizes[index];
+            sampleCount = size / (uint)Math.Max((int)BitConverter.ToInt16(s.Format, 12), 1);
         }
     }
 }

@@ -262,11 +262,11 @@ namespace SLAudioScannerLib
                 for (int i = 0; i < count; i++)
                 {
                     int begin;
-                    uint size, bytes;
-                    avi.GetAudioChunkInfo(0, i, out begin, out size, out bytes);
+                    uint size, samples;
+                    avi.GetAudioChunkInfo(0, i, out begin, out size, out samples);
                     _chunkStarts.Add(begin);
-                    _chunkLengths.Add(bytes);
-                    DataLength += bytes;
+                    _chunkLengths.Add(size);
+                    DataLength += size;
                 }
                 DataLength -= DataLength % BlockAlign;
             }

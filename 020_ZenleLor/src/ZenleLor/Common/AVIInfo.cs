@@ -591,11 +591,12 @@ namespace ZenleLor.Common
         {
             get
             {
-                // The first name ending in ".wav" (any case) is returned alone. Every name must
-                // have at least four characters, or Substring throws.
+                // The first name ending in ".wav" (any case), other than a ".a1.wav" or ".a2.wav"
+                // track, is returned alone. Every name must have at least four characters, or
+                // Substring throws.
                 string[] res = new string[] { };
                 foreach (string f in FileNames)
-                    if (f.Substring(f.Length - 4).ToLower() == ".wav")
+                    if (f.Substring(f.Length - 4).ToLower() == ".wav" && !f.ToLower().EndsWith(".a1.wav") && !f.ToLower().EndsWith(".a2.wav"))
                     {
                         Array.Resize(ref res, res.Length + 1);
                         res[res.Length - 1] = f;
@@ -814,7 +815,7 @@ namespace ZenleLor.Common
 
                 // количество байт
                 size = 0;
-                // Adds the third value from each chunk. i3 is the chunk count read above, so zero
+                // Adds the byte size of each chunk. i3 is the chunk count read above, so zero
                 // chunks leave the total at 0.
                 for (int i = 0; i < i3; i++)
                 {
@@ -822,7 +823,7 @@ namespace ZenleLor.Common
                     int iBegin;
                     uint uiChunkSize, uiSampleCount;
                     AUD.GetAudioChunkInfo(0, i, out iBegin, out uiChunkSize, out uiSampleCount);
-                    size += (uint)uiSampleCount;
+                    size += (uint)uiChunkSize;
                 }
                 if (size != 0)
                 {
