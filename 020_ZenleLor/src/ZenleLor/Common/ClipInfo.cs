@@ -195,8 +195,8 @@ namespace ZenleLor.Common
             get
             {
                 var _mode = 'N';
-                // The default 'N' survives only if both sides have the same number of files and
-                // every pair agrees in size and creation time.
+                // The default 'N' survives only if neither side is set, or if both sides have the
+                // same number of files and every pair agrees in size and creation time.
                 if (string.IsNullOrEmpty(m_nameinarc) && !string.IsNullOrEmpty(m_nameinpl))
                 {
                     _mode = 'D';
@@ -204,6 +204,10 @@ namespace ZenleLor.Common
                 else if (!string.IsNullOrEmpty(m_nameinarc) && string.IsNullOrEmpty(m_nameinpl))
                 {
                     _mode = 'C';
+                }
+                else if (string.IsNullOrEmpty(m_nameinarc) && string.IsNullOrEmpty(m_nameinpl))
+                {
+                    _mode = 'N';
                 }
                 else if (m_filespl.Length == m_filesarc.Length)
                 {
