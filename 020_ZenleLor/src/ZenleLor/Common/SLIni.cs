@@ -174,6 +174,8 @@ namespace ZenleLor.Common
             set
             {
                 string bkfn = _fname;
+                Dictionary<string, string> bkprm = new Dictionary<string, string>(_prm, StringComparer.CurrentCultureIgnoreCase);
+                Dictionary<string, string> bksrc = new Dictionary<string, string>(_src, StringComparer.CurrentCultureIgnoreCase);
                 _fname = value;
                 // The new path sticks only if at least one file was read; otherwise the old name
                 // comes back. Only CreationTime is refreshed.
@@ -182,7 +184,7 @@ namespace ZenleLor.Common
                     FileInfo fi = new FileInfo(_fname);
                     CreationTime = fi.CreationTime;
                 }
-                else _fname = bkfn;
+                else { _fname = bkfn; _prm = bkprm; _src = bksrc; }
             }
             get
             {
