@@ -68,5 +68,23 @@ namespace ZenleLor.Common.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void ClipFilesAreFoundBesideAClipNamedAfterIt()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zl-files-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                string f = Path.Combine(dir, "news.avi");
+                Media.WriteAvi(f, 32, 32, 1, 0, 0);
+                Media.WriteAvi(Path.Combine(dir, "news2.avi"), 32, 32, 1, 0, 0);
+
+                Assert.Equal(new[] { f }, Service.GetFiles(f));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

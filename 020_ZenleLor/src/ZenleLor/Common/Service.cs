@@ -950,7 +950,7 @@ namespace ZenleLor.Common
                 string[] wraw = new string[] { };
                 // A clip is only gathered when exactly one video file shares its base name; none
                 // or several make the result empty.
-                if (fnames == null || fnames.Length == 0 || (wraw = fnames.Where(f => IsVideo(f)).ToArray()).Length != 1)
+                if (fnames == null || fnames.Length == 0 || (wraw = fnames.Where(f => IsVideo(f) && Path.GetFileName(GetFileNameWithoutExtension(f)).Equals(Path.GetFileName(fnwoe), StringComparison.CurrentCultureIgnoreCase)).ToArray()).Length != 1)
                 {
                     return new string[] { };
                 }
@@ -1028,6 +1028,8 @@ namespace ZenleLor.Common
             // a part shorter than two characters throws here.
             on = Path.Combine(set.arcdir, "video\\" + on.Substring(0, 1) + "\\" + on.Substring(1, 1) + "\\" + on);
             string[] OthFilNames = GetFiles(on);
+            if (OthFilNames.Length == 0)
+                return false;
             // Every companion file of the archived clip must have a match ending with the same
             // file name among the local files; extra local files do not fail the check.
             foreach (string Fn in OthFilNames)
@@ -1228,7 +1230,7 @@ namespace ZenleLor.Common
             int z = num % 100;
             if (z > 4 && z < 20) return mn;
             z = z % 10;
-            if (z == 0) return mn;
+            if (z == 0 || z > 4) return mn;
             if (z == 1) return ip;
             return rp;
         }
@@ -1368,7 +1370,7 @@ namespace ZenleLor.Common
                 accum = "";
                 for (int i = 0; i < s.Length; i++)
                 {
-                    if (s[i] == '\\')
+                    if (s[i] == '\\' && i + 2 < s.Length)
                     {
                         // A tag is a backslash, a letter B, I, U or S, then '1' or a space to
                         // switch the style on, or '0' to switch it off; other text after the
