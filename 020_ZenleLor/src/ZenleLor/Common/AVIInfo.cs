@@ -86,7 +86,7 @@ namespace ZenleLor.Common
                 int t = (int)Math.Floor(mMIF);
                 // Hours are not padded and the string ends with a space, as in LengthAsTime. A
                 // mark-in of 3725.0 s starts "1:02:05.".
-                return String.Format("{0:d}:{1:d2}:{2:d2}.{3:d2} ", t / 3600, t % 3600 / 60, t % 60, (int)((mMIF - t) * mFPS / 1000));
+                return String.Format("{0:d}:{1:d2}:{2:d2}.{3:d2} ", t / 3600, t % 3600 / 60, t % 60, (int)((mMIF - t) * mFPS));
             }
         }
 

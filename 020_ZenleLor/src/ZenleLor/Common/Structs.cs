@@ -36,7 +36,7 @@ namespace ZenleLor.Common{
 		public string MarkInAsTime {
 			get {
 				int sec = (int)Math.Floor(mMIF);
-				return string.Format("{0:d}:{1:d2}:{2:d2}.{3:d2} ", (sec / 3600), (sec % 3600) / 60, sec % 60,(int)((mMIF - sec) * mFPS / 1000));
+				return string.Format("{0:d}:{1:d2}:{2:d2}.{3:d2} ", (sec / 3600), (sec % 3600) / 60, sec % 60,(int)((mMIF - sec) * mFPS));
 			}
 		}
 
