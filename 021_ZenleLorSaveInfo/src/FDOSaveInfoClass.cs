@@ -185,6 +185,7 @@ namespace ZenleLorSaveInfo
                         {
                             using (RegistryKey CtrlKey = Registry.CurrentUser.OpenSubKey("Software\\PrivaDor-Nsk\\ZenleLor" + (String.IsNullOrEmpty(ValueName) ? "" : "\\" + ValueName)))
                             {
+                                ConnectionString = "";
                                 if (string.IsNullOrEmpty(ValueName))
                                     Out = Out + "<H2>Default Instance";
                                 else
