@@ -269,7 +269,7 @@ namespace FDExtSrvd
                         if (iter.m_FDObjType == objType)
                         {
                             var boardType = StringFromUShortArray(iter.m_BoardType);
-                            if( currentBoardIndex != iter.m_BoardIndex )
+                            if( currentBoardIndex != iter.m_BoardIndex || currentType != boardType )
                             {
                                 indexInList = 0;
                                 if (currentType != boardType ) 
