@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Xml;
@@ -88,7 +89,7 @@ namespace Forward4Skype.Models
                 if (size == Size.Empty)
                     size = new Size(1280, 720);
                 // A missing or unparsable framerate falls back to 25.
-                if (!double.TryParse(doc.DocumentElement?.Attributes["framerate"]?.Value ?? string.Empty, out double dFramerate))
+                if (!double.TryParse(doc.DocumentElement?.Attributes["framerate"]?.Value ?? string.Empty, NumberStyles.Float, CultureInfo.InvariantCulture, out double dFramerate))
                     dFramerate = 25;
                 // The target size and rate must be set before the project is bound to the
                 // preview's title engine.
