@@ -72,8 +72,9 @@ namespace Forward4Skype
                 {
                     return;
                 }
-                // Takes the first device whose FullName matches exactly, or null if none matches.
-                Source = FDExtObjectsEnumerator.FDCaptureDevices.FirstOrDefault(fdDev => fdDev.FullName == value);
+                // Takes the first device whose FullName matches exactly, or an empty source if none matches.
+                Source = FDExtObjectsEnumerator.FDCaptureDevices.FirstOrDefault(fdDev => fdDev.FullName == value)
+                    ?? new FDExtObjectsEnumerator.FDObjectInfo();
             }
         }
         private ISL2NDICreator ndiCreator
