@@ -1676,10 +1676,13 @@ namespace GoalTitlePluginNS
                 _titleWindowParams.Team1GoalChangedShot = _globalShot;
                 // A goal animation is queued only when the score goes up, and never while another
                 // goal is still playing. A decrease is only shown as text.
-                if (!bTmpRes && !_storyboardsQueue.Contains(TitleWindowStoryboardTypes.Goal1Sb) && (nTotalGoals1 > nDBGoals1) && !_bInGoalProcessing)
+                lock (_nextLock)
                 {
-                    _storyboardsQueue.Enqueue(TitleWindowStoryboardTypes.Goal1Sb);
-                    _bInGoalProcessing = true;
+                    if (!bTmpRes && !_storyboardsQueue.Contains(TitleWindowStoryboardTypes.Goal1Sb) && (nTotalGoals1 > nDBGoals1) && !_bInGoalProcessing)
+                    {
+                        _storyboardsQueue.Enqueue(TitleWindowStoryboardTypes.Goal1Sb);
+                        _bInGoalProcessing = true;
+                    }
                 }
             }
             if (nTotalGoals2 != nDBGoals2)
@@ -1687,10 +1690,13 @@ namespace GoalTitlePluginNS
                 Boolean bTmpResult = String.IsNullOrEmpty(_titleWindowParams.Team2Goals);
                 _titleWindowParams.Team2Goals = nTotalGoals2.ToString();
                 _titleWindowParams.Team2GoalChangedShot = _globalShot;
-                if (!bTmpResult && !_storyboardsQueue.Contains(TitleWindowStoryboardTypes.Goal2Sb) && (nTotalGoals2 > nDBGoals2) && !_bInGoalProcessing)
+                lock (_nextLock)
                 {
-                    _storyboardsQueue.Enqueue(TitleWindowStoryboardTypes.Goal2Sb);
-                    _bInGoalProcessing = true;
+                    if (!bTmpResult && !_storyboardsQueue.Contains(TitleWindowStoryboardTypes.Goal2Sb) && (nTotalGoals2 > nDBGoals2) && !_bInGoalProcessing)
+                    {
+                        _storyboardsQueue.Enqueue(TitleWindowStoryboardTypes.Goal2Sb);
+                        _bInGoalProcessing = true;
+                    }
                 }
             }
         }
