@@ -230,12 +230,19 @@ namespace GoalTitlePluginNS
 
                 if (player != null)
                 {
-                    // The indexer throws KeyNotFoundException when a control suffix has no
-                    // matching key in the player's dictionary.
-                    text = player.KeyValueDict[substr];
-                    // The same value is also resolved as a path, so one control name can be filled
-                    // as text, image or image brush, whichever its element type is.
-                    imagePath = _titlePlugin.GetFullPath(text);
+                    // A control suffix with no matching key in the player's dictionary is
+                    // cleared like an unknown player.
+                    if (player.KeyValueDict.TryGetValue(substr, out text))
+                    {
+                        // The same value is also resolved as a path, so one control name can be filled
+                        // as text, image or image brush, whichever its element type is.
+                        imagePath = _titlePlugin.GetFullPath(text);
+                    }
+                    else
+                    {
+                        text = "";
+                        imagePath = "";
+                    }
                 }
                 else
                 {
