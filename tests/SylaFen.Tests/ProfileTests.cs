@@ -69,5 +69,14 @@ namespace SylaFen.Tests
             Assert.Null(Find("Gone"));
             Assert.DoesNotContain(servers, m => m.MamName == "Gone");
         }
+
+        [Fact]
+        public void NewProfileIdFollowsAnAddedOne()
+        {
+            ServerList servers = new ServerList();
+            MamInfo added = new MamInfo();
+            servers.Add(added);
+            Assert.NotEqual(added.ID, servers.GetNewMamInfo().ID);
+        }
     }
 }

@@ -478,6 +478,7 @@ namespace SylaFen
             {
                 this._srv[index].State = MamRecordSatate.New;
                 this._srv[index].ID = this.FreeID;
+                this.maxID = (this.maxID > this._srv[index].ID) ? this.maxID : this._srv[index].ID;
             }
         }
 
@@ -525,6 +526,7 @@ namespace SylaFen
                 item.State = MamRecordSatate.New;
             }
             item.ID = this.FreeID;
+            this.maxID = (this.maxID > item.ID) ? this.maxID : item.ID;
             this._srv[this._srv.Length - 1] = item;
         }
 
