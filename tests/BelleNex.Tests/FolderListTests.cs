@@ -5,7 +5,7 @@ namespace BelleNex.Tests
 {
     public class FolderListTests : EngineTest
     {
-        // B3: the add-folder conflict checks the folder dialog runs before a folder is added.
+        // The add-folder conflict checks the folder dialog runs before a folder is added.
         [Fact]
         public void CheckAddRefusesSameChildOfDeepAndParentOfListedFolders()
         {

@@ -9,7 +9,7 @@ namespace BelleNex.Tests
 {
     public class ProcessingTests : EngineTest
     {
-        // B1 + B2 on the shipped settings: a watched folder is scanned, a file added while running
+        // On the shipped settings: a watched folder is scanned, a file added while running
         // is picked up by the watcher, each AVI gets its .SLIni with the gain of its PCM audio to
         // the target, the log gets an entry per file; Stop ends the worker.
         [Fact]
@@ -40,7 +40,7 @@ namespace BelleNex.Tests
             Assert.Contains(EngineTest.Log.Snapshot(), e => e.Item2 == FolderScaner.key_MonitorFinished);
         }
 
-        // B1 rules: audio beside its video (also with a language suffix "_eng") is left to the video;
+        // Rules: audio beside its video (also with a language suffix "_eng") is left to the video;
         // a file that cannot be decoded is flagged as an error, gets a default .SLIni and an error entry.
         [Fact]
         public void AudioBesideVideoIsSkippedAndUndecodableFileIsAnError()
@@ -62,7 +62,7 @@ namespace BelleNex.Tests
             Assert.Contains(EngineTest.Log.Snapshot(), e => e.Item1 == LogEventType.Error && e.Item2.Contains("NODECODER"));
         }
 
-        // B4: "Process errors again" reprocesses only the files flagged as errors.
+        // "Process errors again" reprocesses only the files flagged as errors.
         [Fact]
         public void ProcessErrorsAgainReprocessesOnlyErrorFiles()
         {

@@ -15,7 +15,7 @@ namespace DalriFen.Tests
 {
     public class PlayoutTests
     {
-        // D1: the player's target opens the board's engine, and the registration check that the
+        // The player's target opens the board's engine, and the registration check that the
         // player's engine check runs on the timer is refused here: play out stops.
         [Fact]
         public void EngineRegistrationIsRefused()
@@ -34,7 +34,7 @@ namespace DalriFen.Tests
             target.Close();
         }
 
-        // D5: a loaded title project puts its objects besides the logotype in title slots 1..8, in
+        // A loaded title project puts its objects besides the logotype in title slots 1..8, in
         // file order. (SetProject loads it through a WPF wait, which Mono lacks.)
         [Fact]
         public void ProjectObjectsFillTheTitleSlots()
@@ -51,7 +51,7 @@ namespace DalriFen.Tests
             Assert.Equal(new[] { "Logo", "Score", "Clock", null }, Enumerable.Range(0, 4).Select(n => face.GetTitleObj(n)?.Name).ToArray());
         }
 
-        // D1: a device category that is not on this machine is not opened.
+        // A device category that is not on this machine is not opened.
         [Fact]
         public void UnknownCategoryIsNotOpened()
         {
@@ -89,7 +89,7 @@ namespace DalriFen.Tests
                 FiletimeIn = now.ToFileTimeUtc(), FiletimeOut = now.AddSeconds(12).ToFileTimeUtc() };
         }
 
-        // D10: the fragments of a PostPlay server are read through a connection, once per change,
+        // The fragments of a PostPlay server are read through a connection, once per change,
         // and each gets its state from its capture flags and its logo/title use from its flags.
         [Fact]
         public void FragmentsAreReadOnChangeWithTheirStates()
@@ -133,7 +133,7 @@ namespace DalriFen.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", dir);
         }
 
-        // D9: while the program runs with auto restore on, it is entered to start with /restore;
+        // While the program runs with auto restore on, it is entered to start with /restore;
         // the normal exit takes the entry out again.
         [Fact]
         public void AutoRestoreEntryIsSetAndTakenOut()
@@ -149,7 +149,7 @@ namespace DalriFen.Tests
             }
         }
 
-        // D4: a MAM profile's clips and playlists come through the link, with the files' paths
+        // A MAM profile's clips and playlists come through the link, with the files' paths
         // and marks; a profile that is not there gives an error and nothing to list.
         [Fact]
         public void MamClipsAndPlaylistsComeThroughTheLink()

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ElbeRex.Tests
 {
-    // R1: ReaderFromSql over ODBC (unixODBC with the SQLite3 driver) on a database the test makes
+    // ReaderFromSql over ODBC (unixODBC with the SQLite3 driver) on a database the test makes
     public class ReaderFromSqlTests : IDisposable
     {
         readonly string _db = Path.Combine(Path.GetTempPath(), "elberex-" + Guid.NewGuid().ToString("N") + ".db");

@@ -5,7 +5,7 @@ using Xunit;
 namespace FDPlayer4VJ.Tests
 {
     /// <summary>
-    /// F5 remote triggers: GPI edge detection and hot-key bindings (their text is what a session
+    /// Remote triggers: GPI edge detection and hot-key bindings (their text is what a session
     /// file stores). clMidiControl, TransString and the windows need PresentationFramework, which
     /// Mono lacks, so MIDI matching and the session file itself are followed through the code.
     /// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace FDPlayer4VJ.Tests
 {
-    /// <summary>F6 one instance per session: the slot of a session is held by the first instance.</summary>
+    /// <summary>One instance per session: the slot of a session is held by the first instance.</summary>
     public class SessionTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 namespace GalbeTo.Tests
 {
     /// <summary>
-    /// G3 capture through the program's own capture face (ExtCaptureFace.cs), behind the licence
+    /// Capture through the program's own capture face (ExtCaptureFace.cs), behind the licence
     /// seats (ChannelView.CheckCapture, WPF), down to the capture engine stand-in: a timed start,
     /// a split and a timed stop write the files the settings name; a file that can't be written
     /// fails the capture so that the channel can be restarted.

@@ -6,7 +6,7 @@ using Xunit;
 namespace GalbeTo.Tests
 {
     /// <summary>
-    /// G5: a clip of the tally history written to the EDL and to its composer table. WriteEdl
+    /// A clip of the tally history written to the EDL and to its composer table. WriteEdl
     /// itself reads the channel views (WPF), so it is followed through the code.
     /// </summary>
     public class EdlTests

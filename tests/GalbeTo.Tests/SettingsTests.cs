@@ -7,7 +7,7 @@ using Xunit;
 namespace GalbeTo.Tests
 {
     /// <summary>
-    /// G2 settings: channels, groups of files and their formats saved with the program's save
+    /// Settings: channels, groups of files and their formats saved with the program's save
     /// file and loaded back; the file names a capture writes to.
     /// </summary>
     public class SettingsTests

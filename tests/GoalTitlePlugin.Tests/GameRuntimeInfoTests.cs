@@ -1,7 +1,7 @@
 using GoalTitlePluginNS;
 using Xunit;
 
-// T6: the last scorer / foul pop-up is queued only when a player's score or fouls changed.
+// The last scorer / foul pop-up is queued only when a player's score or fouls changed.
 public class GameRuntimeInfoTests
 {
     [Fact]

@@ -11,7 +11,7 @@ using Xunit;
 namespace SelmeVel.Tests
 {
     /// <summary>
-    /// S2: configuration file; S3: program settings and validation; S4: start arguments.
+    /// Configuration file; program settings and validation; start arguments.
     /// (MainViewModel needs PresentationFramework, which Mono lacks: the models are tested as it joins them.)
     /// </summary>
     public class ConfigurationTests

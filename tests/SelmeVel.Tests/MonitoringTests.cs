@@ -13,7 +13,7 @@ using Xunit;
 namespace SelmeVel.Tests
 {
     /// <summary>
-    /// S1: monitoring SMS from the modem
+    /// Monitoring SMS from the modem
     /// </summary>
     public class MonitoringTests : IDisposable
     {

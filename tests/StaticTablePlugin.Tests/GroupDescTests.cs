@@ -2,7 +2,7 @@ using System.Xml.Linq;
 using StaticTablePlugin;
 using Xunit;
 
-// T3: the groups file that decides which players go into which fields of the layout, and how
+// The groups file that decides which players go into which fields of the layout, and how
 // they are sorted there.
 public class GroupDescTests
 {

@@ -2,7 +2,7 @@ using System.Xml;
 using StaticTablePlugin;
 using Xunit;
 
-// T1: the plug-in's settings as the host saves them into its project and loads them back.
+// The plug-in's settings as the host saves them into its project and loads them back.
 public class PluginConfigModelTests
 {
     static XmlElement NewElement() => new XmlDocument().CreateElement("Plugin");

@@ -3,7 +3,7 @@ using System.IO;
 using StaticTablePlugin;
 using Xunit;
 
-// T4: the appearance type chosen by the user's C# script from the selected player's values.
+// The appearance type chosen by the user's C# script from the selected player's values.
 public class RoslynHelperTests
 {
     static string Script(string source)

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZenleLor.Common.Tests
 {
-    /// <summary>Z3: a clip's file set, its archive name and folders, and the workspace/archive compare.</summary>
+    /// <summary>A clip's file set, its archive name and folders, and the workspace/archive compare.</summary>
     public class ArchiveTests : IDisposable
     {
         const long Id = 0x123456789ABCDEF0;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ZenleLor.Common.Tests
 {
-    /// <summary>Z1: the settings kept in the database (GetConfig / SetConfig), on the SQL Server stand-in.</summary>
+    /// <summary>The settings kept in the database (GetConfig / SetConfig), on the SQL Server stand-in.</summary>
     public class DatabaseSettingsTests : IDisposable
     {
         readonly string data = Path.Combine(Path.GetTempPath(), "zl-sql-" + Guid.NewGuid().ToString("N"));

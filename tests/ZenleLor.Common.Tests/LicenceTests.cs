@@ -2,7 +2,7 @@ using Xunit;
 
 namespace ZenleLor.Common.Tests
 {
-    /// <summary>Z5: the dongle licence without a key: demo mode; the connection string falls back to 3DES.</summary>
+    /// <summary>The dongle licence without a key: demo mode; the connection string falls back to 3DES.</summary>
     public class LicenceTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ZenleLor.Common.Tests
 {
-    /// <summary>Z2: AVIInfo reads a clip's video and audio through the movie library and the AVI reader.</summary>
+    /// <summary>AVIInfo reads a clip's video and audio through the movie library and the AVI reader.</summary>
     public class MediaInfoTests : IDisposable
     {
         readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zl-media-" + Guid.NewGuid().ToString("N"))).FullName;

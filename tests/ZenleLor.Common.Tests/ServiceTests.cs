@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ZenleLor.Common.Tests
 {
-    /// <summary>Z4: time codes, name templates and .slini files.</summary>
+    /// <summary>Time codes, name templates and .slini files.</summary>
     public class ServiceTests
     {
         [Fact]

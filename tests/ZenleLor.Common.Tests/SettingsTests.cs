@@ -9,7 +9,7 @@ using Xunit;
 
 namespace ZenleLor.Common.Tests
 {
-    /// <summary>Z1: the settings store in the registry and the settings dialog.</summary>
+    /// <summary>The settings store in the registry and the settings dialog.</summary>
     public class SettingsTests : IDisposable
     {
         const int Office = 7771;

@@ -9,7 +9,7 @@ using ZenleLor.Plugins;
 
 namespace ZenleLorPlugin.Tests
 {
-    /// <summary>Z7: the RAO report's period caption and its saved date.</summary>
+    /// <summary>The RAO report's period caption and its saved date.</summary>
     public class ReportTests
     {
         // The form keeps the date under HKEY_CURRENT_USER, which Mono shares between test runs;

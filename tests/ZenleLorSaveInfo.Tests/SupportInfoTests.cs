@@ -6,7 +6,7 @@ using ZenleLor.Common;
 
 namespace ZenleLorSaveInfo.Tests
 {
-    /// <summary>Z8: the support-info report of an instance from its registry values.</summary>
+    /// <summary>The support-info report of an instance from its registry values.</summary>
     public class SupportInfoTests : IDisposable
     {
         const string Key = @"Software\PrivaDor-Nsk\ZenleLor\7772";
