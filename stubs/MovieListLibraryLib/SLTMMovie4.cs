@@ -1,4 +1,4 @@
-// Added for 008 (SLIni editor): the declarations of 008's MovieListLibraryLib interop copy that
+// Stand-in, for 008 (SLIni editor): the declarations of 008's MovieListLibraryLib interop copy that
 // 020's copy lacks (ISLTMMovie4, ISLTMMovie7, SLTMMovieInfoEx, SLTMMovieInfoEx3, and the missing
 // base ISLTMMovie3), and the stand-in movie's side of them. ISLTMMovie4 and ISLTMMovie7 also hold
 // the members that 013 (DrateBex) and 014 (FDPlayer4VJ) call on them; the movie implements those

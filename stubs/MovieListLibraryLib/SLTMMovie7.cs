@@ -1,4 +1,4 @@
-// Added for 014 (FDPlayer4VJ): the frame grab of a movie (prepare, position, current shot), the
+// Stand-in, for 014 (FDPlayer4VJ): the frame grab of a movie (prepare, position, current shot), the
 // marks and rate, the file dialog filters by type, and the types these use. Frames are read from
 // uncompressed (BI_RGB, 24 or 32 bit) AVI files, bottom-up as stored; other codecs are not here
 // and fail in PrepareEx.

@@ -1,4 +1,4 @@
-// Added for 009 (DalriFen): the media-info objects that ISLMediaInfoCreator.Create hands out. One
+// Stand-in, for 009 (DalriFen): the media-info objects that ISLMediaInfoCreator.Create hands out. One
 // object describes one media file from its real headers (GetMediaInfo); its satellites are the
 // sound files beside it with the same name (.wav, .a1, .a2), and its .slini file is the settings
 // file beside it.

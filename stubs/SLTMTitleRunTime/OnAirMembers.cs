@@ -1,4 +1,4 @@
-// Added for 009 (DalriFen): the members of the title runtime stand-in that the playout
+// Stand-in, for 009 (DalriFen): the members of the title runtime stand-in that the playout
 // controller calls on a title object: its stop at a time, its task file and mask, the properties
 // dialog, the background notices a title may ask for, and the preload of the next task (checked
 // and held, then started in place of the current one).

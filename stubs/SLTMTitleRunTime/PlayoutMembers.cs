@@ -1,4 +1,4 @@
-// Added for 014 (FDPlayer4VJ): the members of the title runtime stand-in that a clip player
+// Stand-in, for 014 (FDPlayer4VJ): the members of the title runtime stand-in that a clip player
 // calls: the manager's Init on a board, its audio level and warning switch, and each title
 // object's task info, looping and play position. Nothing is decoded or played out: a task's
 // length comes from its mark-in/mark-out, and the play position runs on the board clock from the

@@ -1,4 +1,4 @@
-// Added for 014 (FDPlayer4VJ): the coclass name that 014 creates, and the first form of the
+// Stand-in, for 014 (FDPlayer4VJ): the coclass name that 014 creates, and the first form of the
 // trim editor call (no position, no caption), handed on to ShowTrimEditor5 of the stand-in.
 namespace SLTrimEditorLib
 {
