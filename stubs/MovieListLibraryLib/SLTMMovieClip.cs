@@ -1,7 +1,7 @@
 // Stand-in, for 013 (DrateBex): the members of ISLTMMovie / ISLTMMovie4 / ISLTMMovieTypes that its
 // wrappers call (those of ISLTMMovie and ISLTMMovieTypes are extension members that reach the
 // stand-in, as 020's interop copies of these interfaces are not partial; ISLTMMovie4, in
-// SLTMMovie4.cs, declares its own), the picture frame of an image movie, and the declarations of
+// SLTMMovieInfoEx.cs, declares its own), the picture frame of an image movie, and the declarations of
 // the further movie interfaces 013 wraps (ISLTMMovie8, ISLTMMovieExtended, ISLTMMovieAudioNEx),
 // which the stand-in movie does not implement.
 using System;

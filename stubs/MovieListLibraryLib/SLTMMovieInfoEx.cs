@@ -2,7 +2,7 @@
 // 020's copy lacks (ISLTMMovie4, ISLTMMovie7, SLTMMovieInfoEx, SLTMMovieInfoEx3, and the missing
 // base ISLTMMovie3), and the stand-in movie's side of them. ISLTMMovie4 and ISLTMMovie7 also hold
 // the members that 013 (DrateBex) and 014 (FDPlayer4VJ) call on them; the movie implements those
-// in SLTMMovieDrateBex.cs and SLTMMovie7.cs.
+// in SLTMMovieClip.cs and SLTMMovieShots.cs.
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
