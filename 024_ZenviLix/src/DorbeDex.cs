@@ -45,7 +45,7 @@ namespace ZenviLix
 	/// Frame: SOF, then channel index, group, control (ACK_REQ | MULTICAST), command (CMD_Digit,
 	/// CMD_Dot, CMD_Text or CMD_MCB in bits 7-6, data count in bits 5-0), first address, data,
 	/// CRC-8 of all bytes after SOF. A byte equal to SOF, ESC or ACK is sent as ESC, byte ^ 0x20.
-	/// Digit byte: value in bits 0-3, dot 0x10, Conu (star) 0x20, Dutu (relay) 0x40. Dot byte: colour
+	/// Digit byte: value in bits 0-3, dot 0x10, star 0x20, relay 0x40. Dot byte: colour
 	/// in bits 0-3, speed in bits 4-7. CMD_MCB frames carry the relay codes of the main board.
 	/// </summary>
 	public class DorbeDex
@@ -113,9 +113,9 @@ namespace ZenviLix
 		}
 
 #if DORBEDEX_REF
-		public void GetDigit(int addr, ref int digit, ref bool dot, ref bool conu, ref bool dutu)
+		public void GetDigit(int addr, ref int digit, ref bool dot, ref bool star, ref bool relay)
 #else
-		public void GetDigit(int addr, out int digit, out bool dot, out bool conu, out bool dutu)
+		public void GetDigit(int addr, out int digit, out bool dot, out bool star, out bool relay)
 #endif
 		{
 			int b;
@@ -125,8 +125,8 @@ namespace ZenviLix
 			}
 			digit = b & 0x0F;
 			dot = (b & 0x10) != 0;
-			conu = (b & 0x20) != 0;
-			dutu = (b & 0x40) != 0;
+			star = (b & 0x20) != 0;
+			relay = (b & 0x40) != 0;
 		}
 
 #if DORBEDEX_REF

@@ -60,15 +60,15 @@ namespace SLDorbeDex
             string strData = "";
             string strDataDigit = "";
             string strDataDot = "";
-            string strDataConu = "";
-            string strDataDutu = "";
+            string strDataStar = "";
+            string strDataRelay = "";
             if (Type == EventType.Digit)
             {
                 for (int i = 0; i < Length; i++)
                 {
                     int Digit = 0;
-                    bool Dot = false, Conu = false, Dutu = false;
-                    NC.GetDigit(Adresses[i], ref Digit, ref Dot, ref Conu, ref Dutu);
+                    bool Dot = false, Star = false, Relay = false;
+                    NC.GetDigit(Adresses[i], ref Digit, ref Dot, ref Star, ref Relay);
 
                     // The value 0x0F becomes "F". Other values print in decimal, so a value above
                     // 9 would give two characters and shift the later digits.
@@ -90,30 +90,30 @@ namespace SLDorbeDex
                         strDataDot += ".";
                     }
 
-                    if (Dutu)
+                    if (Relay)
                     {
-                        strDataDutu += "1";
+                        strDataRelay += "1";
                     }
                     else
                     {
-                        strDataDutu += "0";
+                        strDataRelay += "0";
                     }
 
-                    if (Conu)
+                    if (Star)
                     {
-                        strDataConu += "*";
+                        strDataStar += "*";
                     }
                     else
                     {
-                        strDataConu += "-";
+                        strDataStar += "-";
                     }
                 }
 
-                // The field order is digit, dot, Dutu, Conu, one character per address in each
+                // The field order is digit, dot, relay, star, one character per address in each
                 // field. For example, three digits 1, 0x0F and 7 with only the middle dot set give
                 // "Digit_1F7_.!._000_---".
                 strData = Type.ToString() + "_" + strDataDigit.ToString() + "_" + strDataDot.ToString()
-                    + "_" + strDataDutu.ToString() + "_" + strDataConu.ToString();
+                    + "_" + strDataRelay.ToString() + "_" + strDataStar.ToString();
             }
             else if (Type == EventType.Dot)
             {

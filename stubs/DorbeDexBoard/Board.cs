@@ -38,10 +38,10 @@ namespace DorbeDexBoard
 			PortName = Encoding.ASCII.GetString(name, 0, Array.IndexOf(name, (byte)0));
 		}
 
-		/// <summary>One digit byte: value 0..15, dot, Conu (star) and Dutu (relay) flags.</summary>
-		public static byte Digit(int value, bool dot = false, bool conu = false, bool dutu = false)
+		/// <summary>One digit byte: value 0..15, dot, star and relay flags.</summary>
+		public static byte Digit(int value, bool dot = false, bool star = false, bool relay = false)
 		{
-			return (byte)(value | (dot ? 0x10 : 0) | (conu ? 0x20 : 0) | (dutu ? 0x40 : 0));
+			return (byte)(value | (dot ? 0x10 : 0) | (star ? 0x20 : 0) | (relay ? 0x40 : 0));
 		}
 
 		public static byte Dot(int color, int speed)

@@ -28,7 +28,7 @@ namespace SLDorbeDex.Tests
                 wrapper.DorbeDexInit(board.PortName, 11);
                 wrapper.SetCallback(host);
 
-                board.Send(Board.CmdDigit, 12, new[] { Board.Digit(1, dot: true), Board.Digit(0xF), Board.Digit(7, conu: true, dutu: true) });
+                board.Send(Board.CmdDigit, 12, new[] { Board.Digit(1, dot: true), Board.Digit(0xF), Board.Digit(7, star: true, relay: true) });
                 board.Send(Board.CmdDot, 114, new[] { Board.Dot(2, 1), Board.Dot(5, 3) });
                 board.Send(Board.CmdRelay, 0, new byte[] { 1, 0, 1 });
                 board.SendText(3, "HOME");

@@ -40,7 +40,7 @@ namespace SLDorbeDex2.Tests
         [Fact]
         public void BoardUpdatesReachTheHostAsWrapperStrings()
         {
-            _board.Send(Board.CmdDigit, 12, new[] { Board.Digit(1, dot: true), Board.Digit(0xF), Board.Digit(7, conu: true, dutu: true) });
+            _board.Send(Board.CmdDigit, 12, new[] { Board.Digit(1, dot: true), Board.Digit(0xF), Board.Digit(7, star: true, relay: true) });
             _board.Send(Board.CmdDot, 114, new[] { Board.Dot(2, 1), Board.Dot(5, 3) });
             _board.Send(Board.CmdRelay, 0, new byte[] { 1, 0, 1 });
             _board.SendText(3, "HOME");
@@ -67,7 +67,7 @@ namespace SLDorbeDex2.Tests
         [Fact]
         public void BytesThatLookLikeFramingArriveIntact()
         {
-            // 0x71 is SOF: digit 1 with dot, Conu and Dutu set; 'q', '{' and 'u' are SOF, ESC and ACK.
+            // 0x71 is SOF: digit 1 with dot, star and relay set; 'q', '{' and 'u' are SOF, ESC and ACK.
             _board.Send(Board.CmdDigit, 0x75, new[] { Board.Digit(1, true, true, true) });
             _board.SendText(0x7B, "quiz{u");
 
