@@ -740,10 +740,9 @@ namespace ZenleLorSaveInfo
             Type safeRegistryHandleType = typeof(Microsoft.Win32.SafeHandles.SafeHandleZeroOrMinusOneIsInvalid).Assembly.GetType("Microsoft.Win32.SafeHandles.SafeRegistryHandle");
             Type[] safeRegistryHandleConstructorTypes = new Type[] { typeof(IntPtr), typeof(bool) };
             var safeHandleInstance = safeRegistryHandleType.GetConstructor(privateConstructors, null, safeRegistryHandleConstructorTypes, null).Invoke(new Object[] { hKey, ownsHandle });
-            var ctor = typeof(Microsoft.Win32.RegistryKey);
+            var registryKeyType = typeof(Microsoft.Win32.RegistryKey);
             Type[] registryKeyConstructorTypes = new Type[] { safeRegistryHandleType, typeof(bool) };
-            var result = (Microsoft.Win32.RegistryKey)ctor.GetConstructor(privateConstructors, null, registryKeyConstructorTypes, null).Invoke(new Object[] { safeHandleInstance, writable });
-            return result;
+            return (Microsoft.Win32.RegistryKey)registryKeyType.GetConstructor(privateConstructors, null, registryKeyConstructorTypes, null).Invoke(new Object[] { safeHandleInstance, writable });
         }
 
         private static string ReadRegKey(
