@@ -86,9 +86,7 @@ public static class RegistryWow64
 		var fieldInfo = registryKeyType.GetField("hkey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
 		var safeHandle = (Microsoft.Win32.SafeHandles.SafeHandleZeroOrMinusOneIsInvalid)fieldInfo.GetValue(registryKey);
-		var handle = safeHandle.DangerousGetHandle();
-
-		return handle;
+		return safeHandle.DangerousGetHandle();
 	}
 
 	private static RegistryKey _pointerToRegistryKey(IntPtr hKey, bool writable, bool ownsHandle)
@@ -103,7 +101,7 @@ public static class RegistryWow64
 
 		Type[] safeRegistryHandleTypes = new Type[] { typeof(System.IntPtr), typeof(bool) };
 		var safeRegistryHandleCtor = t.GetConstructor(privateConstructors, null, safeRegistryHandleTypes, null);
-		object safeHandle = safeRegistryHandleCtor.Invoke(new object[] { (System.IntPtr)hKey, (bool)ownsHandle }); // owns handle
+		object safeHandle = safeRegistryHandleCtor.Invoke(new object[] { hKey, ownsHandle }); // owns handle
 
 		// Create a new Registry key using the private constructor using the
 		// Safe Registry handle - this should then behave like one opened by usual means
@@ -111,9 +109,7 @@ public static class RegistryWow64
 
 		Type[] registryKeyConstructorTypes = new Type[] { t, typeof(bool) };
 		var registryKeyConstructor = registryKeyType.GetConstructor(privateConstructors, null, registryKeyConstructorTypes, null);
-		RegistryKey result = (RegistryKey)registryKeyConstructor.Invoke(new Object[] { safeHandle, (bool)writable });
-
-		return result;
+		return (RegistryKey)registryKeyConstructor.Invoke(new Object[] { safeHandle, writable });
 	}
 
 	/// <summary>
