@@ -19,7 +19,7 @@ namespace DrateBex
 			/// The key path is always opened under HKEY_LOCAL_MACHINE; no other root is reachable
 			/// through this class.
 			/// </summary>
-			const uint HKEY_LOCAL_MACHINE	=((uint)0x80000002);
+			const uint HKEY_LOCAL_MACHINE	=0x80000002;
 			const uint KEY_READ				=		    0x20019;
 			const uint REG_SZ				=		         0x1;
 			//-

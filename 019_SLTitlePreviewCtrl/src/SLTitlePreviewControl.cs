@@ -493,7 +493,7 @@ namespace SLTitlePreviewCtrl
                 float dpiX = graph.DpiX;
                 if (dpiX != 96.0F)
                 {
-                    float scale = ((float)dpiX) / 96.0F;
+                    float scale = dpiX / 96.0F;
                 }
             }
         }
@@ -1162,7 +1162,7 @@ namespace SLTitlePreviewCtrl
                             {
                                 // The play cursor wrapped around the ring, so the distance is
                                 // measured across the end of the buffer.
-                                currBytes = (uint)_soundBufferSize - _soundLastPlayPos + (uint)currPos;
+                                currBytes = _soundBufferSize - _soundLastPlayPos + (uint)currPos;
                             }
                             else
                             {
@@ -1545,7 +1545,7 @@ namespace SLTitlePreviewCtrl
                 throw new ArgumentException(string.Format("The 'fps' parameter must be between 6 and 200. Current value - {0}", dFps), "dFps");
             }
 
-            ScreenSize = new Size((int)lWidth, (int)lHeight);
+            ScreenSize = new Size(lWidth, lHeight);
             FrameRate = dFps;
             FieldOrder = lFieldOrder;
             

@@ -470,8 +470,8 @@ namespace SLIniEditorUI_NET
                 {
                     // Floating types get two decimals on the slider, and integers get none.
                     if (IsFloat(typeof(T)))
-                        return (int)2;
-                    return (int)0;
+                        return 2;
+                    return 0;
                 }
             }
 

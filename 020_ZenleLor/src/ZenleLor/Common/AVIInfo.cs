@@ -823,7 +823,7 @@ namespace ZenleLor.Common
                     int iBegin;
                     uint uiChunkSize, uiSampleCount;
                     AUD.GetAudioChunkInfo(0, i, out iBegin, out uiChunkSize, out uiSampleCount);
-                    size += (uint)uiChunkSize;
+                    size += uiChunkSize;
                 }
                 if (size != 0)
                 {
