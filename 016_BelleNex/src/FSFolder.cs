@@ -101,8 +101,7 @@ namespace BelleNex
             {
                 try
                 {
-                    var fileInfos = _directoryInfo.GetFileSystemInfos();
-                    return fileInfos;
+                    return _directoryInfo.GetFileSystemInfos();
                 }
                 catch
                 {

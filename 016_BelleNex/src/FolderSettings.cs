@@ -545,8 +545,7 @@ namespace BelleNex
 					break;
 			}
 			if (string.IsNullOrEmpty(str)) return null;
-			string s = string.Format(str, folderPath.Value, conflictPath.Value);
-			return s;
+			return string.Format(str, folderPath.Value, conflictPath.Value);
 		}
 
 		private string ValidateFolderPath()

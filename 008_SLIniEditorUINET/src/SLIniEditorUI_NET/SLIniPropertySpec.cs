@@ -156,8 +156,7 @@ namespace SLIniEditorUI_NET
         {
             get
             {
-                bool res = (_flags & SLIniPropertyFlags.Browsable) != 0;
-                return res;
+                return (_flags & SLIniPropertyFlags.Browsable) != 0;
             }
         }
 

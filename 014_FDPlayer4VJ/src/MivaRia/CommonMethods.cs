@@ -135,9 +135,7 @@ namespace MivaRia
         {
             if (FrameRate == 0) FrameRate = 25;
             // For example, 50 frames at 25 fps is 2 s, which gives "0:00:02.00".
-            string str = DurationToString((double)DurationShots / (double)FrameRate, FrameRate);
-
-            return str;
+            return DurationToString(DurationShots / FrameRate, FrameRate);
         }
 
         static public DateTime DurationToDateTime(double Duration) // длительность в DateTime

@@ -352,8 +352,7 @@ namespace MivaRia
                 return -1;
             // The value is cast to int first, so a negative HRESULT such as 0x80004005 stays
             // negative once widened to long.
-            long sig = (int)pi.GetValue(ex, null);
-            return sig;
+            return (int)pi.GetValue(ex, null);
         }
 
         public static DefaultTraceListener DefTrace = new DefaultTraceListener();
