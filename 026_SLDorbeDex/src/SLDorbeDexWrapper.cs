@@ -112,8 +112,8 @@ namespace SLDorbeDex
                 // The field order is digit, dot, relay, star, one character per address in each
                 // field. For example, three digits 1, 0x0F and 7 with only the middle dot set give
                 // "Digit_1F7_.!._000_---".
-                strData = Type.ToString() + "_" + strDataDigit.ToString() + "_" + strDataDot.ToString()
-                    + "_" + strDataRelay.ToString() + "_" + strDataStar.ToString();
+                strData = Type.ToString() + "_" + strDataDigit + "_" + strDataDot
+                    + "_" + strDataRelay + "_" + strDataStar;
             }
             else if (Type == EventType.Dot)
             {
@@ -127,7 +127,7 @@ namespace SLDorbeDex
                     strDataDot += DotSpeed.ToString(); strDataDot += "/";
                 }
 
-                strData = Type.ToString() + "_" + strDataDigit.ToString() + "_" + strDataDot.ToString();
+                strData = Type.ToString() + "_" + strDataDigit + "_" + strDataDot;
             }
             else if (Type == EventType.Relay)
             {
@@ -139,7 +139,7 @@ namespace SLDorbeDex
                     strDataDigit += RelayCode.ToString(); strDataDigit += "/"; //Code of integrated relays
                 }
 
-                strData = Type.ToString() + "_" + strDataDigit.ToString();
+                strData = Type.ToString() + "_" + strDataDigit;
             }
 
             // Dot and Relay messages end each value with "/", so "Dot_" with colours 2 and 5 and

@@ -76,7 +76,7 @@ namespace SLDorbeDex2
                 // Digit events produce "DigitsEvent_<digits>_<dots>_<relays>_<stars>", with four
                 // fields of one character per address in address order. Two addresses showing 3
                 // and blank, where only the first has its dot on, give "DigitsEvent_3F_!._00_--".
-                s = Type.ToString() + "_" + s1.ToString() + "_" + s2.ToString() + "_" + s3.ToString() + "_" + s4.ToString();
+                s = Type.ToString() + "_" + s1 + "_" + s2 + "_" + s3 + "_" + s4;
             }
             else if (Type == EventType.DotsEvent)
             {
@@ -90,7 +90,7 @@ namespace SLDorbeDex2
                     s1 += a1.ToString(); s1 += "/"; s2 += a2.ToString(); s2 += "/";
                 }
 
-                s = Type.ToString() + "_" + s1.ToString() + "_" + s2.ToString();
+                s = Type.ToString() + "_" + s1 + "_" + s2;
             }
             else if (Type == EventType.RelaysEvent)
             {
@@ -102,7 +102,7 @@ namespace SLDorbeDex2
                     s1 += a.ToString(); s1 += "/";
                 }
 
-                s = Type.ToString() + "_" + s1.ToString();
+                s = Type.ToString() + "_" + s1;
             }
 
             // An event type other than the three handled leaves s empty, so nothing is sent.
