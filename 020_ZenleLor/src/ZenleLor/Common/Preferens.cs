@@ -147,7 +147,7 @@ namespace ZenleLor.Common
             this.Lang.SelectedIndex = this.prf.culture.Substring(0, 2).Equals("ru") ? 1 : 0;
             this.pathToTitlePreview.Text = this.prf.TitlePreviewPath;
             this.pathToOnAir.Text = this.prf.OnAirPath;
-            this.exemplarOfOnAir.Value = (Decimal)this.prf.OnAirExemplar;
+            this.exemplarOfOnAir.Value = this.prf.OnAirExemplar;
             this.tmplOfRclm.Text = this.prf.tmplOfNameRB;
             this.tmplOfAnounce.Text = this.prf.tmplOfNameAB;
             this.PrefixForAge.Text = this.prf.prefixForAge;
@@ -165,13 +165,13 @@ namespace ZenleLor.Common
         {
             // One handler serves two browse buttons. button1 targets ArPt and any other sender
             // targets ArPtOA.
-            if (sender.Equals((object)this.button1))
+            if (sender.Equals(this.button1))
                 this.fbd.SelectedPath = this.ArPt.Text;
             else
                 this.fbd.SelectedPath = this.ArPtOA.Text;
             if (this.fbd.ShowDialog() != DialogResult.OK)
                 return;
-            if (sender.Equals((object)this.button1))
+            if (sender.Equals(this.button1))
                 this.ArPt.Text = this.fbd.SelectedPath;
             else
                 this.ArPtOA.Text = this.fbd.SelectedPath;
@@ -302,7 +302,7 @@ namespace ZenleLor.Common
                 openFileDialog.Multiselect = false;
                 openFileDialog.CheckFileExists = true;
                 openFileDialog.CheckPathExists = true;
-                if (sender.Equals((object)this.tpbtn))
+                if (sender.Equals(this.tpbtn))
                 {
                     try
                     {
@@ -355,7 +355,7 @@ namespace ZenleLor.Common
         /// </summary>
         private void textBox1_TextChanged(object sender, EventArgs e)
         {
-            if (sender.Equals((object)this.tmplOfRclm))
+            if (sender.Equals(this.tmplOfRclm))
             {
                 if (this.prf.culture.Substring(0, 2).Equals("ru", StringComparison.CurrentCultureIgnoreCase))
                     this.label13.Text = Service.CreateNameByTemplate(this.tmplOfRclm.Text, "Передача", 3, 12, DateTime.Now, "РКЛМ");
@@ -414,8 +414,8 @@ namespace ZenleLor.Common
             // opened it.
             int x = this.button5.Parent.Left + this.button5.Right - this.cmbt5.Width;
             int y = this.button5.Parent.Top + this.button5.Bottom + 1;
-            this.btn = sender.Equals((object)this.button5) ? 1 : 3;
-            this.cmbt5.Show((Control)this, x, y);
+            this.btn = sender.Equals(this.button5) ? 1 : 3;
+            this.cmbt5.Show(this, x, y);
         }
 
         private void cmbt5_Opening(object sender, CancelEventArgs e)
@@ -528,7 +528,7 @@ namespace ZenleLor.Common
 
         private void InitializeComponent()
         {
-            this.components = (IContainer)new Container();
+            this.components = new Container();
             ComponentResourceManager resources = new ComponentResourceManager(typeof(Preferens));
             this.label1 = new Label();
             this.ArNm = new TextBox();
@@ -611,98 +611,98 @@ namespace ZenleLor.Common
             this.tabPage4.SuspendLayout();
             this.groupBox4.SuspendLayout();
             this.SuspendLayout();
-            resources.ApplyResources((object)this.label1, "label1");
+            resources.ApplyResources(this.label1, "label1");
             this.label1.Name = "label1";
-            resources.ApplyResources((object)this.ArNm, "ArNm");
+            resources.ApplyResources(this.ArNm, "ArNm");
             this.ArNm.Name = "ArNm";
-            resources.ApplyResources((object)this.ArV, "ArV");
+            resources.ApplyResources(this.ArV, "ArV");
             this.ArV.Checked = true;
             this.ArV.CheckState = CheckState.Checked;
             this.ArV.Name = "ArV";
             this.ArV.UseVisualStyleBackColor = true;
             this.ArV.CheckedChanged += new EventHandler(this.ArV_CheckedChanged);
-            resources.ApplyResources((object)this.ArA, "ArA");
+            resources.ApplyResources(this.ArA, "ArA");
             this.ArA.Name = "ArA";
             this.ArA.UseVisualStyleBackColor = true;
             this.ArA.CheckedChanged += new EventHandler(this.ArV_CheckedChanged);
-            resources.ApplyResources((object)this.ArPt, "ArPt");
+            resources.ApplyResources(this.ArPt, "ArPt");
             this.ArPt.Name = "ArPt";
             this.ArPt.Validated += new EventHandler(this.ArPt_Validated);
-            resources.ApplyResources((object)this.button1, "button1");
+            resources.ApplyResources(this.button1, "button1");
             this.button1.Name = "button1";
             this.button1.UseVisualStyleBackColor = true;
             this.button1.Click += new EventHandler(this.button1_Click);
-            resources.ApplyResources((object)this.fbd, "fbd");
-            resources.ApplyResources((object)this.label2, "label2");
+            resources.ApplyResources(this.fbd, "fbd");
+            resources.ApplyResources(this.label2, "label2");
             this.label2.Name = "label2";
-            resources.ApplyResources((object)this.groupBox1, "groupBox1");
-            this.groupBox1.Controls.Add((Control)this.button2);
-            this.groupBox1.Controls.Add((Control)this.UsrPsw);
-            this.groupBox1.Controls.Add((Control)this.label6);
-            this.groupBox1.Controls.Add((Control)this.UserNm);
-            this.groupBox1.Controls.Add((Control)this.label5);
-            this.groupBox1.Controls.Add((Control)this.DataBs);
-            this.groupBox1.Controls.Add((Control)this.label4);
-            this.groupBox1.Controls.Add((Control)this.DataSrc);
-            this.groupBox1.Controls.Add((Control)this.label3);
+            resources.ApplyResources(this.groupBox1, "groupBox1");
+            this.groupBox1.Controls.Add(this.button2);
+            this.groupBox1.Controls.Add(this.UsrPsw);
+            this.groupBox1.Controls.Add(this.label6);
+            this.groupBox1.Controls.Add(this.UserNm);
+            this.groupBox1.Controls.Add(this.label5);
+            this.groupBox1.Controls.Add(this.DataBs);
+            this.groupBox1.Controls.Add(this.label4);
+            this.groupBox1.Controls.Add(this.DataSrc);
+            this.groupBox1.Controls.Add(this.label3);
             this.groupBox1.Name = "groupBox1";
             this.groupBox1.TabStop = false;
-            resources.ApplyResources((object)this.button2, "button2");
+            resources.ApplyResources(this.button2, "button2");
             this.button2.Name = "button2";
             this.button2.UseVisualStyleBackColor = true;
             this.button2.Click += new EventHandler(this.button2_Click);
-            resources.ApplyResources((object)this.UsrPsw, "UsrPsw");
+            resources.ApplyResources(this.UsrPsw, "UsrPsw");
             this.UsrPsw.Name = "UsrPsw";
             this.UsrPsw.UseSystemPasswordChar = true;
-            resources.ApplyResources((object)this.label6, "label6");
+            resources.ApplyResources(this.label6, "label6");
             this.label6.Name = "label6";
-            resources.ApplyResources((object)this.UserNm, "UserNm");
+            resources.ApplyResources(this.UserNm, "UserNm");
             this.UserNm.Name = "UserNm";
-            resources.ApplyResources((object)this.label5, "label5");
+            resources.ApplyResources(this.label5, "label5");
             this.label5.Name = "label5";
-            resources.ApplyResources((object)this.DataBs, "DataBs");
+            resources.ApplyResources(this.DataBs, "DataBs");
             this.DataBs.Name = "DataBs";
-            resources.ApplyResources((object)this.label4, "label4");
+            resources.ApplyResources(this.label4, "label4");
             this.label4.Name = "label4";
-            resources.ApplyResources((object)this.DataSrc, "DataSrc");
+            resources.ApplyResources(this.DataSrc, "DataSrc");
             this.DataSrc.Name = "DataSrc";
             this.DataSrc.TextChanged += new EventHandler(this.DataSrc_TextChanged);
-            resources.ApplyResources((object)this.label3, "label3");
+            resources.ApplyResources(this.label3, "label3");
             this.label3.Name = "label3";
-            resources.ApplyResources((object)this.button3, "button3");
+            resources.ApplyResources(this.button3, "button3");
             this.button3.Name = "button3";
             this.button3.UseVisualStyleBackColor = true;
             this.button3.Click += new EventHandler(this.button3_Click);
-            resources.ApplyResources((object)this.button4, "button4");
+            resources.ApplyResources(this.button4, "button4");
             this.button4.DialogResult = DialogResult.Cancel;
             this.button4.Name = "button4";
             this.button4.UseVisualStyleBackColor = true;
-            resources.ApplyResources((object)this.label7, "label7");
+            resources.ApplyResources(this.label7, "label7");
             this.label7.Name = "label7";
-            resources.ApplyResources((object)this.Lang, "Lang");
+            resources.ApplyResources(this.Lang, "Lang");
             this.Lang.DropDownStyle = ComboBoxStyle.DropDownList;
             this.Lang.FormattingEnabled = true;
             this.Lang.Items.AddRange(new object[2]
             {
-        (object) resources.GetString("Lang.Items"),
-        (object) resources.GetString("Lang.Items1")
+        resources.GetString("Lang.Items"),
+        resources.GetString("Lang.Items1")
             });
             this.Lang.Name = "Lang";
-            resources.ApplyResources((object)this.groupBox2, "groupBox2");
-            this.groupBox2.Controls.Add((Control)this.exemplarOfOnAir);
-            this.groupBox2.Controls.Add((Control)this.label10);
-            this.groupBox2.Controls.Add((Control)this.oabtn);
-            this.groupBox2.Controls.Add((Control)this.label9);
-            this.groupBox2.Controls.Add((Control)this.pathToOnAir);
-            this.groupBox2.Controls.Add((Control)this.tpbtn);
-            this.groupBox2.Controls.Add((Control)this.label8);
-            this.groupBox2.Controls.Add((Control)this.pathToTitlePreview);
+            resources.ApplyResources(this.groupBox2, "groupBox2");
+            this.groupBox2.Controls.Add(this.exemplarOfOnAir);
+            this.groupBox2.Controls.Add(this.label10);
+            this.groupBox2.Controls.Add(this.oabtn);
+            this.groupBox2.Controls.Add(this.label9);
+            this.groupBox2.Controls.Add(this.pathToOnAir);
+            this.groupBox2.Controls.Add(this.tpbtn);
+            this.groupBox2.Controls.Add(this.label8);
+            this.groupBox2.Controls.Add(this.pathToTitlePreview);
             this.groupBox2.Name = "groupBox2";
             this.groupBox2.TabStop = false;
-            resources.ApplyResources((object)this.exemplarOfOnAir, "exemplarOfOnAir");
+            resources.ApplyResources(this.exemplarOfOnAir, "exemplarOfOnAir");
             this.exemplarOfOnAir.Maximum = new Decimal(new int[4]
             {
-        (int) ushort.MaxValue,
+        ushort.MaxValue,
         0,
         0,
         0
@@ -722,197 +722,197 @@ namespace ZenleLor.Common
         0,
         0
             });
-            resources.ApplyResources((object)this.label10, "label10");
+            resources.ApplyResources(this.label10, "label10");
             this.label10.Name = "label10";
-            resources.ApplyResources((object)this.oabtn, "oabtn");
+            resources.ApplyResources(this.oabtn, "oabtn");
             this.oabtn.Name = "oabtn";
             this.oabtn.UseVisualStyleBackColor = true;
             this.oabtn.Click += new EventHandler(this.tpbtn_Click);
-            resources.ApplyResources((object)this.label9, "label9");
+            resources.ApplyResources(this.label9, "label9");
             this.label9.Name = "label9";
-            resources.ApplyResources((object)this.pathToOnAir, "pathToOnAir");
+            resources.ApplyResources(this.pathToOnAir, "pathToOnAir");
             this.pathToOnAir.Name = "pathToOnAir";
             this.pathToOnAir.ReadOnly = true;
-            resources.ApplyResources((object)this.tpbtn, "tpbtn");
+            resources.ApplyResources(this.tpbtn, "tpbtn");
             this.tpbtn.Name = "tpbtn";
             this.tpbtn.UseVisualStyleBackColor = true;
             this.tpbtn.Click += new EventHandler(this.tpbtn_Click);
-            resources.ApplyResources((object)this.label8, "label8");
+            resources.ApplyResources(this.label8, "label8");
             this.label8.Name = "label8";
-            resources.ApplyResources((object)this.pathToTitlePreview, "pathToTitlePreview");
+            resources.ApplyResources(this.pathToTitlePreview, "pathToTitlePreview");
             this.pathToTitlePreview.Name = "pathToTitlePreview";
             this.pathToTitlePreview.ReadOnly = true;
-            resources.ApplyResources((object)this.groupBox3, "groupBox3");
-            this.groupBox3.Controls.Add((Control)this.label20);
-            this.groupBox3.Controls.Add((Control)this.label16);
-            this.groupBox3.Controls.Add((Control)this.button6);
-            this.groupBox3.Controls.Add((Control)this.tmplOfAnounce);
-            this.groupBox3.Controls.Add((Control)this.label15);
-            this.groupBox3.Controls.Add((Control)this.button5);
-            this.groupBox3.Controls.Add((Control)this.label14);
-            this.groupBox3.Controls.Add((Control)this.label13);
-            this.groupBox3.Controls.Add((Control)this.tmplOfRclm);
-            this.groupBox3.Controls.Add((Control)this.label12);
-            this.groupBox3.Controls.Add((Control)this.label11);
+            resources.ApplyResources(this.groupBox3, "groupBox3");
+            this.groupBox3.Controls.Add(this.label20);
+            this.groupBox3.Controls.Add(this.label16);
+            this.groupBox3.Controls.Add(this.button6);
+            this.groupBox3.Controls.Add(this.tmplOfAnounce);
+            this.groupBox3.Controls.Add(this.label15);
+            this.groupBox3.Controls.Add(this.button5);
+            this.groupBox3.Controls.Add(this.label14);
+            this.groupBox3.Controls.Add(this.label13);
+            this.groupBox3.Controls.Add(this.tmplOfRclm);
+            this.groupBox3.Controls.Add(this.label12);
+            this.groupBox3.Controls.Add(this.label11);
             this.groupBox3.Name = "groupBox3";
             this.groupBox3.TabStop = false;
-            resources.ApplyResources((object)this.label20, "label20");
+            resources.ApplyResources(this.label20, "label20");
             this.label20.Name = "label20";
-            resources.ApplyResources((object)this.label16, "label16");
+            resources.ApplyResources(this.label16, "label16");
             this.label16.ForeColor = Color.Red;
             this.label16.Name = "label16";
-            resources.ApplyResources((object)this.button6, "button6");
+            resources.ApplyResources(this.button6, "button6");
             this.button6.Name = "button6";
             this.button6.UseVisualStyleBackColor = true;
             this.button6.Click += new EventHandler(this.button5_Click);
-            resources.ApplyResources((object)this.tmplOfAnounce, "tmplOfAnounce");
+            resources.ApplyResources(this.tmplOfAnounce, "tmplOfAnounce");
             this.tmplOfAnounce.Name = "tmplOfAnounce";
             this.tmplOfAnounce.TextChanged += new EventHandler(this.textBox1_TextChanged);
-            resources.ApplyResources((object)this.label15, "label15");
+            resources.ApplyResources(this.label15, "label15");
             this.label15.Name = "label15";
-            resources.ApplyResources((object)this.button5, "button5");
+            resources.ApplyResources(this.button5, "button5");
             this.button5.Name = "button5";
             this.button5.UseVisualStyleBackColor = true;
             this.button5.Click += new EventHandler(this.button5_Click);
-            resources.ApplyResources((object)this.label14, "label14");
+            resources.ApplyResources(this.label14, "label14");
             this.label14.Name = "label14";
-            resources.ApplyResources((object)this.label13, "label13");
+            resources.ApplyResources(this.label13, "label13");
             this.label13.ForeColor = Color.Red;
             this.label13.Name = "label13";
-            resources.ApplyResources((object)this.tmplOfRclm, "tmplOfRclm");
+            resources.ApplyResources(this.tmplOfRclm, "tmplOfRclm");
             this.tmplOfRclm.Name = "tmplOfRclm";
             this.tmplOfRclm.TextChanged += new EventHandler(this.textBox1_TextChanged);
-            resources.ApplyResources((object)this.label12, "label12");
+            resources.ApplyResources(this.label12, "label12");
             this.label12.Name = "label12";
-            resources.ApplyResources((object)this.label11, "label11");
+            resources.ApplyResources(this.label11, "label11");
             this.label11.Name = "label11";
-            resources.ApplyResources((object)this.cmbt5, "cmbt5");
+            resources.ApplyResources(this.cmbt5, "cmbt5");
             this.cmbt5.ImageScalingSize = new Size(24, 24);
             this.cmbt5.Items.AddRange(new ToolStripItem[]
             {
-        (ToolStripItem) this.defaultTemplateRBNIDDDMMToolStripMenuItem,
-        (ToolStripItem) this.toolStripMenuItem1,
-        (ToolStripItem) this.insertTheNameOfParentBlockBLOCKToolStripMenuItem,
-        (ToolStripItem) this.insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem,
-        (ToolStripItem) this.insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem,
-        (ToolStripItem) this.insertTheCurrentDayDDToolStripMenuItem,
-        (ToolStripItem) this.insertTheCurrentMonthMMToolStripMenuItem,
-        (ToolStripItem) this.insertTheCurrentYearYYToolStripMenuItem,
-        (ToolStripItem) this.insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem
+        this.defaultTemplateRBNIDDDMMToolStripMenuItem,
+        this.toolStripMenuItem1,
+        this.insertTheNameOfParentBlockBLOCKToolStripMenuItem,
+        this.insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem,
+        this.insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem,
+        this.insertTheCurrentDayDDToolStripMenuItem,
+        this.insertTheCurrentMonthMMToolStripMenuItem,
+        this.insertTheCurrentYearYYToolStripMenuItem,
+        this.insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem
             });
             this.cmbt5.Name = "cmbt5";
             this.cmbt5.Closed += new ToolStripDropDownClosedEventHandler(this.cmbt5_Closed);
             this.cmbt5.Opening += new CancelEventHandler(this.cmbt5_Opening);
-            resources.ApplyResources((object)this.defaultTemplateRBNIDDDMMToolStripMenuItem, "defaultTemplateRBNIDDDMMToolStripMenuItem");
+            resources.ApplyResources(this.defaultTemplateRBNIDDDMMToolStripMenuItem, "defaultTemplateRBNIDDDMMToolStripMenuItem");
             this.defaultTemplateRBNIDDDMMToolStripMenuItem.Name = "defaultTemplateRBNIDDDMMToolStripMenuItem";
             this.defaultTemplateRBNIDDDMMToolStripMenuItem.Click += new EventHandler(this.defaultTemplateRBNIDDDMMToolStripMenuItem_Click);
-            resources.ApplyResources((object)this.toolStripMenuItem1, "toolStripMenuItem1");
+            resources.ApplyResources(this.toolStripMenuItem1, "toolStripMenuItem1");
             this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            resources.ApplyResources((object)this.insertTheNameOfParentBlockBLOCKToolStripMenuItem, "insertTheNameOfParentBlockBLOCKToolStripMenuItem");
+            resources.ApplyResources(this.insertTheNameOfParentBlockBLOCKToolStripMenuItem, "insertTheNameOfParentBlockBLOCKToolStripMenuItem");
             this.insertTheNameOfParentBlockBLOCKToolStripMenuItem.Name = "insertTheNameOfParentBlockBLOCKToolStripMenuItem";
-            this.insertTheNameOfParentBlockBLOCKToolStripMenuItem.Tag = (object)"[BLOCK]";
+            this.insertTheNameOfParentBlockBLOCKToolStripMenuItem.Tag = "[BLOCK]";
             this.insertTheNameOfParentBlockBLOCKToolStripMenuItem.Click += new EventHandler(this.insertTheNameOfParentBlockBLOCKToolStripMenuItem_Click);
-            resources.ApplyResources((object)this.insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem, "insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem");
+            resources.ApplyResources(this.insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem, "insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem");
             this.insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem.Name = "insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem";
-            this.insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem.Tag = (object)"[NIB]";
+            this.insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem.Tag = "[NIB]";
             this.insertTheNumberOfTheBlockInTheParentBlockNIBToolStripMenuItem.Click += new EventHandler(this.insertTheNameOfParentBlockBLOCKToolStripMenuItem_Click);
-            resources.ApplyResources((object)this.insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem, "insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem");
+            resources.ApplyResources(this.insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem, "insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem");
             this.insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem.Name = "insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem";
-            this.insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem.Tag = (object)"[NID]";
+            this.insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem.Tag = "[NID]";
             this.insertTheNumberOfTheBlockInTheDayNIDToolStripMenuItem.Click += new EventHandler(this.insertTheNameOfParentBlockBLOCKToolStripMenuItem_Click);
-            resources.ApplyResources((object)this.insertTheCurrentDayDDToolStripMenuItem, "insertTheCurrentDayDDToolStripMenuItem");
+            resources.ApplyResources(this.insertTheCurrentDayDDToolStripMenuItem, "insertTheCurrentDayDDToolStripMenuItem");
             this.insertTheCurrentDayDDToolStripMenuItem.Name = "insertTheCurrentDayDDToolStripMenuItem";
-            this.insertTheCurrentDayDDToolStripMenuItem.Tag = (object)"[DD]";
+            this.insertTheCurrentDayDDToolStripMenuItem.Tag = "[DD]";
             this.insertTheCurrentDayDDToolStripMenuItem.Click += new EventHandler(this.insertTheNameOfParentBlockBLOCKToolStripMenuItem_Click);
-            resources.ApplyResources((object)this.insertTheCurrentMonthMMToolStripMenuItem, "insertTheCurrentMonthMMToolStripMenuItem");
+            resources.ApplyResources(this.insertTheCurrentMonthMMToolStripMenuItem, "insertTheCurrentMonthMMToolStripMenuItem");
             this.insertTheCurrentMonthMMToolStripMenuItem.Name = "insertTheCurrentMonthMMToolStripMenuItem";
-            this.insertTheCurrentMonthMMToolStripMenuItem.Tag = (object)"[MM]";
+            this.insertTheCurrentMonthMMToolStripMenuItem.Tag = "[MM]";
             this.insertTheCurrentMonthMMToolStripMenuItem.Click += new EventHandler(this.insertTheNameOfParentBlockBLOCKToolStripMenuItem_Click);
-            resources.ApplyResources((object)this.insertTheCurrentYearYYToolStripMenuItem, "insertTheCurrentYearYYToolStripMenuItem");
+            resources.ApplyResources(this.insertTheCurrentYearYYToolStripMenuItem, "insertTheCurrentYearYYToolStripMenuItem");
             this.insertTheCurrentYearYYToolStripMenuItem.Name = "insertTheCurrentYearYYToolStripMenuItem";
-            this.insertTheCurrentYearYYToolStripMenuItem.Tag = (object)"[YY]";
+            this.insertTheCurrentYearYYToolStripMenuItem.Tag = "[YY]";
             this.insertTheCurrentYearYYToolStripMenuItem.Click += new EventHandler(this.insertTheNameOfParentBlockBLOCKToolStripMenuItem_Click);
-            resources.ApplyResources((object)this.insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem, "insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem");
+            resources.ApplyResources(this.insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem, "insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem");
             this.insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem.Name = "insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem";
-            this.insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem.Tag = (object)"[TN]";
+            this.insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem.Tag = "[TN]";
             this.insertTheNameOfTemplateOfTheBlockTNToolStripMenuItem.Click += new EventHandler(this.insertTheNameOfParentBlockBLOCKToolStripMenuItem_Click);
-            resources.ApplyResources((object)this.label17, "label17");
+            resources.ApplyResources(this.label17, "label17");
             this.label17.Name = "label17";
-            resources.ApplyResources((object)this.button7, "button7");
+            resources.ApplyResources(this.button7, "button7");
             this.button7.Name = "button7";
             this.button7.UseVisualStyleBackColor = true;
             this.button7.Click += new EventHandler(this.button1_Click);
-            resources.ApplyResources((object)this.ArPtOA, "ArPtOA");
+            resources.ApplyResources(this.ArPtOA, "ArPtOA");
             this.ArPtOA.Name = "ArPtOA";
             this.ArPtOA.Validated += new EventHandler(this.ArPt_Validated);
-            resources.ApplyResources((object)this.tabControl1, "tabControl1");
-            this.tabControl1.Controls.Add((Control)this.tabPage1);
-            this.tabControl1.Controls.Add((Control)this.tabPage2);
-            this.tabControl1.Controls.Add((Control)this.tabPage3);
-            this.tabControl1.Controls.Add((Control)this.tabPage4);
+            resources.ApplyResources(this.tabControl1, "tabControl1");
+            this.tabControl1.Controls.Add(this.tabPage1);
+            this.tabControl1.Controls.Add(this.tabPage2);
+            this.tabControl1.Controls.Add(this.tabPage3);
+            this.tabControl1.Controls.Add(this.tabPage4);
             this.tabControl1.Name = "tabControl1";
             this.tabControl1.SelectedIndex = 0;
-            resources.ApplyResources((object)this.tabPage1, "tabPage1");
-            this.tabPage1.Controls.Add((Control)this.label2);
-            this.tabPage1.Controls.Add((Control)this.ArPt);
-            this.tabPage1.Controls.Add((Control)this.label17);
-            this.tabPage1.Controls.Add((Control)this.button1);
-            this.tabPage1.Controls.Add((Control)this.ArPtOA);
-            this.tabPage1.Controls.Add((Control)this.groupBox1);
-            this.tabPage1.Controls.Add((Control)this.button7);
+            resources.ApplyResources(this.tabPage1, "tabPage1");
+            this.tabPage1.Controls.Add(this.label2);
+            this.tabPage1.Controls.Add(this.ArPt);
+            this.tabPage1.Controls.Add(this.label17);
+            this.tabPage1.Controls.Add(this.button1);
+            this.tabPage1.Controls.Add(this.ArPtOA);
+            this.tabPage1.Controls.Add(this.groupBox1);
+            this.tabPage1.Controls.Add(this.button7);
             this.tabPage1.Name = "tabPage1";
             this.tabPage1.UseVisualStyleBackColor = true;
-            resources.ApplyResources((object)this.tabPage2, "tabPage2");
-            this.tabPage2.Controls.Add((Control)this.IncludeBlockNames);
-            this.tabPage2.Controls.Add((Control)this.PrefixForName);
-            this.tabPage2.Controls.Add((Control)this.label19);
-            this.tabPage2.Controls.Add((Control)this.PrefixForAge);
-            this.tabPage2.Controls.Add((Control)this.label18);
-            this.tabPage2.Controls.Add((Control)this.groupBox3);
+            resources.ApplyResources(this.tabPage2, "tabPage2");
+            this.tabPage2.Controls.Add(this.IncludeBlockNames);
+            this.tabPage2.Controls.Add(this.PrefixForName);
+            this.tabPage2.Controls.Add(this.label19);
+            this.tabPage2.Controls.Add(this.PrefixForAge);
+            this.tabPage2.Controls.Add(this.label18);
+            this.tabPage2.Controls.Add(this.groupBox3);
             this.tabPage2.Name = "tabPage2";
             this.tabPage2.UseVisualStyleBackColor = true;
-            resources.ApplyResources((object)this.IncludeBlockNames, "IncludeBlockNames");
+            resources.ApplyResources(this.IncludeBlockNames, "IncludeBlockNames");
             this.IncludeBlockNames.Name = "IncludeBlockNames";
             this.IncludeBlockNames.UseVisualStyleBackColor = true;
-            resources.ApplyResources((object)this.PrefixForName, "PrefixForName");
+            resources.ApplyResources(this.PrefixForName, "PrefixForName");
             this.PrefixForName.Name = "PrefixForName";
-            resources.ApplyResources((object)this.label19, "label19");
+            resources.ApplyResources(this.label19, "label19");
             this.label19.Name = "label19";
-            resources.ApplyResources((object)this.PrefixForAge, "PrefixForAge");
+            resources.ApplyResources(this.PrefixForAge, "PrefixForAge");
             this.PrefixForAge.Name = "PrefixForAge";
-            resources.ApplyResources((object)this.label18, "label18");
+            resources.ApplyResources(this.label18, "label18");
             this.label18.Name = "label18";
-            resources.ApplyResources((object)this.tabPage3, "tabPage3");
-            this.tabPage3.Controls.Add((Control)this.Lang);
-            this.tabPage3.Controls.Add((Control)this.label7);
+            resources.ApplyResources(this.tabPage3, "tabPage3");
+            this.tabPage3.Controls.Add(this.Lang);
+            this.tabPage3.Controls.Add(this.label7);
             this.tabPage3.Name = "tabPage3";
             this.tabPage3.UseVisualStyleBackColor = true;
-            resources.ApplyResources((object)this.tabPage4, "tabPage4");
-            this.tabPage4.Controls.Add((Control)this.groupBox4);
-            this.tabPage4.Controls.Add((Control)this.ArNm);
-            this.tabPage4.Controls.Add((Control)this.label1);
-            this.tabPage4.Controls.Add((Control)this.groupBox2);
+            resources.ApplyResources(this.tabPage4, "tabPage4");
+            this.tabPage4.Controls.Add(this.groupBox4);
+            this.tabPage4.Controls.Add(this.ArNm);
+            this.tabPage4.Controls.Add(this.label1);
+            this.tabPage4.Controls.Add(this.groupBox2);
             this.tabPage4.Name = "tabPage4";
             this.tabPage4.UseVisualStyleBackColor = true;
-            resources.ApplyResources((object)this.groupBox4, "groupBox4");
-            this.groupBox4.Controls.Add((Control)this.slini_descr);
-            this.groupBox4.Controls.Add((Control)this.label21);
+            resources.ApplyResources(this.groupBox4, "groupBox4");
+            this.groupBox4.Controls.Add(this.slini_descr);
+            this.groupBox4.Controls.Add(this.label21);
             this.groupBox4.Name = "groupBox4";
             this.groupBox4.TabStop = false;
-            resources.ApplyResources((object)this.slini_descr, "slini_descr");
+            resources.ApplyResources(this.slini_descr, "slini_descr");
             this.slini_descr.Name = "slini_descr";
-            resources.ApplyResources((object)this.label21, "label21");
+            resources.ApplyResources(this.label21, "label21");
             this.label21.Name = "label21";
-            this.AcceptButton = (IButtonControl)this.button3;
-            resources.ApplyResources((object)this, "$this");
+            this.AcceptButton = this.button3;
+            resources.ApplyResources(this, "$this");
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.CancelButton = (IButtonControl)this.button4;
+            this.CancelButton = this.button4;
             this.ControlBox = false;
-            this.Controls.Add((Control)this.tabControl1);
-            this.Controls.Add((Control)this.button4);
-            this.Controls.Add((Control)this.button3);
-            this.Controls.Add((Control)this.ArV);
-            this.Controls.Add((Control)this.ArA);
+            this.Controls.Add(this.tabControl1);
+            this.Controls.Add(this.button4);
+            this.Controls.Add(this.button3);
+            this.Controls.Add(this.ArV);
+            this.Controls.Add(this.ArA);
             this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
             this.Name = nameof(Preferens);
             this.groupBox1.ResumeLayout(false);
