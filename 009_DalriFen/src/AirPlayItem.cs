@@ -105,7 +105,7 @@ public class AirPlayItem : AirItem
     Remains = Duration - Progress;
     if(Remains <= TimeSpan.Zero) Remains = -Remains;
     if(!Play()) return false;
-    AirPlayer nair = AirPlayer.Instance;
+    AirPlayer player = AirPlayer.Instance;
     for(int i = 0;i < Items.Count;i++)
       {
       ItemInfo item = Items[i];
@@ -113,18 +113,18 @@ public class AirPlayItem : AirItem
       if(!item.Notified && Progress > item.Offset - TimeSpan.FromMilliseconds(1000))
         {
         item.Notified = true;
-        if(nair.NeedBackNotify())
+        if(player.NeedBackNotify())
           {
-          nair.StartBackNotify(item.FStart,0);
+          player.StartBackNotify(item.FStart,0);
           AddSelfAndItemAndNextTo(AirPlayer.Instance.BackNotifyBuf,i);
-          nair.BackNotify();
+          player.BackNotify();
           }
         }
       // A sub-item is reported and dropped 20 ms before its end; i is stepped back so the next
       // entry is not skipped after RemoveAt.
       if(Progress > item.Offset + item.Duration - TimeSpan.FromMilliseconds(20))
         {
-        nair.ItemReport(this,i,time);
+        player.ItemReport(this,i,time);
         Items.RemoveAt(i);
         i--;
         }

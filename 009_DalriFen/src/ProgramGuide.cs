@@ -179,18 +179,18 @@ namespace DalriFen {
       if (!CheckItemIsProgram(ref prog)) return;
       Trace.WriteLine("Guide build start");
       Last = null;
-      var plue = new ProgramEntry();
-      plue.Set(Walker.Item.StartTime, Walker.Item.Duration, prog, Walker.Item.File);
+      var entry = new ProgramEntry();
+      entry.Set(Walker.Item.StartTime, Walker.Item.Duration, prog, Walker.Item.File);
       // When building on play, start is the playing item's start time; otherwise it is the
       // player's current time.
-      DateTimeOffset start = play ? plue.Time : Walker.List.Player.GetTime(false);
+      DateTimeOffset start = play ? entry.Time : Walker.List.Player.GetTime(false);
       int pb = Sets.ProgramsBefore.Val;
       DateTimeOffset  tb = start - Sets.TimeBefore.Val;
       // Trims old entries from the front: ByPrograms keeps at most ProgramsBefore entries, ByTime
       // drops entries that began before start minus TimeBefore.
       while (Recent.Count > 0 && ((ByPrograms && Recent.Count > pb) || (ByTime && Recent[0].Time < tb)))
         Recent.RemoveAt(0);
-      Last = plue;
+      Last = entry;
       if (ToText) { 
         TxtBuffer = new StringBuilder();
       }
@@ -220,7 +220,7 @@ namespace DalriFen {
       // Only a programme actually starting on play joins Recent; a build from wait leaves history
       // unchanged.
       if (play)
-        Recent.Add(plue);
+        Recent.Add(entry);
       int pa = Sets.ProgramsAfter.Val;
       DateTimeOffset ta = start + Sets.TimeAfter.Val;
       DateTimeOffset lastinserted = DateTimeOffset.MinValue;

@@ -524,12 +524,12 @@ namespace FDPlayer4VJ
         private void DrawImage()
         {
             if (ImageFile == "") return;
-            var iano = new System.Windows.Media.Imaging.BitmapImage();
-            iano.BeginInit();
-            iano.UriSource = new Uri(ImageFile);
-            iano.EndInit();
+            var image = new System.Windows.Media.Imaging.BitmapImage();
+            image.BeginInit();
+            image.UriSource = new Uri(ImageFile);
+            image.EndInit();
             Picture.LayoutTransform = new System.Windows.Media.ScaleTransform(1, 1);
-            Picture.Source = iano;
+            Picture.Source = image;
         }
 
         #endregion
