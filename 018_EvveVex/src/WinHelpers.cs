@@ -431,14 +431,6 @@ namespace System
     }
 }
 
-namespace EvveVex.Aps
-{
-    // The namespace that the device wrappers import; they use nothing of it
-    internal static class Namespace
-    {
-    }
-}
-
 namespace EvveVex.Classes.Essential
 {
     // The namespace that files of the playout program import; they use nothing of it
