@@ -75,8 +75,8 @@ namespace DalriFen {
 				// Click stays set until CheckGpiWait consumes it, so a change seen by CheckInputs
 				// is not lost before the wait check runs.
 				bool changed = CheckChange(Sets.ActiveState.Val, ref Ticks);
-				if (changed) Click = true;
 				if (changed) {
+					Click = true;
 					int tc = Environment.TickCount;
 					int diff = Ticks - tc;
 					// Ticks more than 10 s away from the current tick count in either direction is
