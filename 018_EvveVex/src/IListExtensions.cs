@@ -136,10 +136,8 @@ namespace Common
             while (i < n)
             {
                 int m = (i + n) / 2;
-                // The key variant advances past elements that compare less or equal, so the index
-                // ends after any equal run, and the final check tests list[i], which is then past
-                // that run.
-                if (func.Invoke(list[m], item) <= 0)
+                // Advancing past smaller elements only puts the index on the first equal one.
+                if (func.Invoke(list[m], item) < 0)
                     i = m + 1;
                 else
                     n = m;
@@ -178,9 +176,9 @@ namespace Common
             while (i < n)
             {
                 int m = (i + n) / 2;
-                // This stops at the first element not less than item, and the final check then
-                // tests the element before it.
-                if (func.Invoke(list[m], item) < 0)
+                // Advancing past equal elements puts the index after the last equal one; the match
+                // test then checks the element before it.
+                if (func.Invoke(list[m], item) <= 0)
                     i = m + 1;
                 else
                     n = m;
@@ -240,7 +238,7 @@ namespace Common
             if (!list.BinarySearchLast(value, out idx))
                 list.Insert(idx, value);
             else
-                list[idx] = value;
+                list[--idx] = value;
             return idx;
         }
 

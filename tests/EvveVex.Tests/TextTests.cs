@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Common;
@@ -216,6 +217,21 @@ namespace EvveVex.Tests
             Assert.Equal(text, DumbCrypt.Decrypt64WithCheck(coded, 77));
             Assert.Null(DumbCrypt.Decrypt64WithCheck(coded, 78));
             Assert.Null(DumbCrypt.Decrypt64WithCheck("not base64!", 77));
+        }
+
+        // In a sorted list with a run of equal keys the searches find the run's first and last,
+        // and setting an equal value replaces the match.
+        [Fact]
+        public void SortedListSearchesFindEqualKeys()
+        {
+            var list = new List<int> { 1, 3, 3, 3, 7 };
+            int index;
+            Assert.True(list.BinarySearchFirstKey(3, (x, k) => x.CompareTo(k), out index));
+            Assert.Equal(1, index);
+            Assert.True(list.BinarySearchLastKey(3, (x, k) => x.CompareTo(k), out index));
+            Assert.Equal(4, index);
+            Assert.Equal(0, list.AddOrSetSorted(1));
+            Assert.Equal(new[] { 1, 3, 3, 3, 7 }, list);
         }
 
         [Fact]
