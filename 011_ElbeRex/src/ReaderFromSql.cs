@@ -77,7 +77,9 @@ namespace ElbeRex {
                                                         vl[i] = rd.GetString(i);
                                                     }
                                                 }
-                                                _qu.Enqueue(vl);
+                                                lock (_qu) {
+                                                    _qu.Enqueue(vl);
+                                                }
                                             }
                                             rd.Close();
                                             if (_qu.Count < _minrd) {
@@ -136,7 +138,9 @@ namespace ElbeRex {
             _cs = ConnectionString;
             _cmd = CommandText;
             _minrd = MinRecord;
-            _qu.Clear();
+            lock (_qu) {
+                _qu.Clear();
+            }
             _fldnm = new string[0];
             _crnt = new string[0];
 
@@ -148,7 +152,7 @@ namespace ElbeRex {
             if (!_running) {
                 _running = true;
                 // Runs FillQueue on a thread-pool thread through the delegate's asynchronous
-                // invoke. The queue and flags are then shared with caller threads without locking.
+                // invoke. The queue is shared with caller threads under its lock.
                 new GetFomDB(FillQueue).BeginInvoke(null, null);
             }
         }
@@ -164,25 +168,27 @@ namespace ElbeRex {
         /// Indexers then return null for valid indexes rather than an empty string.
         /// </summary>
         public bool Read() {
-            if (_qu.Count == 0) {
-                if (_fldnm == null) {
-                    _crnt = null;
-                } else {
-                    _crnt = new string[_fldnm.Length];
+            lock (_qu) {
+                if (_qu.Count == 0) {
+                    if (_fldnm == null) {
+                        _crnt = null;
+                    } else {
+                        _crnt = new string[_fldnm.Length];
+                    }
+                    return false;
                 }
-                return false;
+                _crnt = _qu.Dequeue();
             }
-            _crnt = _qu.Dequeue();
             return true;
         }
 
         public string GetXML() {
-            // Field names are used as element names and values are inserted without escaping.
+            // Field names are used as element names; values are escaped as XML text.
             // Returns an empty Record element when no fields or no current row are known.
             string rt = "<Record>\r\n";
             if (_fldnm != null && _fldnm.Length != 0 && _crnt != null && _crnt.Length != 0) {
                 for (int i = 0; i < _fldnm.Length; i++) {
-                    rt += string.Format("\t<{0}>{1}</{0}>\r\n", _fldnm[i], _crnt[i]);
+                    rt += string.Format("\t<{0}>{1}</{0}>\r\n", _fldnm[i], System.Security.SecurityElement.Escape(_crnt[i]));
                 }
             }
             rt += "</Record>";
@@ -197,8 +203,10 @@ namespace ElbeRex {
 
         public int Count {
             get {
-                if (_qu != null && _qu.Count > 0) {
-                    return _qu.Count;
+                if (_qu != null) {
+                    lock (_qu) {
+                        return _qu.Count;
+                    }
                 }
                 return 0;
             }

@@ -23,7 +23,7 @@ namespace ElbeRex.Tests
                     "CREATE TABLE clips (Id TEXT, Name TEXT, Note TEXT)",
                     "CREATE TABLE empty (Id INTEGER)",
                     "INSERT INTO clips VALUES (1, 'goal', NULL)",
-                    "INSERT INTO clips VALUES (2, 'save', 'replay')" })
+                    "INSERT INTO clips VALUES (2, 'save', 'replay <slow> & zoom')" })
                     using (var cmd = new OdbcCommand(sql, cn))
                         cmd.ExecuteNonQuery();
             }
@@ -58,7 +58,9 @@ namespace ElbeRex.Tests
             Assert.Equal("<Record>\r\n\t<id>1</id>\r\n\t<name>goal</name>\r\n\t<note></note>\r\n</Record>", reader.GetXML());
             Assert.True(reader.Read());
             Assert.Equal("save", reader["NAME"]);
-            Assert.Equal("replay", reader.GetString(2));
+            Assert.Equal("replay <slow> & zoom", reader.GetString(2));
+            // Markup in a value stays text in the record
+            Assert.Equal("<Record>\r\n\t<id>2</id>\r\n\t<name>save</name>\r\n\t<note>replay &lt;slow&gt; &amp; zoom</note>\r\n</Record>", reader.GetXML());
             Assert.Equal("", reader["missing"]);
         }
 
