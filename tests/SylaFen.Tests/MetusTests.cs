@@ -1,9 +1,11 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.Threading;
 using Xunit;
 
 namespace SylaFen.Tests
@@ -61,13 +63,24 @@ namespace SylaFen.Tests
         [Fact]
         public void ClipsOfTheProjectComeWithTheirTimesInSeconds()
         {
-            var clips = Folder("").GetClips();
+            // The service writes the frame rate with a point, whatever this machine's culture
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+            ClipCollection clips;
+            try
+            {
+                clips = Folder("").GetClips();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             Assert.Equal(new[] { "Weather", "Goals" }, clips.Select(c => c.Name));
             Clip goals = clips[1];
             Assert.Equal(("Goals", "/media/news/sport/goals.mxf", 25d, 0d, 45.48d, 45.48d),
                 (goals.SrcFileName, goals.PathToFile, goals.FrameRate, goals.MarkIn, goals.MarkOut, goals.Duration));
-            Assert.Equal(1d, clips[0].MarkIn);
+            Assert.Equal((29.97d, 1d), (clips[0].FrameRate, clips[0].MarkIn));
         }
 
         [Fact]
@@ -111,6 +124,24 @@ namespace SylaFen.Tests
                 Assert.Equal("<Filter Folder=\"3\" WithSubfolders=\"False\" />", dialog.Filter);
                 Assert.Equal(new[] { "Goals" }, Folder(dialog.Filter).GetClips().Select(c => c.Name));
             }
+        }
+
+        [Fact]
+        public void CancelledFilterDialogKeepsTheFilter()
+        {
+            ISylaFenFolder folder = new SylaFen().CreateFolder(new MamInfo { MamType = MamTypes.ZenleLor, MamName = "ZenleLor" });
+            folder.Filter = "type=2";
+            using (var cancel = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                cancel.Tick += (s, e) =>
+                {
+                    foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+                        form.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                };
+                cancel.Start();
+                folder.ShowSettingsForm(IntPtr.Zero);
+            }
+            Assert.Equal("type=2", folder.Filter);
         }
     }
 }

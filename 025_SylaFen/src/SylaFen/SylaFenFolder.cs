@@ -224,7 +224,7 @@ namespace SylaFen
             {
                 if (md[j].FieldName.Equals("Video Frame Rate", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    clip.FrameRate = Convert.ToDouble(md[j].Value);
+                    clip.FrameRate = Convert.ToDouble(md[j].Value, System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 }
             }
@@ -344,7 +344,6 @@ namespace SylaFen
                 {
                     this.Filter = of.Filter;
                 }
-                else this.Filter = "";
             }
             else if (this.Mam.MamType == MamTypes.Metus)
             {
@@ -353,7 +352,6 @@ namespace SylaFen
                 {
                     this.Filter = mf.Filter;
                 }
-                else this.Filter = "";
             }
         }
 
