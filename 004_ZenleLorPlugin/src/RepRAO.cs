@@ -177,9 +177,10 @@ namespace ZenleLor.Plugins
                 cmpz = (int)regKey.GetValue("Cmpz", -1);
                 regKey.SetValue("Period", toolStripComboBox1.SelectedIndex);
                 WriteDate(regKey, toolStripDateTimePicker1.Value);
-                // This throws if no channel is selected, for example when the channels table is
-                // empty.
-                regKey.SetValue("Channel", ((ChItem)toolStripComboBox2.SelectedItem).ID);
+                // With no channel selected (an empty channels table, or the saved one not in it) the
+                // saved channel stays as it was.
+                if (toolStripComboBox2.SelectedItem != null)
+                    regKey.SetValue("Channel", ((ChItem)toolStripComboBox2.SelectedItem).ID);
                 regKey.Close();
             }
             // Any missing setting opens SetRAO instead of building the report. The period, date
@@ -218,62 +219,60 @@ namespace ZenleLor.Plugins
                     break;
             }
             string htm = "";
-            // This string is never passed to string.Format, so the doubled braces below stay
-            // doubled in the CSS that is produced.
             htm += "<html><head><title>Отчет в РАО и ВОИС</title><meta http-equiv=\"Content-Type\" content=\"text/html; charset=UTF-8\"/>\n";
             htm += "<STYLE type=\"text/css\">\n";
-            htm += "table{{\n";
+            htm += "table{\n";
             htm += "	border-collapse:collapse;\n";
             htm += "	border:solid windowtext .5pt;\n";
             htm += "	cellspaceing:0;\n";
             htm += "	padding:5.4pt\n";
-            htm += "}}\n";
-            htm += "table.mp{{\n";
+            htm += "}\n";
+            htm += "table.mp{\n";
             htm += "	border-collapse:collapse;\n";
             htm += "	border:solid windowtext 0pt;\n";
             htm += "	cellspaceing:0;\n";
             htm += "	padding:5.4pt\n";
-            htm += "}}\n";
-            htm += "tr{{\n";
+            htm += "}\n";
+            htm += "tr{\n";
             htm += "	border-collapse:collapse;\n";
             htm += "	border:solid windowtext 1.0pt;\n";
             htm += "	cellspaceing:0\n";
-            htm += "}}\n";
-            htm += "td{{\n";
+            htm += "}\n";
+            htm += "td{\n";
             htm += "	border-collapse:collapse;\n";
             htm += "	border:solid windowtext 1.0pt;\n";
             htm += "	cellspaceing:0;\n";
             htm += "	padding:1pt\n";
-            htm += "}}\n";
-            htm += "td.wb{{\n";
+            htm += "}\n";
+            htm += "td.wb{\n";
             htm += "	border-collapse:collapse;\n";
             htm += "	border:solid windowtext 0pt;\n";
             htm += "	cellspaceing:0;\n";
             htm += "	padding:1pt\n";
-            htm += "}}\n";
-            htm += "td.wbb{{\n";
+            htm += "}\n";
+            htm += "td.wbb{\n";
             htm += "	border-collapse:collapse;\n";
             htm += "	border:solid windowtext 0pt;\n";
             htm += "	cellspaceing:0;\n";
             htm += "	padding:1pt;\n";
             htm += "	font-weight:bold\n";
-            htm += "}}\n";
-            htm += "th{{\n";
+            htm += "}\n";
+            htm += "th{\n";
             htm += "	border-collapse:collapse;\n";
             htm += "	border:solid windowtext 1.0pt;\n";
             htm += "	cellspaceing:0;\n";
             htm += "	padding:5.4pt;\n";
             htm += "	text-align:center;\n";
             htm += "	font-weight:bold\n";
-            htm += "}}\n";
-            htm += "h1{{\n";
+            htm += "}\n";
+            htm += "h1{\n";
             htm += "	text-align:center;\n";
             htm += "	font-weight:bold\n";
-            htm += "}}\n";
-            htm += "h2{{\n";
+            htm += "}\n";
+            htm += "h2{\n";
             htm += "	text-align:center;\n";
             htm += "	font-weight:bold\n";
-            htm += "}}\n";
+            htm += "}\n";
             htm += "</style></head><body>";
 
             htm += "<h1>ОТЧЕТ</h1><h2>об использовании аудиовизуальных произведений, содержащих музыкальные произведения (с текстом и без текста)<br>" + GetPeriodName(dtf, dtt) + " </h2>";
@@ -287,7 +286,7 @@ namespace ZenleLor.Plugins
                     // built from Int32 values decoded from the registry, and an empty list never
                     // gets here because of the check above. A clip with no params row for a role
                     // shows '&nbsp;' in that column.
-                    command.CommandText = "SELECT l.clipid, l.recdt, ISNULL(l.realduration, 0) realduration, a.name, a.type, a.duration, a.year, a.stud, a.cntr, a.rezh, a.cmpz  FROM onair_log l RIGHT JOIN (SELECT c.[id], c.name name, ISNULL(t.name, '&nbsp') type, c.[duration], c.year, ISNULL(p.stud, '&nbsp;') stud, ISNULL(p.cntr, '&nbsp;') cntr, ISNULL(p.rezh, '&nbsp;') rezh, ISNULL(p.cmpz, '&nbsp;') cmpz FROM clip c LEFT JOIN (SELECT s.rolid, STRING_AGG(s.stud, ', ') stud, STRING_AGG(s.cntr, ', ') cntr, STRING_AGG(s.rezh, ', ') rezh, STRING_AGG(s.cmpz, ', ') cmpz FROM (SELECT p.rolid, p.value stud, NULL cntr, NULL rezh, NULL cmpz FROM params p WHERE p.idprm=@stud UNION SELECT p.rolid, NULL stud, p.value cntr, NULL rezh, NULL cmpz FROM params p WHERE p.idprm=@cntr UNION SELECT p.rolid, NULL stud, NULL cntr, p.value rezh, NULL cmpz FROM params p WHERE p.idprm=@rezh UNION SELECT p.rolid, NULL stud, NULL cntr, NULL rezh, p.value cmpz FROM params p WHERE p.idprm=@cmpz) s GROUP BY s.rolid) p ON p.rolid = c.id LEFT JOIN stype t ON t.id = c.type WHERE c.type IN (" + types + ")) a ON l.clipid = a.id WHERE l.recdt >= @dtf AND l.recdt < @dtt";
+                    command.CommandText = "SELECT l.clipid, l.recdt, ISNULL(l.realduration, 0) realduration, a.name, a.type, a.duration, a.year, a.stud, a.cntr, a.rezh, a.cmpz  FROM onair_log l RIGHT JOIN (SELECT c.[id], c.name name, ISNULL(t.name, '&nbsp') type, c.[duration], c.year, ISNULL(p.stud, '&nbsp;') stud, ISNULL(p.cntr, '&nbsp;') cntr, ISNULL(p.rezh, '&nbsp;') rezh, ISNULL(p.cmpz, '&nbsp;') cmpz FROM clip c LEFT JOIN (SELECT s.rolid, STRING_AGG(s.stud, ', ') stud, STRING_AGG(s.cntr, ', ') cntr, STRING_AGG(s.rezh, ', ') rezh, STRING_AGG(s.cmpz, ', ') cmpz FROM (SELECT p.rolid, p.value stud, NULL cntr, NULL rezh, NULL cmpz FROM params p WHERE p.idprm=@stud UNION SELECT p.rolid, NULL stud, p.value cntr, NULL rezh, NULL cmpz FROM params p WHERE p.idprm=@cntr UNION SELECT p.rolid, NULL stud, NULL cntr, p.value rezh, NULL cmpz FROM params p WHERE p.idprm=@rezh UNION SELECT p.rolid, NULL stud, NULL cntr, NULL rezh, p.value cmpz FROM params p WHERE p.idprm=@cmpz) s GROUP BY s.rolid) p ON p.rolid = c.id LEFT JOIN stype t ON t.id = c.type WHERE c.type IN (" + types + ")) a ON l.clipid = a.id WHERE l.recdt >= @dtf AND l.recdt < @dtt ORDER BY l.recdt";
                     command.Parameters.Clear();
                     command.Parameters.Add("@dtf", System.Data.SqlDbType.DateTime);
                     command.Parameters.Add("@dtt", System.Data.SqlDbType.DateTime);
@@ -330,8 +329,7 @@ namespace ZenleLor.Plugins
                 // Consecutive rows with the same name are treated as one split airing while the
                 // accumulated realduration is still shorter than the clip duration; the next row's
                 // realduration is added and its own recdt is dropped. Merging depends on dtv
-                // arriving in air order; the query has no ORDER BY, so the order is whatever the
-                // server returns.
+                // arriving in air order, which the query's ORDER BY gives.
                 if (olddr["name"].Equals(ddr["name"]) && (long)olddr["duration"] > (long)olddr["realduration"])
                 {
                     olddr["realduration"] = (long)olddr["realduration"] + (long)ddr["realduration"];
