@@ -1,4 +1,5 @@
 using System;
+using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Runtime.InteropServices;
 
@@ -19,6 +20,9 @@ namespace DrateBex {
 
     // this is copied from winnt.h so we don't need to include Server 2008 SDK
     private const uint SECURITY_DESCRIPTOR_REVISION = 1;
+    private const short SE_DACL_PRESENT = 4;
+    // COM_RIGHTS_EXECUTE | COM_RIGHTS_EXECUTE_LOCAL | COM_RIGHTS_EXECUTE_REMOTE
+    private const int COM_RIGHTS_EXECUTE_ALL = 7;
     [StructLayoutAttribute(LayoutKind.Sequential)]
     private struct SECURITY_DESCRIPTOR {
       public byte revision;
@@ -57,6 +61,15 @@ namespace DrateBex {
       }
       sd.owner = SidPtr(ident.User);
       sd.group = SidPtr(new SecurityIdentifier(ident.Groups[0].Value));
+      // Calls are let in from this user, the system and the administrators only.
+      var acl = new RawAcl(GenericAcl.AclRevision, 3);
+      foreach(var sid in new[] { ident.User, new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null), new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null) })
+        acl.InsertAce(acl.Count, new CommonAce(AceFlags.None, AceQualifier.AccessAllowed, COM_RIGHTS_EXECUTE_ALL, sid, false, null));
+      byte[] aclBinary = new byte[acl.BinaryLength];
+      acl.GetBinaryForm(aclBinary, 0);
+      sd.dacl = Marshal.AllocHGlobal(aclBinary.Length);
+      Marshal.Copy(aclBinary, 0, sd.dacl, aclBinary.Length);
+      sd.control |= SE_DACL_PRESENT;
       try {
         // The descriptor lives on the stack, so its address stays valid only for this call.
         Result = CoInitializeSecurity(new IntPtr(&sd), -1, IntPtr.Zero, IntPtr.Zero,
@@ -66,10 +79,11 @@ namespace DrateBex {
         Result = Marshal.GetHRForException(ex);
       }
 
-      // Both SIDs are in unmanaged memory allocated by SidPtr, so they are freed after the call
+      // Both SIDs and the DACL are in unmanaged memory, so they are freed after the call
       // whether it succeeded or not.
       Marshal.FreeHGlobal(sd.owner);
       Marshal.FreeHGlobal(sd.group);
+      Marshal.FreeHGlobal(sd.dacl);
 
       return Result == 0;
     }
