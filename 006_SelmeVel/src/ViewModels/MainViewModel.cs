@@ -189,8 +189,8 @@ namespace SelmeVel.ViewModels
                         if (string.Compare(this._configFileName,value,true) != 0)
                         {
                             this._configFileName = value;
-                            // Each new non-empty file name is written to the registry at once, so
-                            // the instance reopens that file next time even if Save later fails.
+                            // Each new non-empty file name is written to the registry at once; a
+                            // Save that fails puts the previous name back.
                             this.SaveToRegistry();
                         }
                     }
@@ -582,32 +582,47 @@ namespace SelmeVel.ViewModels
                 throw new ArgumentException();
             }
 
+            // Прежние имя файла и признак, если записать не удастся
+            string oldFileName = this.ConfigFileName;
+            bool oldUnsaved = this.Unsaved;
+
             // Имя файла конфигурации должно быть установлено в первую очередь, т.к. для него генерируются ошибки допустимости
             this.ConfigFileName = fileName;
 
             // Конфигурация сохранена
             this.Unsaved = false;
 
-            // Сохранение
-            System.Xml.Linq.XDocument doc = new System.Xml.Linq.XDocument();
+            try
+            {
+                // Сохранение
+                System.Xml.Linq.XDocument doc = new System.Xml.Linq.XDocument();
 
-            // Корневой элемент
-            System.Xml.Linq.XElement rootElement = new System.Xml.Linq.XElement(System.Xml.Linq.XName.Get(RootElement));
+                // Корневой элемент
+                System.Xml.Linq.XElement rootElement = new System.Xml.Linq.XElement(System.Xml.Linq.XName.Get(RootElement));
 
-            // Дочерние элементы
-            System.Xml.Linq.XElement customElement = new System.Xml.Linq.XElement(System.Xml.Linq.XName.Get(SingleSmsMonitoringModelElement));
+                // Дочерние элементы
+                System.Xml.Linq.XElement customElement = new System.Xml.Linq.XElement(System.Xml.Linq.XName.Get(SingleSmsMonitoringModelElement));
 
-            // Сохранение настроек в дочерний элемент
-            this.SingleSmsMonitoringModel.Save(customElement);
+                // Сохранение настроек в дочерний элемент
+                this.SingleSmsMonitoringModel.Save(customElement);
 
-            // Добавление в элемент
-            rootElement.Add(customElement);
+                // Добавление в элемент
+                rootElement.Add(customElement);
 
-            // Добавление корневого элемента в документ
-            doc.Add(rootElement);
+                // Добавление корневого элемента в документ
+                doc.Add(rootElement);
 
-            // Сохранить в файл
-            doc.Save(fileName);
+                // Сохранить в файл
+                doc.Save(fileName);
+            }
+            catch
+            {
+                // Ничего не записано: прежнее имя файла (и в реестре) и признак несохранённой конфигурации
+                this.ConfigFileName = oldFileName;
+                this.SaveToRegistry();
+                this.Unsaved = oldUnsaved;
+                throw;
+            }
 
         }
 
