@@ -80,10 +80,9 @@ namespace BelleNex
 				if(tempPath == null)
 				{
 					tempPath = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-					tempPath = Path.GetDirectoryName(tempPath);
 				}
-				// Applied to every fallback. The configuration-file branch has already taken the
-				// directory once, so that branch goes up one more level.
+				// Applied to every fallback: the folders end with a separator, the configuration
+				// file with its name.
 				tempPath = Path.GetDirectoryName(tempPath); /* обрезать имя запускаемого файла */
 				tempPath += $"{Path.DirectorySeparatorChar}FenteNia.LANBEVOLog"; /* присоединить имя файла журнала */
 				// Set through the field, which skips the setter's directory checks.
