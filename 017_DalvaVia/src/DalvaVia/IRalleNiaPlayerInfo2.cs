@@ -12,6 +12,27 @@ namespace DalvaVia
         new void GetMaxNumPlayers(out int pnMaxPlayers);
 
         [MethodImpl(MethodImplOptions.InternalCall)]
+        new void GetPlayerScore([In] int bGuest, [In] int nPlayer, out int pnScore);
+
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        new void GetPlayerFoulsTotal([In] int bGuest, [In] int nPlayer, out int pnFouls);
+
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        new void GetPlayerFoulsPeriod([In] int bGuest, [In] int nPlayer, out int pnFouls);
+
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        new void GetScoreInfoVersion([In] int bGuest, out uint pnScoreInfoVersion);
+
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        new void GetFoulsInfoVersion([In] int bGuest, out uint pnFoulsInfoVersion);
+
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        new void GetLastPlayerScore([In] int bGuest, out int pnPlayer, out int pnScore, out uint pnScoreInfoVersion);
+
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        new void GetLastPlayerFoulsPeriod([In] int bGuest, out int pnPlayer, out int pnFouls, out uint pnFoulsInfoVersion);
+
+        [MethodImpl(MethodImplOptions.InternalCall)]
         void GetPlayerInfo([In] int bGuest, [In] int nPlayerIndex, [In] int nInfoType, [MarshalAs(UnmanagedType.BStr)] out string pstrInfo);
     }
 }
