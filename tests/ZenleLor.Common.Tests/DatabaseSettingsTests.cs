@@ -1,8 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Windows.Forms;
 using Xunit;
 
@@ -11,33 +8,19 @@ namespace ZenleLor.Common.Tests
     /// <summary>The settings kept in the database (GetConfig / SetConfig), on the SQL Server stand-in.</summary>
     public class DatabaseSettingsTests : IDisposable
     {
-        readonly string data = Path.Combine(Path.GetTempPath(), "zl-sql-" + Guid.NewGuid().ToString("N"));
-        readonly SqlServer.SqlServer server;
+        readonly SqlServerOnCopy server = new SqlServerOnCopy();
         readonly string connection;
         ProgSettings prf = new ProgSettings();
 
         public DatabaseSettingsTests()
         {
-            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string copy = Path.Combine(data, file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            server = SqlServer.SqlServer.Start(data, port);
-            connection = "Data Source=127.0.0.1," + port + ";Initial Catalog=ZenleLor;User ID=zenlelor;Password=archive";
+            connection = server.ConnectionString;
         }
 
         public void Dispose()
         {
             prf.ConnectionString = "";
-            server.Stop();
-            Directory.Delete(data, true);
+            server.Dispose();
         }
 
         [Fact]

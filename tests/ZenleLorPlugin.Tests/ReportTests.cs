@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
@@ -40,42 +38,22 @@ namespace ZenleLorPlugin.Tests
         [Fact]
         public void ReportIsBuiltWithNoChannelChosen()
         {
-            string data = Path.Combine(Path.GetTempPath(), "zl-rao-" + Guid.NewGuid().ToString("N"));
-            string shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
-            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                string copy = Path.Combine(data, file.Substring(shipped.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var server = SqlServer.SqlServer.Start(data, port);
             const string key = @"SOFTWARE\PrivaDor-NSK\ZenleLor\RepRAO";
-            try
+            using (var server = new SqlServerOnCopy())
+            using (new RegistryGuard(key))
             {
-                using (new RegistryGuard(key))
+                using (RegistryKey regKey = Registry.CurrentUser.CreateSubKey(key))
                 {
-                    using (RegistryKey regKey = Registry.CurrentUser.CreateSubKey(key))
-                    {
-                        regKey.SetValue("Types", Convert.ToBase64String(BitConverter.GetBytes(1)));
-                        foreach (string role in new[] { "Stud", "Cntr", "Rezh", "Cmpz" })
-                            regKey.SetValue(role, 1);
-                    }
-                    using (var frm = new RepRAOFrm(1, "Data Source=127.0.0.1," + port + ";Initial Catalog=ZenleLor;User ID=zenlelor;Password=archive"))
-                    {
-                        typeof(RepRAOFrm).GetMethod("toolStripButton2_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { null, EventArgs.Empty });
-                    }
-                    using (RegistryKey regKey = Registry.CurrentUser.OpenSubKey(key))
-                        Assert.Null(regKey.GetValue("Channel"));
+                    regKey.SetValue("Types", Convert.ToBase64String(BitConverter.GetBytes(1)));
+                    foreach (string role in new[] { "Stud", "Cntr", "Rezh", "Cmpz" })
+                        regKey.SetValue(role, 1);
                 }
-            }
-            finally
-            {
-                server.Stop();
-                Directory.Delete(data, true);
+                using (var frm = new RepRAOFrm(1, server.ConnectionString))
+                {
+                    typeof(RepRAOFrm).GetMethod("toolStripButton2_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { null, EventArgs.Empty });
+                }
+                using (RegistryKey regKey = Registry.CurrentUser.OpenSubKey(key))
+                    Assert.Null(regKey.GetValue("Channel"));
             }
         }
 
